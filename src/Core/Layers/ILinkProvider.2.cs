@@ -1,0 +1,12 @@
+using System.Collections.Generic;
+
+namespace GalsaNia.BW.Game.Core.Layers
+{
+    /// <summary>
+    /// Returns the nodes linked to a node; it is generic so any graph type can be walked.
+    /// </summary>
+    public interface ILinkProvider<T>
+    {
+        IEnumerable<T> GetLinks(T node);
+    }
+}

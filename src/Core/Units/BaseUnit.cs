@@ -1,0 +1,9 @@
+namespace GalsaNia.BW.Game.Core.Units
+{
+    /// <summary>
+    /// Empty class.
+    /// </summary>
+    public class BaseUnit
+    {
+    }
+}

@@ -1,0 +1,13 @@
+namespace GalsaNia.BW.Game.Core.Utils
+{
+    /// <summary>
+    /// Ordered by severity, so levels can be compared numerically when filtering.
+    /// </summary>
+    public enum LogLevel
+    {
+        Trace = 0,
+        Log = 1,
+        Warning = 2,
+        Error = 3
+    }
+}
