@@ -216,7 +216,7 @@ namespace GalsaNia.BW.Game.Unity.Components
         private void LoadFXTemplates()
         {
             FXTemplates = new Dictionary<string, FXTemplate>();
-            Object[] templates = Resources.LoadAll("FX", typeof(FXTemplate));
+            Object[] templates = UnityEngine.Resources.LoadAll("FX", typeof(FXTemplate));
 
             FXTemplate t;
             foreach (Object item in templates)

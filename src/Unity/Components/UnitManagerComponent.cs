@@ -231,7 +231,7 @@ namespace GalsaNia.BW.Game.Unity.Components
             effects = new Dictionary<string, Object>();
             Object[] effectsTemp = null;
 
-            effectsTemp = Resources.LoadAll("Effects");
+            effectsTemp = UnityEngine.Resources.LoadAll("Effects");
 
             foreach (Object effect in effectsTemp)
             {
@@ -1146,7 +1146,7 @@ namespace GalsaNia.BW.Game.Unity.Components
             {
                 VisualUnits = new Dictionary<string, VisualUnit>();
                 // Laden aller Units
-                Object[] units = Resources.LoadAll("Units", typeof(VisualUnit));
+                Object[] units = UnityEngine.Resources.LoadAll("Units", typeof(VisualUnit));
                 foreach (VisualUnit unit in units)
                 {
                     VisualUnits[unit.unitname] = unit;
