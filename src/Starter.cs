@@ -1,8 +1,8 @@
 using GalsaNia.BW.Game.Core;
 using GalsaNia.BW.Game.Core.Input.Touch;
+using GalsaNia.BW.Game.Core.Game;
 using GalsaNia.BW.Game.Core.Maps;
 using GalsaNia.BW.Game.Core.Orders;
-using GalsaNia.BW.Game.Core.Players;
 using GalsaNia.BW.Game.Core.Units;
 using GalsaNia.BW.Game.Core.Units.UnitEventArgs;
 using GalsaNia.BW.Game.Core.Utils;
@@ -279,7 +279,7 @@ namespace GalsaNia.BW.Game
 				public void Update ()
 				{
 						// First frame: builds the application.
-						if (this._app == null) {
+						if (_app == null) {
 								this.Init ();
 						}
 

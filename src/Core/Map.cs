@@ -21,6 +21,7 @@ namespace GalsaNia.BW.Game.Core {
     public HexFieldMap                         Grounds        { get; private set; }
     public StreetLayer                         Streets        { get; private set; }
     public NavLayer                            Navigation     { get; private set; }
+    public NavLayer                            Nav            { get { return Navigation; } }
     public VisibilityLayerCollection           Visibility     { get; private set; }
     public HighlightManager                    Highlights     { get; private set; }
     public TriggerLayer                        Trigger        { get; private set; }

@@ -1,10 +1,7 @@
 using GalsaNia.BW.Game.Core.Game;
 using GalsaNia.BW.Game.Core.Orders;
 using GalsaNia.BW.Game.Core.Units;
-using GalsaNia.BW.Game.Core.Units.Attributes;
-using GalsaNia.BW.Game.Core.Units.Components;
 using GalsaNia.BW.Game.Core.Utils;
-using GalsaNia.BW.Game.Core.Units.Components.Actuators;
 using GalsaNia.BW.Game.Core.Units.Weapons;
 namespace GalsaNia.BW.Game.Core.AI
 {

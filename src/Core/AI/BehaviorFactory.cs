@@ -3,9 +3,8 @@ namespace GalsaNia.BW.Game.Core.AI {
     using System.Collections.Generic;
     using global::GalsaNia.BW.Game.Core.AI.Behavior;
     using global::GalsaNia.BW.Game.Core.AI.Behavior.Activities;
-    using global::GalsaNia.BW.Game.Core.AI.Behavior.Conditions;
     using global::GalsaNia.BW.Game.Core.AI.Intel;
-    using global::GalsaNia.BW.Game.Core.AI.Intel.FieldScore;
+    using static global::GalsaNia.BW.Game.Core.AI.Intel.FieldScore;
     using global::GalsaNia.BW.Game.Core.Units;
     using global::GalsaNia.BW.Game.Core.Units.Modules;
     

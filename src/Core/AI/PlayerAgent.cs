@@ -1,15 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using GalsaNia.BW.Game.Core.AI.Eventing;
-using GalsaNia.BW.Game.Core.AI.Tasks;
 using GalsaNia.BW.Game.Core.Chat;
 using GalsaNia.BW.Game.Core.Game;
 using GalsaNia.BW.Game.Core.Orders;
 using GalsaNia.BW.Game.Core.Resources;
 using GalsaNia.BW.Game.Core.Maps;
 using GalsaNia.BW.Game.Core.Missions.Serialization;
-using GalsaNia.BW.Game.Core.State;
 using GalsaNia.BW.Game.Core.Units;
 using GalsaNia.BW.Game.Core.Units.Modules;
 using GalsaNia.BW.Game.Core.Units.Modules.Interfaces;
@@ -18,9 +15,7 @@ using GalsaNia.BW.Game.Core.Utils;
 using UnityEngine;
 using GalsaNia.BW.Game.Core.Layers;
 using GalsaNia.BW.Game.Core.Triggers;
-using GalsaNia.BW.Game.Core.AI.Tasks.Strategic;
 using GalsaNia.BW.Game.Core.AI.Intel;
-using GalsaNia.BW.Game.Core.AI.Tasks.Execution;
 
 namespace GalsaNia.BW.Game.Core.AI
 {

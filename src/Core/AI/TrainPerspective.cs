@@ -3,13 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using GalsaNia.BW.Game.Core.Actions;
 using GalsaNia.BW.Game.Core.Game;
-using GalsaNia.BW.Game.Core.Map;
-using GalsaNia.BW.Game.Core.Map.Elements.Blocking;
 using GalsaNia.BW.Game.Core.Orders;
-using GalsaNia.BW.Game.Core.Pathing;
 using GalsaNia.BW.Game.Core.Units;
 using GalsaNia.BW.Game.Core.Units.Modules;
-using GalsaNia.BW.Game.Core.Units.Modules.Trains;
 using GalsaNia.BW.Game.Core.Layers;
 
 namespace GalsaNia.BW.Game.Core.AI

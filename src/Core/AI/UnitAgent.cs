@@ -5,6 +5,7 @@ using GalsaNia.BW.Game.Core.Units;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Action = GalsaNia.BW.Game.Core.Units.Action;
 
 namespace GalsaNia.BW.Game.Core.AI
 {

@@ -14,7 +14,7 @@ namespace GalsaNia.BW.Game.Core.Actions
 		/// <summary>
 		/// Actions run in list order, and each gets the same context.
 		/// </summary>
-		internal void ExecuteAll (IEventContext context)
+		internal void ExecuteAll (IEventContext context = null)
 		{
 			foreach (var action in this)
 				action.Execute (context);

@@ -1,7 +1,9 @@
+using GalsaNia.BW.Game.Core.Resources;
 using GalsaNia.BW.Game.Core.Resources.Serialization;
 using GalsaNia.BW.Game.Core.Triggers;
 using GalsaNia.BW.Game.Core.Units;
 using GalsaNia.BW.Game.Core.Units.Modules;
+using Action = GalsaNia.BW.Game.Core.Triggers.Action;
 
 namespace GalsaNia.BW.Game.Core.Actions {
     /// <summary>

@@ -6,6 +6,7 @@ using GalsaNia.BW.Game.Core.Units;
 using GalsaNia.BW.Game.Core.Units.Modules;
 using GalsaNia.BW.Game.Core.Resources;
 using GalsaNia.BW.Game.Core.Resources.Serialization;
+using Action = GalsaNia.BW.Game.Core.Triggers.Action;
 
 namespace GalsaNia.BW.Game.Core.Actions
 {

@@ -1,6 +1,5 @@
 using GalsaNia.BW.Game.Core.Triggers;
 using GalsaNia.BW.Game.Core.Utils;
-using GalsaNia.BW.Game.Core.Serialization.Xml;
 
 namespace GalsaNia.BW.Game.Core.Actions
 {

@@ -3,9 +3,9 @@ using GalsaNia.BW.Game.Core.Triggers;
 using System.Linq;
 using GalsaNia.BW.Game.Core.Units;
 using GalsaNia.BW.Game.Core.Missions.Abilities;
-using GalsaNia.BW.Game.Core.Cutscenes.Actors.Actions;
 using GalsaNia.BW.Game.Core.Game;
 using GalsaNia.BW.Game.Core.Units.Filter;
+using Action = GalsaNia.BW.Game.Core.Triggers.Action;
 
 namespace GalsaNia.BW.Game.Core.Actions
 {

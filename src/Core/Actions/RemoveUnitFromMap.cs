@@ -3,6 +3,7 @@ namespace GalsaNia.BW.Game.Core.Actions
   using GalsaNia.BW.Game.Core.Game;
   using GalsaNia.BW.Game.Core.Triggers;
   using GalsaNia.BW.Game.Core.Units;
+  using Action = GalsaNia.BW.Game.Core.Triggers.Action;
 
   /// <summary>
   /// Action that removes a unit from the map.

@@ -3,6 +3,7 @@ using System.Linq;
 using GalsaNia.BW.Game.Core.Missions;
 using GalsaNia.BW.Game.Core.Game;
 using GalsaNia.BW.Game.Core.Triggers;
+using Action = GalsaNia.BW.Game.Core.Triggers.Action;
 
 namespace GalsaNia.BW.Game.Core.Actions
 {

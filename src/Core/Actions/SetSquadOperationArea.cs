@@ -1,7 +1,6 @@
 using System;
 using GalsaNia.BW.Game.Core.AI;
 using GalsaNia.BW.Game.Core.Game;
-using GalsaNia.BW.Game.Core.Logging;
 using GalsaNia.BW.Game.Core.Triggers;
 using GalsaNia.BW.Game.Core.Units;
 using GalsaNia.BW.Game.Core.Utils;

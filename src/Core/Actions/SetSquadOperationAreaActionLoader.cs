@@ -2,6 +2,7 @@ using System;
 using GalsaNia.BW.Game.Core.Resources;
 using GalsaNia.BW.Game.Core.Resources.Serialization;
 using GalsaNia.BW.Game.Core.Triggers;
+using Action = GalsaNia.BW.Game.Core.Triggers.Action;
 
 namespace GalsaNia.BW.Game.Core.Actions
 {

@@ -5,6 +5,7 @@ namespace GalsaNia.BW.Game.Core.Actions
   using GalsaNia.BW.Game.Core.Triggers;
   using GalsaNia.BW.Game.Core.Units;
   using GalsaNia.BW.Game.Core.Resources.Serialization;
+  using Action = GalsaNia.BW.Game.Core.Triggers.Action;
 
   /// <summary>
   /// An action that sets a variable on variable manager.

@@ -1,5 +1,6 @@
 using GalsaNia.BW.Game.Core.Dialogs;
 using GalsaNia.BW.Game.Core.Game;
+using GalsaNia.BW.Game.Core.Resources;
 using GalsaNia.BW.Game.Core.Resources.Serialization;
 using GalsaNia.BW.Game.Core.Triggers;
 

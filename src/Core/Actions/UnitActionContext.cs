@@ -1,8 +1,8 @@
 namespace GalsaNia.BW.Game.Core.Actions
 {
-    internal class UnitActionContext : Game.Core.Triggers.IEventContext
+    internal class UnitActionContext : Core.Triggers.IEventContext
     {
-        private readonly Game.Core.Units.Unit _unit;
+        private readonly Core.Units.Unit _unit;
 
         public UnitActionContext(Core.Units.Unit unit)
         {

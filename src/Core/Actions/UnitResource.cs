@@ -3,6 +3,7 @@ namespace GalsaNia.BW.Game.Core.Actions
     using GalsaNia.BW.Game.Core.Resources.Serialization;
     using GalsaNia.BW.Game.Core.Triggers;
     using GalsaNia.BW.Game.Core.Units;
+    using Action = GalsaNia.BW.Game.Core.Triggers.Action;
 
     /// <summary>
     /// Used to change the amount stored in a resource.

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using GalsaNia.BW.Game.Core.Triggers;
-using GalsaNia.BW.Game.Core.Serialization.Xml;
 
 namespace GalsaNia.BW.Game.Core.Actions
 {

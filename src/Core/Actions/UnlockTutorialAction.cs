@@ -1,7 +1,7 @@
+using GalsaNia.BW.Game.Core.Resources;
 using GalsaNia.BW.Game.Core.Resources.Serialization;
 using GalsaNia.BW.Game.Core.Triggers;
 using GalsaNia.BW.Game.Core.Game;
-using GalsaNia.BW.Game.Core.Content;
 
 namespace GalsaNia.BW.Game.Core.Actions {
     /// <summary>

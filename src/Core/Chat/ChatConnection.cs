@@ -3,9 +3,6 @@ using LitJson;
 using GalsaNia.BW.Game.Core.Model;
 using GalsaNia.BW.Game.Core.Utils;
 using GalsaNia.BW.Game.Core.Multiplayer;
-using GalsaNia.BW.Game.Core.ServerConnectors;
-using Engine;
-using GalsaNia.BW.Game.Core.GameRules.GameResults.NetworkComponent;
 using GalsaNia.BW.Game.Core;
 
 namespace GalsaNia.BW.Game.Core.Chat

@@ -1,6 +1,5 @@
 using System;
 using GalsaNia.BW.Game.Core.Actions;
-using GalsaNia.BW.Game.Core.Conditions;
 
 namespace GalsaNia.BW.Game.Core.Dialogs
 {

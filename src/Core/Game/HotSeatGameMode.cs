@@ -1,4 +1,3 @@
-using GalsaNia.Ormir2D.Essentials;
 
 namespace GalsaNia.BW.Game.Core.Game
 {

@@ -18,6 +18,9 @@ namespace GalsaNia.BW.Game.Core.Game
         /// <summary>
         /// A player controlled by another computer (not the local device, but on the same lan).
         /// </summary>
-        Remote
+        Remote,
+
+        // Other spellings the callers use for the same three values.
+        Human = LocalHuman, HUMAN = LocalHuman, Local = LocalHuman, Computer = LocalAI, RemoteHuman = Remote
     }
 }

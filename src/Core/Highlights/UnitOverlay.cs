@@ -4,9 +4,7 @@ using GalsaNia.BW.Game.Core.Units;
 using System.Collections.Generic;
 using GalsaNia.BW.Game.Core.Units.Modules;
 using GalsaNia.BW.Game.Core.MapObjects;
-using GalsaNia.BW.Game.Unity.Graphics;
 using System.Linq;
-using GalsaNia.BW.Game.Unity.UI;
 using GalsaNia.BW.Game.Core.Layers;
 
 namespace GalsaNia.BW.Game.Core.Highlights
@@ -116,7 +114,7 @@ namespace GalsaNia.BW.Game.Core.Highlights
 
 		private readonly VisibilityLayerCollection _visibilityLayers;
 
-		public AttackRangeOverlay(HighlightManager manager,  VisibilityLayerCollection visibilityLayers)
+		public AttackRangeOverlay(HighlightManager manager,  VisibilityLayerCollection visibilityLayers = null)
 			: base(manager)
 		{
 			_visibilityLayers = visibilityLayers;

@@ -17,6 +17,11 @@ namespace GalsaNia.BW.Game.Core.Layers
         bool Validate(Hex last, Hex current, Hex next);
 
         /// <summary>
+        /// The cost of one full move, to turn a path cost into a number of moves.
+        /// </summary>
+        int CostOfMoving { get { return 1; } }
+
+        /// <summary>
         /// Determines if the path should continue, if this is possible.
         /// </summary>
         /// <param name="nextHex">Points to the current vertex.</param>

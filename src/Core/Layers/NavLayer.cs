@@ -36,6 +36,7 @@ namespace GalsaNia.BW.Game.Core.Layers
             CONTAINER_UNIT = 1 << 2,
             HIDDEN_UNIT = 1 << 3,
             HITCHED_UNIT = 1 << 4,
+            NOT_PASSABLE = BLOCKED,
         }
 
         public interface IBlocker
@@ -305,6 +306,8 @@ namespace GalsaNia.BW.Game.Core.Layers
         /// Label-correcting search with a FIFO queue: a cell can be queued again whenever a cheaper
         /// cost reaches it, so results match a shortest-path search once the queue drains.
         /// </summary>
+        public IEnumerable<DistanceFieldNode> CalculateDistanceField(List<Hex> starts, INavNodeCostProvider costSource, Predicate<Hex> filter) { throw new NotImplementedException(); }
+
         public void Flood(Hex start, INavNodeCostProvider costSource)
         {
             // Clear must run first so every cost is int.MaxValue and improvement tests succeed.

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using GalsaNia.BW.Game.Core.Missions;
 using GalsaNia.BW.Game.Core.Resources;
 using GalsaNia.BW.Game.Core.Game;
-using GalsaNia.BW.Game.Core.Variables;
 using GalsaNia.BW.Game.Core.Profiles;
 
 namespace GalsaNia.BW.Game.Core.Maps

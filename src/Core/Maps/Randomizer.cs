@@ -1,7 +1,6 @@
 using GalsaNia.BW.Game.Core.MapObjects;
 using GalsaNia.BW.Game.Core.Units;
 using GalsaNia.BW.Game.Core.Units.Modules;
-using GalsaNia.BW.Game.Core.Units.Weapons.Selectors;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,5 +1,4 @@
 using System;
-using GalsaNia.BW.Game.Core.Community;
 
 namespace GalsaNia.BW.Game.Core.Model
 {

@@ -1,6 +1,4 @@
 using System;
-using GalsaNia.BW.Game.Core.Map;
-using GalsaNia.BW.Game.Core.Playing;
 using GalsaNia.BW.Game.Core.Utils;
 using GalsaNia.BW.Game.Core.Resources;
 

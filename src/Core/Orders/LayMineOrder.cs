@@ -9,7 +9,7 @@ namespace GalsaNia.BW.Game.Core.Orders
         {
         }
 
-        public LayMineOrder(Units.Unit executer, Field.Hex targetField) : base(executer, targetField)
+        public LayMineOrder(Units.Unit executer, Hex targetField) : base(executer, targetField)
         {
         }
 

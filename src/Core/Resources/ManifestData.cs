@@ -2,9 +2,6 @@ using GalsaNia.BW.Game.Core.Grounds;
 using GalsaNia.BW.Game.Core.MapObjects;
 using GalsaNia.BW.Game.Core.Units;
 using GalsaNia.BW.Game.Core.Units.Upgrades;
-using GalsaNia.BW.Game.Core.Units.ArmorClasses;
-using GalsaNia.BW.Game.Core.Units.Models;
-using GalsaNia.BW.Game.Core.Units.Weapons.Attacks;
 
 namespace GalsaNia.BW.Game.Core.Resources
 {

@@ -5,7 +5,6 @@ using System.Text;
 using GalsaNia.BW.Game.Core.Resources;
 using GalsaNia.BW.Game.Core.Utils;
 using UnityEngine;
-using LumenWorks.Framework.IO.Csv;
 using SevenZip.Compression.LZMA;
 using System;
 

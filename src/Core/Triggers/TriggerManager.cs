@@ -6,7 +6,6 @@ using GalsaNia.BW.Game.Core.Resources;
 using GalsaNia.BW.Game.Core.Triggers.Conditions;
 using GalsaNia.BW.Game.Core.Actions;
 using GalsaNia.BW.Game.Core.Utils;
-using GalsaNia.BW.Game.Core.GameEvents;
 
 namespace GalsaNia.BW.Game.Core.Triggers
 {

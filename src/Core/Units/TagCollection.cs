@@ -127,7 +127,7 @@ namespace GalsaNia.BW.Game.Core.Units
             return include && exclude;
         }
 
-        public static TagCollection LoadTags(Resources.IGraphSerializer parentNode, String tagName, bool self)
+        public static TagCollection LoadTags(Core.Resources.IGraphSerializer parentNode, String tagName, bool self)
         {
             var t = new TagCollection();
             t.Deserialize(parentNode, tagName, self);
@@ -138,7 +138,7 @@ namespace GalsaNia.BW.Game.Core.Units
             return t;
         }
 
-        public void Deserialize(Resources.IGraphSerializer parentNode, String tagName, bool self)
+        public void Deserialize(Core.Resources.IGraphSerializer parentNode, String tagName, bool self)
         {
             foreach (var node in parentNode.GetChildNodes(tagName))
             {
@@ -174,7 +174,7 @@ namespace GalsaNia.BW.Game.Core.Units
         /// Writes a delta against the template: added tags as plain nodes, template tags now
         /// missing as remove nodes. Without a template every tag is written.
         /// </summary>
-        public void SaveTags(Resources.IGraphSerializer parentNode, String tagName, bool self)
+        public void SaveTags(Core.Resources.IGraphSerializer parentNode, String tagName, bool self)
         {
             foreach (var t in this.content)
             {

@@ -4,13 +4,8 @@ using System.Linq;
 using System.Collections.Generic;
 
 using GalsaNia.BW.Game.Core.Resources;
-using GalsaNia.BW.Game.Core.Process.PathFinder;
-using GalsaNia.BW.Game.Core.Units.Effects;
-using GalsaNia.BW.Game.Core.Units.Effects.EffectConditions;
 using GalsaNia.BW.Game.Core.Units.Upgrades;
 using GalsaNia.BW.Game.Core.Units.Weapons;
-using GalsaNia.BW.Game.Core.Factions;
-using GalsaNia.BW.Game.Core.Units.Actions;
 using GalsaNia.BW.Game.Core.Units.Resources;
 using GalsaNia.BW.Game.Core.Utils;
 

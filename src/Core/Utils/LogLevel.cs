@@ -8,6 +8,7 @@ namespace GalsaNia.BW.Game.Core.Utils
         Trace = 0,
         Log = 1,
         Warning = 2,
-        Error = 3
+        Error = 3,
+        Debug = 4  // a developer message: dropped in release mode like Log
     }
 }

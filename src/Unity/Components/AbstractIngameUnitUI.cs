@@ -1,13 +1,6 @@
 using UnityEngine;
-using GalsaNia.BW.Game.Core.Map;
-using GalsaNia.BW.Game.Core.Sound;
 using GalsaNia.BW.Game.Core.Units;
-using GalsaNia.BW.Game.Core.Units.Buffs;
-using GalsaNia.BW.Game.Unity.Gamestate;
-using GalsaNia.BW.Game.Unity.Util;
-using GalsaNia.BW.Game.Core.Gamestate.WarFogs;
 using GalsaNia.BW.Game.Core.Game;
-using GalsaNia.BW.Game.Core.Units.Modules.AI;
 using GalsaNia.BW.Game.Core.Utils;
 
 namespace GalsaNia.BW.Game.Unity.Components {

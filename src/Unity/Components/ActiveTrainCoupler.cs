@@ -1,9 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using GalsaNia.BW.Game.Core.Players;
 using GalsaNia.BW.Game.Core.Units.Modules;
-using GalsaNia.BW.Game.Unity.Players;
-using GalsaNia.BW.Game.Unity.Platform;
 using GalsaNia.BW.Game.Unity.Units;
 using UT = UnityEngine;
 

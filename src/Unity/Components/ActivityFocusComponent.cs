@@ -156,7 +156,7 @@ namespace GalsaNia.BW.Game.Unity.Components
 
 			// Only units seen without counting hidden ones can pull the camera, so hidden enemies
 			// never reveal their position by moving the view.
-			if (_unitMgr.IsVisible(unit, includingHidden:false) == false)
+			if (_unitMgr.IsVisible(unit, ignoreHidden:false) == false)
 				return;
 
 			// if focus current selected unit only that unit is allowed to focus on

@@ -1,7 +1,5 @@
 using GalsaNia.BW.Game.Core;
 using GalsaNia.BW.Game.Core.Layers;
-using GalsaNia.BW.Game.Core.Objects;
-using GalsaNia.BW.Game.Unity.Scenegraph;
 using GalsaNia.BW.Game.Unity.ScriptableObjects;
 using GalsaNia.BW.Game.Unity.Terrain;
 using GalsaNia.BW.Game.Unity.Rendering;

@@ -4,7 +4,6 @@ using UnityEngine;
 using GalsaNia.BW.Game.Unity.Components.Projectiles;
 using GalsaNia.BW.Game.Unity.Utils;
 using GalsaNia.BW.Game.Core;
-using GalsaNia.BW.Game.Core.GFX.FX;
 
 namespace GalsaNia.BW.Game.Unity.Components
 {
@@ -216,7 +215,7 @@ namespace GalsaNia.BW.Game.Unity.Components
         private void LoadFXTemplates()
         {
             FXTemplates = new Dictionary<string, FXTemplate>();
-            Object[] templates = Resources.LoadAll("FX", typeof(FXTemplate));
+            Object[] templates = UnityEngine.Resources.LoadAll("FX", typeof(FXTemplate));
 
             FXTemplate t;
             foreach (Object item in templates)

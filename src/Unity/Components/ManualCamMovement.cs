@@ -1,17 +1,10 @@
 using System;
 using System.Linq;
 using GalsaNia.BW.Game.Core;
-using GalsaNia.BW.Game.Core.Helpers;
 using GalsaNia.BW.Game.Core.Missions;
-using GalsaNia.BW.Game.Core.Missions.Events;
 using GalsaNia.BW.Game.Core.Units;
-using GalsaNia.BW.Game.Core.Units.Cards;
 using GalsaNia.BW.Game.Unity.Components;
-using GalsaNia.BW.Game.Unity.Components.Events;
-using GalsaNia.BW.Game.Unity.Components.Msi;
 using GalsaNia.BW.Game.Unity.Components.Projectiles;
-using GalsaNia.BW.Game.Unity.Components.UI;
-using GalsaNia.DotNET;
 using UnityEngine;
 using Math = System.Math;
 

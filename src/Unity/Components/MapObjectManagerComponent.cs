@@ -270,7 +270,7 @@ namespace GalsaNia.BW.Game.Unity.Components
             _templates = new Dictionary<string, ScriptableObjects.MapObjectTemplate>();
             // Templates with a null Name are skipped; on a duplicate Name the last one loaded
             // wins.
-            var templates = Resources.LoadAll("MapObjects", typeof(ScriptableObjects.MapObjectTemplate));
+            var templates = UnityEngine.Resources.LoadAll("MapObjects", typeof(ScriptableObjects.MapObjectTemplate));
             foreach (ScriptableObjects.MapObjectTemplate template in templates)
             {
                 if (template == null)

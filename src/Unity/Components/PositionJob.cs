@@ -1,5 +1,4 @@
 using UnityEngine;
-using GalsaNia.BW.Game.Core.Iterators;
 using GalsaNia.BW.Game.Core.Utils;
 using GalsaNia.BW.Game.Unity.Units;
 

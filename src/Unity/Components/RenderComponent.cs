@@ -11,7 +11,7 @@ namespace GalsaNia.BW.Game.Unity.Components
     /// </summary>
     public abstract class RenderComponent : GameComponent
     {
-        protected enum RegionFlags { Any, Dirty }
+        protected enum RegionFlags { Any, Dirty, None = Any }
         /// <summary>
         /// A value of 0 or less means a single region covering the whole map.
         /// </summary>
@@ -160,6 +160,11 @@ namespace GalsaNia.BW.Game.Unity.Components
         protected void SetFlags(int regionID, int flags)
         {
             _renderJobs.SetFlags(regionID, flags);
+        }
+
+        protected void SetFlags(int regionID, RegionFlags flags)
+        {
+            SetFlags(regionID, (int)flags);
         }
     }
 }

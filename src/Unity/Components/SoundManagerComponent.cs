@@ -142,7 +142,7 @@ namespace GalsaNia.BW.Game.Unity.Components
         {
             if (!_audioClipCache.ContainsKey(path))
             {
-                AudioClip clip = Resources.Load("sounds/" + path) as AudioClip;
+                AudioClip clip = UnityEngine.Resources.Load("sounds/" + path) as AudioClip;
                 
                 if(clip != null)
                     _audioClipCache[path] = clip;

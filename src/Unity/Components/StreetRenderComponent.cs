@@ -6,7 +6,6 @@ namespace GalsaNia.BW.Game.Unity.Components
     using GalsaNia.BW.Game.Core;
     using GalsaNia.BW.Game.Core.Layers;
     using GalsaNia.BW.Game.Unity.Terrain;
-    using GalsaNia.BW.Game.Unity.Tokens;
     using UnityEngine;
 
     [AddComponentMenu("GalsaNia/Battleworlds/Rendering/Street")]

@@ -4,8 +4,6 @@ using System.Linq;
 using GalsaNia.BW.Game.Core;
 using GalsaNia.BW.Game.Core.Layers;
 using GalsaNia.BW.Game.Core.MapObjects;
-using GalsaNia.BW.Game.Unity.Configuration;
-using GalsaNia.BW.Game.Unity.GraphicUtilities;
 using GalsaNia.BW.Game.Unity.MathUtils;
 using GalsaNia.BW.Game.Unity.Rendering;
 using GalsaNia.BW.Game.Unity.ScriptableObjects;

@@ -1,3 +1,4 @@
+using GalsaNia.BW.Game.Core;
 using GalsaNia.BW.Game.Core.Layers;
 using GalsaNia.BW.Game.Core.Units;
 using GalsaNia.BW.Game.Core.Units.Modules;

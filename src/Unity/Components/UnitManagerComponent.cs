@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using GalsaNia.BW.Game.Core;
-using GalsaNia.BW.Game.Core.Projectiles;
 using GalsaNia.BW.Game.Core.Units;
 using GalsaNia.BW.Game.Core.Units.UnitEventArgs;
 using GalsaNia.BW.Game.Unity.Components.Projectiles;
@@ -231,7 +230,7 @@ namespace GalsaNia.BW.Game.Unity.Components
             effects = new Dictionary<string, Object>();
             Object[] effectsTemp = null;
 
-            effectsTemp = Resources.LoadAll("Effects");
+            effectsTemp = UnityEngine.Resources.LoadAll("Effects");
 
             foreach (Object effect in effectsTemp)
             {
@@ -1146,7 +1145,7 @@ namespace GalsaNia.BW.Game.Unity.Components
             {
                 VisualUnits = new Dictionary<string, VisualUnit>();
                 // Laden aller Units
-                Object[] units = Resources.LoadAll("Units", typeof(VisualUnit));
+                Object[] units = UnityEngine.Resources.LoadAll("Units", typeof(VisualUnit));
                 foreach (VisualUnit unit in units)
                 {
                     VisualUnits[unit.unitname] = unit;

@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using GalsaNia.BW.Game.Core.Iterators;
 using GalsaNia.BW.Game.Unity.Components;
 
 using GalsaNia.BW.Game.Core;

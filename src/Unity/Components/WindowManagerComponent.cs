@@ -1,5 +1,4 @@
 using System;
-using GalsaNia.BW.Game.Api;
 
 namespace GalsaNia.BW.Game.Unity.Components
 {

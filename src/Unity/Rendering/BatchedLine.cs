@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 
 using GalsaNia.BW.Game.Unity.Terrain;
-using GalsaNia.Mathematics.Geometry2D;
 
 namespace GalsaNia.BW.Game.Unity.Rendering
 {

@@ -16,6 +16,7 @@ namespace GalsaNia.BW.Game.Unity.Rendering
         FOG_OF_WAR = 3500,
         OVERLAY = 4000,
         MINIMAP = 4000,
-        SEAM_OBJECTS = 2501
+        SEAM_OBJECTS = 2501,
+        Overlay = OVERLAY
     }
 }

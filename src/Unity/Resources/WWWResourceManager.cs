@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using GalsaNia.BW.Game.Core.Resources;
-using GalsaNia.BW.Game.Unity.ExtensionMethods;
 using UnityEngine;
 using System.Collections;
 

@@ -15,7 +15,7 @@ namespace GalsaNia.BW.Game.Unity.ScriptableObjects {
             // separately.
             string instanceKey = path + typeof (T);
             if (!_cache.ContainsKey (instanceKey)) {
-                Object manifestLocation = Resources.Load (path + "/manifest");
+                Object manifestLocation = UnityEngine.Resources.Load (path + "/manifest");
                 if (manifestLocation == null) {
                     Debug.LogWarning ("Could not find " + path + "/manifest");
                     return null;
@@ -38,7 +38,7 @@ namespace GalsaNia.BW.Game.Unity.ScriptableObjects {
                     resourcePath = resourcePath.Substring (0, lastIndexOfPoint);
 
                     Debug.Log("Resources.Load(" + path + "/" + resourcePath + ")");
-                    Object resource = Resources.Load (path + "/" + resourcePath);
+                    Object resource = UnityEngine.Resources.Load (path + "/" + resourcePath);
                     T tResource = resource as T;
                     // Entries that fail to load or are of another type are skipped, so the list
                     // may be shorter than the manifest.

@@ -1,5 +1,4 @@
 using GalsaNia.BW.Game.Core.AI.Intel;
-using GalsaNia.BW.Game.Core.AI.Tasks.Execution;
 using GalsaNia.BW.Game.Core.Orders;
 using GalsaNia.BW.Game.Core.Resources;
 

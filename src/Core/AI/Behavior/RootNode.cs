@@ -1,6 +1,5 @@
 using System;
 using GalsaNia.BW.Game.Core.AI.Intel;
-using GalsaNia.BW.Game.Core.AI.Tasks.Execution;
 using GalsaNia.BW.Game.Core.Orders;
 using GalsaNia.BW.Game.Core.Resources;
 

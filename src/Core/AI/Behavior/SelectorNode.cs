@@ -28,7 +28,17 @@ namespace GalsaNia.BW.Game.Core.AI.Behavior
       /// <summary>
       /// Selects the node with the highest rating.
       /// </summary>
-      Rating
+      Rating,
+
+      /// <summary>
+      /// Runs the children one after the other.
+      /// </summary>
+      InSequence,
+
+      /// <summary>
+      /// Runs all children side by side.
+      /// </summary>
+      InParallel
     }
 
     /// <summary>

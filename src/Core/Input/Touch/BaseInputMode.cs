@@ -1,8 +1,8 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
+using GalsaNia.BW.Game.Core.Game;
 using GalsaNia.BW.Game.Core.Orders;
-using GalsaNia.BW.Game.Util;
 using GalsaNia.BW.Game.Unity.Terrain;
 using Geometry2D;
 using GalsaNia.BW.Game.Core.Units;

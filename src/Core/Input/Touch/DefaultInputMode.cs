@@ -1,6 +1,5 @@
 using UnityEngine;
 using GalsaNia.BW.Game.Core.Orders;
-using GalsaNia.BW.Game.Util;
 using GalsaNia.BW.Game.Unity.Terrain;
 using Geometry2D;
 using GalsaNia.BW.Game.Core.Units;

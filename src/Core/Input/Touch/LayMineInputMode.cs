@@ -5,7 +5,6 @@ using GalsaNia.BW.Game.Core.Orders;
 using Pixelpracht.Drawing;
 using GalsaNia.BW.Game.Core.Highlights;
 using GalsaNia.BW.Game.Core.Utils;
-using GalsaNia.BW.Game.Core.Hexes;
 using GalsaNia.BW.Game.Core.Units.Modules;
 using GalsaNia.BW.Game.Core.Units;
 

@@ -4,6 +4,7 @@ using GalsaNia.BW.Game.Core.Units;
 
 namespace GalsaNia.BW.Game.Core.Missions.Abilities
 {
+    using Map = GalsaNia.BW.Game.Core;
     public class OrbitalSupportUnit
     {
         public readonly Unit Unit;

@@ -1,4 +1,3 @@
-using GalsaNia.BW.Game.Core.Orders.Execution;
 using GalsaNia.BW.Game.Core.Game;
 
 namespace GalsaNia.BW.Game.Core.Triggers.Conditions

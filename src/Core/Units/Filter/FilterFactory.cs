@@ -4,6 +4,7 @@ using System.Linq;
 
 namespace GalsaNia.BW.Game.Core.Units.Filter
 {
+    using Resources = GalsaNia.BW.Game.Core.Resources;
     public static class FilterFactory
     {
         private const string TypeKeyBelongsToSquad = "belongsToSquad";

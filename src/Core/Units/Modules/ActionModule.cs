@@ -3,7 +3,6 @@ using System.Linq;
 
 using System;
 using GalsaNia.BW.Game.Core.Game;
-using GalsaNia.BW.Game.Core.Map;
 using GalsaNia.BW.Game.Core.Orders;
 using GalsaNia.BW.Game.Core.Resources;
 using GalsaNia.BW.Game.Core.Units.Modules.Interfaces;

@@ -1,5 +1,3 @@
-using GalsaNia.BW.Game.Core.Units.Actions;
-using GalsaNia.BW.Game.Core.Units.Effects.EffectConditions;
 using GalsaNia.BW.Game.Core.Units.Weapons;
 
 namespace GalsaNia.BW.Game.Core.Units.Modules

@@ -3,12 +3,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using GalsaNia.BW.Game.Core.Geometry;
 using GalsaNia.BW.Game.Core.Layers;
 using GalsaNia.BW.Game.Core.Maps;
 using GalsaNia.BW.Game.Core.Orders;
 using GalsaNia.BW.Game.Core.Resources;
-using GalsaNia.BW.Game.Core.Storage;
 using GalsaNia.BW.Game.Core.Units.Filter;
 using GalsaNia.BW.Game.Core.Units.Modules.Interfaces;
 using GalsaNia.BW.Game.Core.Utils;
@@ -200,7 +198,7 @@ namespace GalsaNia.BW.Game.Core.Units.Modules
         /// For same-team units that are already inside or could board, this field counts as
         /// passable, or as a container entry if our own placement blocks it.
         /// </summary>
-        public void GetOccupationFlags(Unit unit, Maps.Hex field, ref NavLayer.FieldOccupationFlags occupation)
+        public void GetOccupationFlags(Unit unit, Hex field, ref NavLayer.FieldOccupationFlags occupation)
         {
             if (Container.Unit.IsMyTeam(unit))
             {

@@ -10,6 +10,8 @@ namespace GalsaNia.BW.Game.Core.Units.Modules
     {
         Unit Unit { get; }
 
+        void Init();
+
         void Deinit();
 
         /// <summary>

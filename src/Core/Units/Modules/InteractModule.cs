@@ -32,6 +32,8 @@ namespace GalsaNia.BW.Game.Core.Units.Modules
             get { return _defenderHealth; }
             set { _defenderHealth = value; }
         }
+
+        public T Find<T>(string id) where T : class { throw new NotImplementedException(); }
     }
 
     /// <summary>

@@ -3,11 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using GalsaNia.BW.Game.Core.Game;
 using GalsaNia.BW.Game.Core.Layers;
-using GalsaNia.BW.Game.Core.Layers.NavLayer;
+using static GalsaNia.BW.Game.Core.Layers.NavLayer;
 using GalsaNia.BW.Game.Core.Orders;
-using GalsaNia.BW.Game.Core.States;
 using GalsaNia.BW.Game.Core.Units.Modules.Interfaces;
-using GalsaNia.BW.Game.Core.Units.Targets;
 using GalsaNia.BW.Game.Core.Units.UnitEventArgs;
 using GalsaNia.BW.Game.Core.Utils;
 

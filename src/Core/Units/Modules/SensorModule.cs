@@ -1,7 +1,7 @@
 using GalsaNia.BW.Game.Core.Layers;
 using GalsaNia.BW.Game.Core.Resources;
 using GalsaNia.BW.Game.Core.Units.Modules.Interfaces;
-using GalsaNia.BW.Game.Core.Units.Weapons.Tool;
+using static GalsaNia.BW.Game.Core.Units.Weapons.Tool;
 using System;
 using System.Collections.Generic;
 

@@ -3,11 +3,9 @@ using System.Linq;
 using GalsaNia.BW.Game.Core.Game;
 using GalsaNia.BW.Game.Core.Layers;
 using GalsaNia.BW.Game.Core.Resources.Serialization;
-using GalsaNia.BW.Game.Core.Terrain.Passeable;
 using GalsaNia.BW.Game.Core.Units.Filter;
 using GalsaNia.BW.Game.Core.Units.Modules.Interfaces;
-using GalsaNia.BW.Game.Core.Units.Movement;
-using GalsaNia.BW.Game.Core.Layers.NavLayer;
+using static GalsaNia.BW.Game.Core.Layers.NavLayer;
 using GalsaNia.BW.Game.Core.Resources;
 
 
@@ -147,7 +145,7 @@ namespace GalsaNia.BW.Game.Core.Units.Modules
             return new HashSet<Hex>(FindReachableFields(startPosition, NavCostProvider).Select(node => node.Field));
         }
 
-        public IEnumerable<DirectedNavNode> FindOnewayReachableFields(bool forward)
+        public IEnumerable<DirectedNavNode> FindOnewayReachableFields(bool forward = true)
         {
             IEnumerable<DirectedNavNode> nodes;
             if(!forward)

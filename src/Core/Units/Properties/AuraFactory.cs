@@ -1,4 +1,3 @@
-using GalsaNia.BW.Game.Core.Orders.Execution;
 using GalsaNia.BW.Game.Core.Orders;
 using GalsaNia.BW.Game.Core.Units.Properties;
 using GalsaNia.BW.Game.Core.Utils;

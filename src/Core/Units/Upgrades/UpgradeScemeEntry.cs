@@ -13,6 +13,8 @@ namespace GalsaNia.BW.Game.Core.Units.Upgrades
         
         public String Prerequisite { get; set; }
 
+        public bool Active { get; set; }
+
 
     }
 }

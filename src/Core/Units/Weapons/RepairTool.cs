@@ -1,9 +1,6 @@
 using System;
-using GalsaNia.BW.Game.Core.Audio;
-using GalsaNia.BW.Game.Core.Items;
 using GalsaNia.BW.Game.Core.Units.Resources;
 using GalsaNia.BW.Game.Core.Units.Modules;
-using GalsaNia.BW.Game.Core.Units.Modules.AI;
 using GalsaNia.BW.Game.Core.Units.UnitEventArgs;
 
 namespace GalsaNia.BW.Game.Core.Units.Weapons {

@@ -1,4 +1,3 @@
-using GalsaNia.BW.Game.Components;
 using UnityEngine;
 
 namespace GalsaNia.BW.Game.Unity.Components.Projectiles

@@ -13,7 +13,7 @@ namespace GalsaNia.BW.Game.Core.AI.Behavior.Activities
 
         private readonly Type[] _boonTypes = null;
 
-        public CollectBoonActivity(UnitPerspective p, Intel.FieldScore.Weights weights, Type[] boonTypes) : base(p)
+        public CollectBoonActivity(UnitPerspective p, Intel.FieldScore.Weights weights, params Type[] boonTypes) : base(p)
         {
             _fieldScore = new Intel.FieldScore(p, weights);
             _fieldScore.IgnoreCombat = true;

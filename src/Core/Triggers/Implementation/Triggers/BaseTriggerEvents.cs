@@ -1,12 +1,8 @@
 using System.Collections.Generic;
 using System.ComponentModel;
 
-using GalsaNia.BW.Game.Core.Actions.Implementation.Filter;
-using GalsaNia.BW.Game.Core.Events;
 using GalsaNia.BW.Game.Core.EventArguments;
 using GalsaNia.BW.Game.Core.Game;
-using GalsaNia.BW.Game.Core.GameEvents;
-using GalsaNia.BW.Game.Core.Map.Modules;
 using GalsaNia.BW.Game.Core.Missions;
 using GalsaNia.BW.Game.Core.Missions.Abilities;
 using GalsaNia.BW.Game.Core.Notifications;
@@ -17,7 +13,6 @@ using GalsaNia.BW.Game.Core.Triggers.Conditions;
 using GalsaNia.BW.Game.Core.Units;
 using GalsaNia.BW.Game.Core.Units.Filter;
 using GalsaNia.BW.Game.Core.Units.UnitEventArgs;
-using GalsaNia.BW.Game.Core.Map;
 
 namespace GalsaNia.BW.Game.Core.Triggers.Implementation.Triggers
 {

@@ -32,7 +32,7 @@ namespace GalsaNia.BW.Game.Core.Triggers.Implementation.Triggers
             _units = null;
         }
 
-        void OnUnitChangedTeam(object sender, UnitEventArgs.UnitChangedEventArgs e)
+        void OnUnitChangedTeam(object sender, Units.UnitEventArgs.UnitChangedEventArgs e)
         {
             if (_unitFilter != null && _unitFilter.Match(e.Unit) || _unitFilter == null)
             {

@@ -1,4 +1,3 @@
-using GalsaNia.BW.Game.Core.Triggers.Interfaces;
 using GalsaNia.BW.Game.Core.Resources;
 using GalsaNia.BW.Game.Core.Resources.Serialization;
 using GalsaNia.BW.Game.Core.Units.Filter;

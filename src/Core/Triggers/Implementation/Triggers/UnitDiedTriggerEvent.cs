@@ -32,7 +32,7 @@ namespace GalsaNia.BW.Game.Core.Triggers.Implementation.Triggers
             _units = null;
         }
 
-        void OnUnitDied(object sender, UnitEventArgs.DieEventArgs e)
+        void OnUnitDied(object sender, Units.UnitEventArgs.DieEventArgs e)
         {
             if (_unitFilter != null && _unitFilter.Match(e.Unit) || _unitFilter == null)
             {

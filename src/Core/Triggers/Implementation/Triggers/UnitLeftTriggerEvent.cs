@@ -1,16 +1,13 @@
 using System;
 using GalsaNia.BW.Game.Core.Game;
-using GalsaNia.BW.Game.Core.Geometry;
 using GalsaNia.BW.Game.Core.Layers;
 using GalsaNia.BW.Game.Core.Maps;
 using GalsaNia.BW.Game.Core.Resources;
 using GalsaNia.BW.Game.Core.Resources.Serialization;
-using GalsaNia.BW.Game.Core.Resources.Serialization.Implementation;
 using GalsaNia.BW.Game.Core.Units;
 using GalsaNia.BW.Game.Core.Units.Filter;
-using Map=GalsaNia.BW.Game.Core.Maps.Map;
+using Map=GalsaNia.BW.Game.Core.Map;
 using System.Collections.Generic;
-using GalsaNia.BW.Game.Core.Locations;
 using System.Linq;
 using GalsaNia.BW.Game.Core.EventArguments;
 

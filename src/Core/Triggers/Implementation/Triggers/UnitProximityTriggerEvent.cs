@@ -1,5 +1,4 @@
 using System.Linq;
-using GalsaNia.BW.Game.Core.Orders.Execution;
 using GalsaNia.BW.Game.Core.Layers;
 using GalsaNia.BW.Game.Core.Resources;
 using GalsaNia.BW.Game.Core.Resources.Serialization;

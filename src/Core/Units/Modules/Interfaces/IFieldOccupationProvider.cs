@@ -7,7 +7,7 @@ namespace GalsaNia.BW.Game.Core.Units.Modules.Interfaces
         /// <summary>
         /// Passed by ref so each provider can change the flags in place.
         /// </summary>
-        void GetOccupationFlags(Unit unit, Layers.Hex field, ref NavLayer.FieldOccupationFlags occupation);
+        void GetOccupationFlags(Unit unit, Hex field, ref NavLayer.FieldOccupationFlags occupation);
         MovementModule.PathPruning GetPathPruning(Unit unit);
     }
 }

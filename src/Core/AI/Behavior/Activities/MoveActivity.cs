@@ -1,0 +1,7 @@
+namespace GalsaNia.BW.Game.Core.AI.Behavior.Activities
+{
+    public class MoveActivity : UnitActivity
+    {
+        public MoveActivity(UnitPerspective unitPerspective, Priorities retreatToSafety, Intel.FieldScore.Weights retreatDirection) { }
+    }
+}

@@ -1,0 +1,7 @@
+namespace GalsaNia.BW.Game.Core.AI.Behavior.Activities
+{
+    public class SelfInteractActivity : UnitActivity
+    {
+        public SelfInteractActivity(UnitPerspective unitPerspective) { }
+    }
+}

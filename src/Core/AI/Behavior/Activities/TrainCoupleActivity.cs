@@ -1,0 +1,7 @@
+namespace GalsaNia.BW.Game.Core.AI.Behavior.Activities
+{
+    public class TrainCoupleActivity : UnitActivity
+    {
+        public TrainCoupleActivity(UnitPerspective unitPerspective, Priorities takeover) { }
+    }
+}

@@ -1,0 +1,7 @@
+namespace GalsaNia.BW.Game.Core.AI.Behavior.Activities
+{
+    public class TrainMoveActivity : UnitActivity
+    {
+        public TrainMoveActivity(UnitPerspective unitPerspective, Priorities retreatToSafety, Intel.FieldScore.Weights safety) { }
+    }
+}

@@ -1,0 +1,19 @@
+using System;
+
+namespace GalsaNia.BW.Game.Core.AI.Behavior
+{
+    public class LambdaConditionNode : IBehaviorTreeNode
+    {
+        public LambdaConditionNode(UnitPerspective unitPerspective, Func<UnitPerspective, bool> condition, IBehaviorTreeNode child) { }
+
+        public float Rating => throw new NotImplementedException();
+
+        public int Priority => throw new NotImplementedException();
+
+        public Orders.Order Act() { throw new NotImplementedException(); }
+
+        public void Plan() { throw new NotImplementedException(); }
+
+        public void Simulate(Intel.Forecast forecast) { throw new NotImplementedException(); }
+    }
+}

@@ -1,0 +1,6 @@
+namespace GalsaNia.BW.Game.Core.AI.Intel
+{
+    public class ValueZone
+    {
+    }
+}

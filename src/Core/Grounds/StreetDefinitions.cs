@@ -1,0 +1,9 @@
+using System;
+
+namespace GalsaNia.BW.Game.Core.Grounds
+{
+    public class StreetDefinitions
+    {
+        public void AddDefinition(StreetDefinition streetDefinition) { throw new NotImplementedException(); }
+    }
+}

@@ -1,0 +1,6 @@
+namespace GalsaNia.BW.Game.Core
+{
+    public class Height
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace GalsaNia.BW.Game.Core.Help
+{
+    public class GameHelpEntry : TutorialEntry
+    {
+    }
+}

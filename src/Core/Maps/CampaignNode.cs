@@ -1,0 +1,6 @@
+namespace GalsaNia.BW.Game.Core.Maps
+{
+    public abstract class CampaignNode
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace GalsaNia.BW.Game.Core.Model
+{
+    public class OnlineMPStats
+    {
+    }
+}

@@ -1,0 +1,11 @@
+namespace GalsaNia.BW.Game.Core.Orders
+{
+    public class FieldInteractOrder : Order
+    {
+        public FieldInteractOrder() { }
+
+        public FieldInteractOrder(Units.Unit executer, Hex targetField) { }
+
+        public Hex TargetField { get; set; }
+    }
+}

@@ -1,0 +1,17 @@
+using System;
+
+namespace GalsaNia.BW.Game.Core.Units
+{
+    public class DamageMod
+    {
+        public DamageMod(Unit defender) { }
+
+        public DamageMod(Unit attacker, float attackModifier, Unit defender) { }
+
+        public float BlockModifier { get; set; }
+
+        public Weapons.Weapon.DamageRange Modify(Weapons.Weapon.DamageRange baseValue) { throw new NotImplementedException(); }
+
+        public float Modify(float baseValue) { throw new NotImplementedException(); }
+    }
+}

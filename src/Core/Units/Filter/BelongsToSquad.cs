@@ -1,0 +1,11 @@
+using System;
+
+namespace GalsaNia.BW.Game.Core.Units.Filter
+{
+    public class BelongsToSquad : IUnitFilter
+    {
+        public string SquadName { get; set; }
+
+        public bool Match(Unit unit) { throw new NotImplementedException(); }
+    }
+}

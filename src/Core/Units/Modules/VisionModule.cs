@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace GalsaNia.BW.Game.Core.Units.Modules
+{
+    public class VisionModule : Module
+    {
+        public VisionModule(Properties.PropertySet properties) { }
+    }
+}

@@ -1,0 +1,6 @@
+namespace GalsaNia.BW.Game.Core.Units.Properties
+{
+    public interface IAuraSource
+    {
+    }
+}

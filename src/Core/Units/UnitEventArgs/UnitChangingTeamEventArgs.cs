@@ -1,0 +1,7 @@
+namespace GalsaNia.BW.Game.Core.Units.UnitEventArgs
+{
+    public class UnitChangingTeamEventArgs : UnitEventArgs
+    {
+        public UnitChangingTeamEventArgs(Unit unit, int newTeam) : base(unit) { }
+    }
+}

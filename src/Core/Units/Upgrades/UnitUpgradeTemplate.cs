@@ -1,0 +1,15 @@
+using GalsaNia.BW.Game.Core.Actions;
+
+namespace GalsaNia.BW.Game.Core.Units.Upgrades
+{
+    public class UnitUpgradeTemplate
+    {
+        public UnitUpgradeTemplate(string name, string icon, ActionCollection actions, bool passive) { }
+
+        public string Title { get; set; }
+        public string Text { get; set; }
+        public string Icon { get; set; }
+        public bool Passive { get; set; }
+        public ActionCollection Actions { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace GalsaNia.BW.Game.Core.Units.Weapons
+{
+    public class DemineAndRemoveTool : Tool
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace GalsaNia.BW.Game.Core.WebServices.DataTransfer
+{
+    public class GetGlobalMessagesResponse
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace GalsaNia.BW.Game.Core.WebServices.DataTransfer
+{
+    public class GetMapDataRequest
+    {
+        public int id { get; set; }
+    }
+}

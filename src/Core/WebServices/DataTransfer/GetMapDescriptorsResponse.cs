@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+using GalsaNia.BW.Game.Core.Model;
+
+namespace GalsaNia.BW.Game.Core.WebServices.DataTransfer
+{
+    public class GetMapDescriptorsResponse
+    {
+        public IEnumerable<OnlineMapDescriptor> descriptors { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace GalsaNia.BW.Game.Unity.Components
+{
+    public class PassiveTrainCoupler : TrainCoupler
+    {
+    }
+}

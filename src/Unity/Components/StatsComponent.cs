@@ -1,0 +1,9 @@
+using System;
+
+namespace GalsaNia.BW.Game.Unity.Components
+{
+    public class StatsComponent : GameComponent
+    {
+        public static void InitSettings(Core.Game.SettingsManager settings) { throw new NotImplementedException(); }
+    }
+}

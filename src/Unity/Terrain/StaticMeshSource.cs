@@ -1,0 +1,7 @@
+namespace GalsaNia.BW.Game.Unity.Terrain
+{
+    public class StaticMeshSource : MeshSource
+    {
+        public StaticMeshSource(UnityEngine.Mesh each) { }
+    }
+}
