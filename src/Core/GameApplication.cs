@@ -7,7 +7,7 @@ namespace GalsaNia.BW.Game.Core
 {
     public class GameApplication
     {
-        public GameApplication(Func<System.Collections.IEnumerator, UnityEngine.Coroutine> startCoroutine) { }
+        public GameApplication(Func<System.Collections.IEnumerator, UnityEngine.Coroutine> startCoroutine) { throw new NotImplementedException(); }
 
         public static GameApplication Instance { get; set; }
         public static string Version { get; set; }

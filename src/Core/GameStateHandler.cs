@@ -11,16 +11,16 @@ namespace GalsaNia.BW.Game.Core
         public UnityEngine.Texture TipBackground { get; set; }
         public UnityEngine.Texture ProgressBar { get; set; }
 
-        public bool Loading => throw new NotImplementedException();
+        public bool Loading { get { throw new NotImplementedException(); } }
 
-        public float Progress => throw new NotImplementedException();
+        public float Progress { get { throw new NotImplementedException(); } }
 
-        public SceneStartupInfo StartupInfo { get => throw new NotImplementedException(); set => throw new NotImplementedException(); }
-        public int CampaignId { get => throw new NotImplementedException(); set => throw new NotImplementedException(); }
-        public int CampaignNodeId { get => throw new NotImplementedException(); set => throw new NotImplementedException(); }
-        public Guid MapGuid { get => throw new NotImplementedException(); set => throw new NotImplementedException(); }
+        public SceneStartupInfo StartupInfo { get; set; }
+        public int CampaignId { get; set; }
+        public int CampaignNodeId { get; set; }
+        public Guid MapGuid { get; set; }
 
-        public string CurrentState => throw new NotImplementedException();
+        public string CurrentState { get { throw new NotImplementedException(); } }
 
         public void LeaveCustomScene() { throw new NotImplementedException(); }
 

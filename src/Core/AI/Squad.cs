@@ -5,7 +5,7 @@ namespace GalsaNia.BW.Game.Core.AI
 {
     public class Squad
     {
-        public Squad(PlayerPerspective persp) { }
+        public Squad(PlayerPerspective persp) { throw new NotImplementedException(); }
 
         public enum SquadMission {
             DefendSquadPosition,
@@ -25,11 +25,11 @@ namespace GalsaNia.BW.Game.Core.AI
         public string Name { get; set; }
         public GalsaNia.BW.Game.Core.AI.Intel.TargetAcquisition Targets { get; set; }
 
-        public virtual void BeginAct() { }
+        public virtual void BeginAct() { throw new NotImplementedException(); }
 
         public virtual bool Act() { throw new NotImplementedException(); }
 
-        public virtual void Invalidate() { }
+        public virtual void Invalidate() { throw new NotImplementedException(); }
 
         public void UpdateTargets() { throw new NotImplementedException(); }
 

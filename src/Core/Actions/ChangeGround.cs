@@ -8,6 +8,6 @@ namespace GalsaNia.BW.Game.Core.Actions
         public int GroundID { get; set; }
         public List<Hex> Fields { get; set; }
 
-        public override void Execute(Triggers.IEventContext e) { }
+        public override void Execute(Triggers.IEventContext e) { throw new NotImplementedException(); }
     }
 }

@@ -7,6 +7,6 @@ namespace GalsaNia.BW.Game.Core.Actions
         public int Team { get; set; }
         public bool Success { get; set; }
 
-        public override void Execute(Triggers.IEventContext e) { }
+        public override void Execute(Triggers.IEventContext e) { throw new NotImplementedException(); }
     }
 }

@@ -10,6 +10,6 @@ namespace GalsaNia.BW.Game.Core.Actions
         public List<string> SquadTemplateNames { get; set; }
         public string SquadName { get; set; }
 
-        public override void Execute(Triggers.IEventContext e) { }
+        public override void Execute(Triggers.IEventContext e) { throw new NotImplementedException(); }
     }
 }

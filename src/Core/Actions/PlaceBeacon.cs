@@ -10,6 +10,6 @@ namespace GalsaNia.BW.Game.Core.Actions
         public string ID { get; set; }
         public bool Remove { get; set; }
 
-        public override void Execute(Triggers.IEventContext e) { }
+        public override void Execute(Triggers.IEventContext e) { throw new NotImplementedException(); }
     }
 }

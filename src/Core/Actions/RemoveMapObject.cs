@@ -4,6 +4,6 @@ namespace GalsaNia.BW.Game.Core.Actions
 {
     public class RemoveMapObject : GalsaNia.BW.Game.Core.Triggers.Action
     {
-        public override void Execute(Triggers.IEventContext e) { }
+        public override void Execute(Triggers.IEventContext e) { throw new NotImplementedException(); }
     }
 }

@@ -1,11 +1,15 @@
-using System;
 using System.Collections.Generic;
 
 namespace GalsaNia.BW.Game.Core.Game
 {
     public class Player
     {
-        public Player(int team, PlayerType type) { }
+        public Player(int team, PlayerType type)
+        {
+            Team = team;
+            PlayerType = type;
+            AlliedTeams = new List<int>();
+        }
 
         public PlayerType PlayerType { get; set; }
         public int Team { get; set; }
@@ -13,6 +17,12 @@ namespace GalsaNia.BW.Game.Core.Game
         public Pixelpracht.Drawing.Color Color { get; set; }
         public IList<int> AlliedTeams { get; set; }
 
-        public bool HasAlly(int team2) { throw new NotImplementedException(); }
+        /// <summary>
+        /// True if the given team is one of this player's allies.
+        /// </summary>
+        public bool HasAlly(int team)
+        {
+            return AlliedTeams != null && AlliedTeams.Contains(team);
+        }
     }
 }

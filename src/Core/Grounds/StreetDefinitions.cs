@@ -1,9 +1,15 @@
-using System;
+using GalsaNia.BW.Game.Core.Resources;
 
 namespace GalsaNia.BW.Game.Core.Grounds
 {
-    public class StreetDefinitions
+    /// <summary>
+    /// The street definitions, keyed by street id.
+    /// </summary>
+    public class StreetDefinitions : Definitions<int, StreetDefinition>
     {
-        public void AddDefinition(StreetDefinition streetDefinition) { throw new NotImplementedException(); }
+        public void AddDefinition(StreetDefinition streetDefinition)
+        {
+            AddDefinition(streetDefinition.StreetId, streetDefinition);
+        }
     }
 }

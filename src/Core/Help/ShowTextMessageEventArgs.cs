@@ -5,6 +5,6 @@ namespace GalsaNia.BW.Game.Core.Help
 {
     public class ShowTextMessageEventArgs : System.EventArgs
     {
-        public ShowTextMessageEventArgs(XmlHelper messageNode) { }
+        public ShowTextMessageEventArgs(XmlHelper messageNode) { throw new NotImplementedException(); }
     }
 }

@@ -1,20 +1,28 @@
+using System;
+
 namespace GalsaNia.BW.Game.Core.Input
 {
     public class BaseInputMode : InputMode
     {
-        public BaseInputMode(Map map) { }
+        protected BaseInputMode()
+        {
+        }
 
-        public virtual void Start(Hex mouseOverHex) { }
-
-        protected virtual void update() { }
-
-        public virtual void mouseUp(InputManager.MouseFunction button) { }
-
-        public virtual void Stop() { }
+        public BaseInputMode(Map map)
+        {
+            this.map = map;
+        }
 
         public Units.Unit mouseOverUnit { get; set; }
         public Hex mouseOverHex { get; set; }
         public Map map { get; set; }
-        protected BaseInputMode() { }
+
+        public override void Start(Hex mouseOverHex) { throw new NotImplementedException(); }
+
+        protected virtual void update() { throw new NotImplementedException(); }
+
+        public override void mouseUp(InputManager.MouseFunction button) { throw new NotImplementedException(); }
+
+        public override void Stop() { throw new NotImplementedException(); }
     }
 }

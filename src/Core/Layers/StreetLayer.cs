@@ -5,7 +5,7 @@ namespace GalsaNia.BW.Game.Core.Layers
 {
     public class StreetLayer : HexMap<int>
     {
-        public StreetLayer(Grounds.StreetDefinitions streetDefs) { }
+        public StreetLayer(Grounds.StreetDefinitions streetDefs) { throw new NotImplementedException(); }
 
         public int GetFlags(Hex field, int streetMask) { throw new NotImplementedException(); }
 

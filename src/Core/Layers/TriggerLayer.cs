@@ -4,7 +4,7 @@ namespace GalsaNia.BW.Game.Core.Layers
 {
     public class TriggerLayer : HexMap<TriggerField>
     {
-        public TriggerLayer(Game.GameProcessor processor) { }
+        public TriggerLayer(Game.GameProcessor processor) { throw new NotImplementedException(); }
 
         public TriggerField Global { get; set; }
 

@@ -5,7 +5,7 @@ namespace GalsaNia.BW.Game.Core.Layers
 {
     public class UnitLayer : HexMap<Units.Unit>
     {
-        public UnitLayer(TriggerLayer trigger) { }
+        public UnitLayer(TriggerLayer trigger) { throw new NotImplementedException(); }
 
         public void AddMultiple(Units.Unit unit, IEnumerable<Hex> blockedHexes) { throw new NotImplementedException(); }
 

@@ -1,18 +1,30 @@
-using System;
-
 namespace GalsaNia.BW.Game.Core.Layers
 {
+    /// <summary>
+    /// A fixed point that gives a team vision around it, until the given turn.
+    /// </summary>
     public class VisionBeacon : VisibilityLayer.IViewer
     {
-        public VisionBeacon() { }
+        public VisionBeacon()
+        {
+        }
 
-        public VisionBeacon(int v) { }
+        public VisionBeacon(int visionPoints)
+        {
+            VisionPoints = visionPoints;
+        }
 
         public Hex Position { get; set; }
         public int VisionPoints { get; set; }
         public int UntilTurn { get; set; }
         public string ID { get; set; }
 
-        public Hex LastPosition => throw new NotImplementedException();
+        /// <summary>
+        /// A beacon does not move, so its last position is its position.
+        /// </summary>
+        public Hex LastPosition
+        {
+            get { return Position; }
+        }
     }
 }

@@ -8,7 +8,7 @@ namespace GalsaNia.BW.Game.Core.Maps
     {
         public MapDescriptor() { }
 
-        public MapDescriptor(OnlineMapDescriptor desc) { }
+        public MapDescriptor(OnlineMapDescriptor desc) { throw new NotImplementedException(); }
 
         public Guid Uid { get; set; }
         public int MapId { get; set; }

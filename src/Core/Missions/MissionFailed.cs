@@ -1,11 +1,20 @@
-using System;
-
 namespace GalsaNia.BW.Game.Core.Missions
 {
+    /// <summary>
+    /// The mission ends with the given team defeated: every other team wins.
+    /// </summary>
     public class MissionFailed : Mission.IMissionEnd
     {
-        public MissionFailed(int team) { }
+        private readonly int _team;
 
-        public bool IsTeamVictorious(int playerTeam) { throw new NotImplementedException(); }
+        public MissionFailed(int team)
+        {
+            _team = team;
+        }
+
+        public bool IsTeamVictorious(int playerTeam)
+        {
+            return playerTeam != _team;
+        }
     }
 }

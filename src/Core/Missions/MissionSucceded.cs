@@ -1,11 +1,20 @@
-using System;
-
 namespace GalsaNia.BW.Game.Core.Missions
 {
+    /// <summary>
+    /// The mission ends with the given team as the winner.
+    /// </summary>
     public class MissionSucceded : Mission.IMissionEnd
     {
-        public MissionSucceded(int winner) { }
+        private readonly int _winner;
 
-        public bool IsTeamVictorious(int playerTeam) { throw new NotImplementedException(); }
+        public MissionSucceded(int winner)
+        {
+            _winner = winner;
+        }
+
+        public bool IsTeamVictorious(int playerTeam)
+        {
+            return playerTeam == _winner;
+        }
     }
 }

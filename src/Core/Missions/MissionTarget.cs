@@ -15,9 +15,18 @@ namespace GalsaNia.BW.Game.Core.Missions
             Success
         }
 
-        public virtual void Init(Game.GameProcessor processor, Units.UnitManager units) { }
+        public event EventHandler Changed;
 
-        public virtual void Reset() { }
+        /// <summary>
+        /// Keeps the processor and unit manager for the subclasses; overrides call this first.
+        /// </summary>
+        public virtual void Init(Game.GameProcessor processor, Units.UnitManager units)
+        {
+            _processor = processor;
+            _unitManager = units;
+        }
+
+        public virtual void Reset() { throw new NotImplementedException(); }
 
         public virtual void Deinit() { }
 
@@ -32,7 +41,12 @@ namespace GalsaNia.BW.Game.Core.Missions
 
         protected GalsaNia.BW.Game.Core.Game.GameProcessor _processor;
 
-        protected void FireChangedEvent() { throw new NotImplementedException(); }
+        protected void FireChangedEvent()
+        {
+            var handler = Changed;
+            if (handler != null)
+                handler(this, EventArgs.Empty);
+        }
 
         public string GetStatusText(Translator translator, KeyValuePair<string, string>[] parameters) { throw new NotImplementedException(); }
 

@@ -1,9 +1,12 @@
-using System;
-
 namespace GalsaNia.BW.Game.Core.Multiplayer
 {
     public class LoginFailedEventArgs : System.EventArgs
     {
-        public LoginFailedEventArgs(int errorCode) { }
+        public LoginFailedEventArgs(int errorCode)
+        {
+            ErrorCode = errorCode;
+        }
+
+        public int ErrorCode { get; private set; }
     }
 }

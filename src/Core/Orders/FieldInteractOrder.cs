@@ -2,9 +2,14 @@ namespace GalsaNia.BW.Game.Core.Orders
 {
     public class FieldInteractOrder : Order
     {
-        public FieldInteractOrder() { }
+        public FieldInteractOrder()
+        {
+        }
 
-        public FieldInteractOrder(Units.Unit executer, Hex targetField) { }
+        public FieldInteractOrder(Units.Unit executer, Hex targetField) : base(executer)
+        {
+            TargetField = targetField;
+        }
 
         public Hex TargetField { get; set; }
     }

@@ -4,7 +4,12 @@ namespace GalsaNia.BW.Game.Core.Orders
     {
         protected GalsaNia.BW.Game.Core.Units.Modules.InteractContext _context;
 
-        public InteractOrder(Units.Unit executer) { }
-        protected InteractOrder() { }
+        public InteractOrder(Units.Unit executer) : base(executer)
+        {
+        }
+
+        protected InteractOrder()
+        {
+        }
     }
 }

@@ -4,9 +4,15 @@ namespace GalsaNia.BW.Game.Core.Orders
 {
     public class MoveOrder : Order
     {
-        public MoveOrder(Units.Unit unit, List<Hex> path) { }
+        public MoveOrder()
+        {
+        }
 
-        public bool Pending { get; set; }
+        public MoveOrder(Units.Unit unit, List<Hex> path) : base(unit)
+        {
+            MovePath = path;
+        }
+
         public IEnumerable<Hex> MovePath { get; set; }
     }
 }

@@ -2,7 +2,13 @@ namespace GalsaNia.BW.Game.Core.Orders
 {
     public class RepairUnitOrder : Order
     {
-        public RepairUnitOrder(IOrderExecuter executer) : base(executer) { }
+        public RepairUnitOrder()
+        {
+        }
+
+        public RepairUnitOrder(IOrderExecuter executer) : base(executer)
+        {
+        }
 
         public Units.Unit TargetUnit { get; set; }
     }

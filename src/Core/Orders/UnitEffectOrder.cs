@@ -2,10 +2,17 @@ namespace GalsaNia.BW.Game.Core.Orders
 {
     public class UnitEffectOrder : Order
     {
-        public UnitEffectOrder(Units.Unit executer, string effect, Units.Unit triggeringUnit) { }
+        public UnitEffectOrder()
+        {
+        }
+
+        public UnitEffectOrder(Units.Unit executer, string effect, Units.Unit triggeringUnit) : base(executer)
+        {
+            Effect = effect;
+            TriggeringUnit = triggeringUnit;
+        }
 
         public string Effect { get; set; }
-        public bool Pending { get; set; }
         public GalsaNia.BW.Game.Core.Units.Unit TriggeringUnit { get; set; }
     }
 }

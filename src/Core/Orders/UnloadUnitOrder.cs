@@ -2,9 +2,16 @@ namespace GalsaNia.BW.Game.Core.Orders
 {
     public class UnloadUnitOrder : Order
     {
-        public UnloadUnitOrder(Units.Unit containerUnit, Units.Unit unitToUnload, Hex mouseOverHex) { }
+        public UnloadUnitOrder()
+        {
+        }
 
-        public bool Pending { get; set; }
+        public UnloadUnitOrder(Units.Unit containerUnit, Units.Unit unitToUnload, Hex targetField) : base(containerUnit)
+        {
+            UnitToUnload = unitToUnload;
+            TargetField = targetField;
+        }
+
         public Units.Unit UnitToUnload { get; set; }
         public Hex TargetField { get; set; }
     }

@@ -5,7 +5,7 @@ namespace GalsaNia.BW.Game.Core.Units
 {
     public class AmphibiousMovementcostDecorator : IMoveCostProvider
     {
-        public AmphibiousMovementcostDecorator(IMoveCostProvider result) { }
+        public AmphibiousMovementcostDecorator(IMoveCostProvider result) { throw new NotImplementedException(); }
 
         public int GetCost(int moveCostId) { throw new NotImplementedException(); }
 

@@ -4,9 +4,9 @@ namespace GalsaNia.BW.Game.Core.Units
 {
     public class DamageMod
     {
-        public DamageMod(Unit defender) { }
+        public DamageMod(Unit defender) { throw new NotImplementedException(); }
 
-        public DamageMod(Unit attacker, float attackModifier, Unit defender) { }
+        public DamageMod(Unit attacker, float attackModifier, Unit defender) { throw new NotImplementedException(); }
 
         public float BlockModifier { get; set; }
 

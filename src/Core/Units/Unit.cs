@@ -5,7 +5,7 @@ namespace GalsaNia.BW.Game.Core.Units
 {
     public class Unit : GalsaNia.BW.Game.Core.Layers.NavLayer.IBlocker, GalsaNia.BW.Game.Core.Orders.IOrderExecuter
     {
-        public Unit(int id, UnitManager unitManager, UnitTemplate template, int team) { }
+        public Unit(int id, UnitManager unitManager, UnitTemplate template, int team) { throw new NotImplementedException(); }
 
         public TagCollection Tags { get; set; }
         public GalsaNia.BW.Game.Core.Units.Resources.ResourceCollection Resources { get; set; }

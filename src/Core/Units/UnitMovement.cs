@@ -4,7 +4,7 @@ namespace GalsaNia.BW.Game.Core.Units
 {
     public class UnitMovement : Layers.INavNodeCostProvider
     {
-        public UnitMovement(Unit unit, Layers.NavLayer navigation, HexFieldMap grounds, Layers.VisibilityLayer visibility, Layers.StreetLayer streets, Layers.UnitLayer units, Layers.MapObjectLayer mapObjectLayer) { }
+        public UnitMovement(Unit unit, Layers.NavLayer navigation, HexFieldMap grounds, Layers.VisibilityLayer visibility, Layers.StreetLayer streets, Layers.UnitLayer units, Layers.MapObjectLayer mapObjectLayer) { throw new NotImplementedException(); }
 
         public int MovePoints { get; set; }
 

@@ -4,16 +4,31 @@ namespace GalsaNia.BW.Game.Core.Units
 {
     public class UnitSkill : IUnitSkill
     {
-        public UnitSkill(string title, string text, string icon, bool v, Func<Orders.Order> useSkill) { }
+        private readonly Func<Orders.Order> _useSkill;
 
-        public string Title => throw new NotImplementedException();
+        public UnitSkill(string title, string text, string icon, bool passive, Func<Orders.Order> useSkill)
+        {
+            Title = title;
+            Text = text;
+            Icon = icon;
+            Passive = passive;
+            _useSkill = useSkill;
+        }
 
-        public string Text => throw new NotImplementedException();
+        public string Title { get; private set; }
 
-        public string Icon => throw new NotImplementedException();
+        public string Text { get; private set; }
 
-        public bool Passive => throw new NotImplementedException();
+        public string Icon { get; private set; }
 
-        public Orders.Order Execute() { throw new NotImplementedException(); }
+        public bool Passive { get; private set; }
+
+        /// <summary>
+        /// Builds the order that uses the skill; null for a passive skill without one.
+        /// </summary>
+        public Orders.Order Execute()
+        {
+            return _useSkill != null ? _useSkill() : null;
+        }
     }
 }

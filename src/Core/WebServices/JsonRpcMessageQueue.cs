@@ -5,7 +5,7 @@ namespace GalsaNia.BW.Game.Core.WebServices
 {
     public class JsonRpcMessageQueue
     {
-        public JsonRpcMessageQueue(Action<System.Collections.IEnumerator> startCoroutine) { }
+        public JsonRpcMessageQueue(Action<System.Collections.IEnumerator> startCoroutine) { throw new NotImplementedException(); }
 
         public void Call(AsyncCall call, string v) { throw new NotImplementedException(); }
 

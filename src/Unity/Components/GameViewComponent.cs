@@ -10,7 +10,7 @@ namespace GalsaNia.BW.Game.Unity.Components
         public UnityEngine.Vector3 BottomRightWorld { get; set; }
         public UnityEngine.Vector3 BottomLeftWorld { get; set; }
 
-        protected virtual void UpdateVisibleArea() { }
+        protected virtual void UpdateVisibleArea() { throw new NotImplementedException(); }
 
         public UnityEngine.Vector3 HexToWorld(Core.Hex hex) { throw new NotImplementedException(); }
 

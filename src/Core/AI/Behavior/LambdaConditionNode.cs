@@ -4,11 +4,11 @@ namespace GalsaNia.BW.Game.Core.AI.Behavior
 {
     public class LambdaConditionNode : IBehaviorTreeNode
     {
-        public LambdaConditionNode(UnitPerspective unitPerspective, Func<UnitPerspective, bool> condition, IBehaviorTreeNode child) { }
+        public LambdaConditionNode(UnitPerspective unitPerspective, Func<UnitPerspective, bool> condition, IBehaviorTreeNode child) { throw new NotImplementedException(); }
 
-        public float Rating => throw new NotImplementedException();
+        public float Rating { get { throw new NotImplementedException(); } }
 
-        public int Priority => throw new NotImplementedException();
+        public int Priority { get { throw new NotImplementedException(); } }
 
         public Orders.Order Act() { throw new NotImplementedException(); }
 

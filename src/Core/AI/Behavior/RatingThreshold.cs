@@ -4,11 +4,11 @@ namespace GalsaNia.BW.Game.Core.AI.Behavior
 {
     public class RatingThreshold : IBehaviorTreeNode
     {
-        public RatingThreshold(float threshold, IBehaviorTreeNode child) { }
+        public RatingThreshold(float threshold, IBehaviorTreeNode child) { throw new NotImplementedException(); }
 
-        public float Rating => throw new NotImplementedException();
+        public float Rating { get { throw new NotImplementedException(); } }
 
-        public int Priority => throw new NotImplementedException();
+        public int Priority { get { throw new NotImplementedException(); } }
 
         public Orders.Order Act() { throw new NotImplementedException(); }
 

@@ -4,11 +4,11 @@ namespace GalsaNia.BW.Game.Core.AI.Behavior
 {
     public class UnitActionRequirement : IBehaviorTreeNode
     {
-        public UnitActionRequirement(UnitPerspective unitPerspective, Units.ActionType[] actionTypes, IBehaviorTreeNode child) { }
+        public UnitActionRequirement(UnitPerspective unitPerspective, Units.ActionType[] actionTypes, IBehaviorTreeNode child) { throw new NotImplementedException(); }
 
-        public float Rating => throw new NotImplementedException();
+        public float Rating { get { throw new NotImplementedException(); } }
 
-        public int Priority => throw new NotImplementedException();
+        public int Priority { get { throw new NotImplementedException(); } }
 
         public Orders.Order Act() { throw new NotImplementedException(); }
 

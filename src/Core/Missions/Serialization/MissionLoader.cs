@@ -5,7 +5,7 @@ namespace GalsaNia.BW.Game.Core.Missions.Serialization
 {
     public class MissionLoader
     {
-        public MissionLoader(Mission mission) { }
+        public MissionLoader(Mission mission) { throw new NotImplementedException(); }
 
         public void InitializeMission(IGraphSerializer missionNode) { throw new NotImplementedException(); }
 

@@ -1,11 +1,12 @@
-using System;
-
 namespace GalsaNia.BW.Game.Core.Units.Filter
 {
     public class BelongsToSquad : IUnitFilter
     {
         public string SquadName { get; set; }
 
-        public bool Match(Unit unit) { throw new NotImplementedException(); }
+        public bool Match(Unit unit)
+        {
+            return unit != null && unit.SquadName == SquadName;
+        }
     }
 }

@@ -5,7 +5,7 @@ namespace GalsaNia.BW.Game.Core.Units.Modules
 {
     public class ModuleFactory
     {
-        public ModuleFactory(UnitManager unitManager, Map map) { }
+        public ModuleFactory(UnitManager unitManager, Map map) { throw new NotImplementedException(); }
 
         public void AddModule(UnitTemplate template, Unit newUnit, IGraphSerializer moduleConfig) { throw new NotImplementedException(); }
     }

@@ -4,7 +4,11 @@ namespace GalsaNia.BW.Game.Core.Units.Properties
 {
     public class Aura
     {
-        public Aura(string name) { }
+        public Aura(string name)
+        {
+            Name = name;
+            PropertyMods = new List<AuraPropertyMod>();
+        }
 
         public bool persistent { get; set; }
         public int Duration { get; set; }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 
 namespace GalsaNia.BW.Game.Core.Units.UnitEventArgs
 {
@@ -8,7 +7,13 @@ namespace GalsaNia.BW.Game.Core.Units.UnitEventArgs
     {
         public Guid _movementId;
 
-        public MoveUnitEventArgs(object unit, IEnumerable<Hex> path, int v, bool forward, Guid movementId) { }
+        public MoveUnitEventArgs(Unit unit, IEnumerable<Hex> path, int stopIndex, bool forward, Guid movementId) : base(unit)
+        {
+            Path = path;
+            StopIndex = stopIndex;
+            Forward = forward;
+            _movementId = movementId;
+        }
 
         public IEnumerable<Hex> Path { get; set; }
         public int StopIndex { get; set; }

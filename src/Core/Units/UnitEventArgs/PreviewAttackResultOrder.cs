@@ -2,7 +2,9 @@ namespace GalsaNia.BW.Game.Core.Units.UnitEventArgs
 {
     public class PreviewAttackResultOrder : UnitEventArgs
     {
-        public PreviewAttackResultOrder(Unit unit) : base(unit) { }
+        public PreviewAttackResultOrder(Unit unit) : base(unit)
+        {
+        }
 
         public AttackResult AttackResult { get; set; }
     }

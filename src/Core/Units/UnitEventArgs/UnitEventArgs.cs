@@ -1,12 +1,16 @@
-using System;
-
 namespace GalsaNia.BW.Game.Core.Units.UnitEventArgs
 {
     public class UnitEventArgs : System.EventArgs
     {
-        public UnitEventArgs(Unit unit) { }
+        public UnitEventArgs(Unit unit)
+        {
+            Unit = unit;
+        }
+
+        public UnitEventArgs()
+        {
+        }
 
         public GalsaNia.BW.Game.Core.Units.Unit Unit { get; set; }
-        public UnitEventArgs() { }
     }
 }

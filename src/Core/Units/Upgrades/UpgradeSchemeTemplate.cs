@@ -3,11 +3,22 @@ using System.Collections.Generic;
 
 namespace GalsaNia.BW.Game.Core.Units.Upgrades
 {
+    /// <summary>
+    /// The upgrades a unit may unlock, in the order the template lists them.
+    /// </summary>
     public class UpgradeSchemeTemplate
     {
-        public IEnumerable<UpgradeScemeEntry> Upgrades { get; set; }
+        private readonly List<UpgradeScemeEntry> _upgrades = new List<UpgradeScemeEntry>();
 
-        public void Add(UpgradeScemeEntry upgradeScemeEntry) { throw new NotImplementedException(); }
+        public IEnumerable<UpgradeScemeEntry> Upgrades
+        {
+            get { return _upgrades; }
+        }
+
+        public void Add(UpgradeScemeEntry upgradeScemeEntry)
+        {
+            _upgrades.Add(upgradeScemeEntry);
+        }
 
         public UpgradeScemeEntry Get(string prerequisite) { throw new NotImplementedException(); }
 

@@ -1,7 +1,9 @@
+using System;
+
 namespace GalsaNia.BW.Game.Core.AI.Behavior.Activities
 {
     public class TrainCoupleActivity : UnitActivity
     {
-        public TrainCoupleActivity(UnitPerspective unitPerspective, Priorities takeover) { }
+        public TrainCoupleActivity(UnitPerspective unitPerspective, Priorities takeover) { throw new NotImplementedException(); }
     }
 }

@@ -4,7 +4,7 @@ namespace GalsaNia.BW.Game.Core.AI.Behavior.Activities
 {
     public abstract class UnitActivity : IBehaviorTreeNode
     {
-        protected UnitActivity(UnitPerspective p) { }
+        protected UnitActivity(UnitPerspective p) { throw new NotImplementedException(); }
 
         public enum Priorities {
             Takeover,
