@@ -31,14 +31,14 @@ namespace GalsaNia.BW.Game.Core.AI.Behavior
       Rating,
 
       /// <summary>
-      /// Runs the children one after the other.
+      /// Tries the children in list order: the same as FirstValid.
       /// </summary>
-      InSequence,
+      InSequence = FirstValid,
 
       /// <summary>
-      /// Runs all children side by side.
+      /// Weighs all children against each other: the same as PriorityThenRating.
       /// </summary>
-      InParallel
+      InParallel = PriorityThenRating
     }
 
     /// <summary>
