@@ -1,7 +1,6 @@
 using GalsaNia.BW.Game.Core;
 using GalsaNia.BW.Game.Unity.ScriptableObjects;
 using UnityEngine;
-using HexHeight = GalsaNia.BW.Game.Core.Height;
 
 namespace GalsaNia.BW.Game.Unity.Components {
     internal class TexturedQuadMeshSource : GalsaNia.BW.Game.Unity.Terrain.MeshSource {

@@ -1,6 +1,0 @@
-namespace GalsaNia.BW.Game.Core
-{
-    public class Height
-    {
-    }
-}
