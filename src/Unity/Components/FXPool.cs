@@ -4,7 +4,6 @@ using UnityEngine;
 using GalsaNia.BW.Game.Unity.Components.Projectiles;
 using GalsaNia.BW.Game.Unity.Utils;
 using GalsaNia.BW.Game.Core;
-using GalsaNia.BW.Game.Core.GFX.FX;
 
 namespace GalsaNia.BW.Game.Unity.Components
 {

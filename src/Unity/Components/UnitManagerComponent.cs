@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using GalsaNia.BW.Game.Core;
-using GalsaNia.BW.Game.Core.Projectiles;
 using GalsaNia.BW.Game.Core.Units;
 using GalsaNia.BW.Game.Core.Units.UnitEventArgs;
 using GalsaNia.BW.Game.Unity.Components.Projectiles;

@@ -28,7 +28,17 @@ namespace GalsaNia.BW.Game.Core.AI.Behavior
       /// <summary>
       /// Selects the node with the highest rating.
       /// </summary>
-      Rating
+      Rating,
+
+      /// <summary>
+      /// Tries the children in list order: the same as FirstValid.
+      /// </summary>
+      InSequence = FirstValid,
+
+      /// <summary>
+      /// Weighs all children against each other: the same as PriorityThenRating.
+      /// </summary>
+      InParallel = PriorityThenRating
     }
 
     /// <summary>
