@@ -1,13 +1,57 @@
 using System;
+using System.Linq;
+using GalsaNia.BW.Game.Core.Grounds;
 using GalsaNia.BW.Game.Core.I18n;
 using GalsaNia.BW.Game.Core.Model;
 using GalsaNia.BW.Game.Core.Resources;
+using GalsaNia.BW.Game.Core.Units;
+using GalsaNia.BW.Game.Core.Units.Upgrades;
+using GalsaNia.BW.Game.Core.Units.Weapons;
 
 namespace GalsaNia.BW.Game.Core
 {
+    /// <summary>
+    /// The running application: the resources and templates, the one game instance, and the
+    /// managers around it (maps, campaigns, profiles, help, online services, input, settings).
+    /// </summary>
     public class GameApplication
     {
-        public GameApplication(Func<System.Collections.IEnumerator, UnityEngine.Coroutine> startCoroutine) { throw new NotImplementedException(); }
+        private readonly ManifestData _manifest = new ManifestData();
+
+        public GameApplication(Func<System.Collections.IEnumerator, UnityEngine.Coroutine> startCoroutine)
+        {
+            Instance = this;
+            Resources = new FileResourceManager(new GalsaNia.BW.Game.Unity.Resources.WWWResourceManager());
+            Resources.AddManifestLoader("hexset", new GroundLoader(_manifest.GroundDefs, _manifest.StreetDefs));
+            Resources.AddManifestLoader("units", new UnitTemplateLoader(_manifest.UnitTemplates));
+            Resources.AddManifestLoader("upgrades", new UnitUpgradeTemplateLoader(_manifest.UnitUpgradeTemplates));
+            Resources.AddManifestLoader("mapobjects", new GalsaNia.BW.Game.Core.MapObjects.MapObjectTemplateLoader(_manifest.MapObjectTemplates));
+            Resources.AddManifestLoader("resolutiontable", new ResolutionTableLoader(_manifest.CombatTable));
+
+            Game = new GalsaNia.BW.Game.Core.Game.GameInstance(_manifest);
+            Components = new GalsaNia.BW.Game.Core.Components.ComponentRegistry();
+            Settings = new Game.SettingsManager();
+            I18n = new Translator();
+            Web = new GalsaNia.BW.Game.Core.WebServices.RemoteServices(routine => startCoroutine(routine));
+            SaveGameManager = new GalsaNia.BW.Game.Core.Gamestate.SaveGameManager(Resources, Game);
+            MapRepository = new GalsaNia.BW.Game.Core.Maps.MapRepository(Resources, Web.MapService);
+            I18n.AddTranslationProvider(Game.Translations);
+            I18n.AddTranslationProvider(MapRepository);
+            CampaignManager = new GalsaNia.BW.Game.Core.Maps.CampaignManager(Resources);
+            Profiles = new GalsaNia.BW.Game.Core.Profiles.ProfileManager(Resources);
+            Community = new CommunityManager();
+            HelpManager = new GalsaNia.BW.Game.Core.Help.HelpManager(Resources, I18n, Game);
+            Input = new GalsaNia.BW.Game.Core.Input.InputManager(Game.Processor, Game.OrderDispatcher,
+                new GalsaNia.BW.Game.Core.Input.Touch.DefaultInputMode(Game.Map));
+            Editor = new GalsaNia.BW.Game.Editor();
+            SteamManager = new GalsaNia.BW.Game.SteamAPI.SteamManager();
+            InventoryManager = new GalsaNia.BW.Game.Core.Profiles.InventoryManager();
+            News = new GalsaNia.BW.Game.Core.News.NewsManager();
+            HighScoreManager = new GalsaNia.BW.Game.Core.Maps.HighScoreManager(this);
+            Multiplayer = new GalsaNia.BW.Game.Core.Multiplayer.MultiplayerGameManager(this);
+            Achievements = new GalsaNia.BW.Game.Core.Achievements.AchievementManager();
+            Notification = new GalsaNia.BW.Game.Core.Notifications.NotificationManager(this);
+        }
 
         public static GameApplication Instance { get; set; }
         public static string Version { get; set; }
@@ -38,9 +82,29 @@ namespace GalsaNia.BW.Game.Core
         public GalsaNia.BW.Game.Core.Achievements.AchievementManager Achievements { get; set; }
         public GalsaNia.BW.Game.Core.Notifications.NotificationManager Notification { get; set; }
 
-        public static GameApplication Initialize(GameApplication app) { throw new NotImplementedException(); }
+        // The loaded manifests are in place: the application becomes the running one.
+        public static GameApplication Initialize(GameApplication app)
+        {
+            Instance = app;
+            GalsaNia.BW.Game.Core.Utils.Logger.Log("Loaded " + app._manifest.GroundDefs.Keys.Count() + " grounds, "
+                + app._manifest.UnitTemplates.Keys.Count() + " unit templates, "
+                + app._manifest.MapObjectTemplates.Keys.Count() + " map object templates, "
+                + app._manifest.UnitUpgradeTemplates.Keys.Count() + " upgrades", GalsaNia.BW.Game.Core.Utils.LogLevel.Log);
+            if (OnGameInitialized != null)
+                OnGameInitialized(app);
+            return app;
+        }
 
-        public void Update(float deltaTime) { throw new NotImplementedException(); }
+        public void Update(float deltaTime)
+        {
+            Components.Update(deltaTime);
+            Web.Update();
+            Multiplayer.Update(deltaTime);
+            Game.OrderDispatcher.Dispatch(deltaTime);
+            Game.Ai.Update();
+            MapRepository.Update();
+            SteamManager.Update();
+        }
 
         public enum ApplicationMode { Debug, Release }
     }

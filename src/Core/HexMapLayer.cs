@@ -22,7 +22,8 @@ namespace GalsaNia.BW.Game.Core
             Hex hex = field.GetNeighbour(dir);
             if (hex.X < 0 || hex.Y < 0 || hex.X >= Width || hex.Y >= Height)
             {
-                neighbour = null;
+                // Off the map: no ground (type 0), as the terrain's corner heights expect.
+                neighbour = new HexField(hex.X, hex.Y);
                 return false;
             }
             neighbour = GetField(hex.X, hex.Y);

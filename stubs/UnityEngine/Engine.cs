@@ -69,6 +69,18 @@ namespace UnityEngine
             if (c is MonoBehaviour mb) Behaviours.Add(mb);
         }
 
+        // A prefab loaded as an asset is no scene object: it gets no messages and is not found.
+        internal static void Unregister(GameObject go)
+        {
+            GameObjects.Remove(go);
+            foreach (Component c in go.components)
+            {
+                Components.Remove(c);
+                if (c is MonoBehaviour mb) Behaviours.Remove(mb);
+            }
+            foreach (Transform child in go.transform.children) Unregister(child.gameObjectRef);
+        }
+
         internal static Object FindObjectOfType(Type type)
         {
             if (typeof(GameObject).IsAssignableFrom(type))

@@ -1,16 +1,72 @@
-using System;
 using System.Collections.Generic;
+using GalsaNia.BW.Game.Core.Utils;
+using GalsaNia.BW.Game.Core.WebServices;
+using GalsaNia.BW.Game.Core.WebServices.DataTransfer;
 
 namespace GalsaNia.BW.Game.Core.Achievements
 {
+    /// <summary>
+    /// Holds the signed-in user's achievements and stats, keyed by achievement and stat id, and
+    /// reports new ones to the achievement service.
+    /// </summary>
     public class AchievementManager
     {
+        private AchievementService _service;
+        private int _userId;
+
         public Dictionary<int, UserAchievement> userAchievements { get; set; }
+        public Dictionary<int, UserStat> userStats { get; set; }
 
-        public void IncreaseStat(int v) { throw new NotImplementedException(); }
+        public AchievementManager()
+        {
+            userAchievements = new Dictionary<int, UserAchievement>();
+            userStats = new Dictionary<int, UserStat>();
+            _service = GameApplication.Instance.Web.AchievementService;
+            _service.getUserAchievements.onComplete += getUserAchievements_onComplete;
+            _service.getUserAchievements.onError += onError;
+            _service.setAchievement.onError += onError;
+            _service.increaseStat.onComplete += increaseStat_onComplete;
+            _service.increaseStat.onError += onError;
+        }
 
-        public void init(int userId) { throw new NotImplementedException(); }
+        public void init(int userId)
+        {
+            _userId = userId;
+            userAchievements.Clear();
+            userStats.Clear();
+            _service.GetUserAchievements(userId);
+        }
 
-        public void SetAchievement(int v) { throw new NotImplementedException(); }
+        /// <summary>
+        /// Kept at once, so the same game does not unlock it twice while the call is on its way.
+        /// </summary>
+        public void SetAchievement(int v)
+        {
+            userAchievements[v] = new UserAchievement { achievement_id = v, user_id = _userId };
+            _service.SetAchievement(v);
+        }
+
+        public void IncreaseStat(int v)
+        {
+            _service.IncreaseStat(v);
+        }
+
+        private void getUserAchievements_onComplete(GetUserAchievementsResponse response)
+        {
+            foreach (UserAchievement achievement in response.achievements)
+                userAchievements[achievement.achievement_id] = achievement;
+            foreach (UserStat stat in response.stats)
+                userStats[stat.stat_id] = stat;
+        }
+
+        private void increaseStat_onComplete(UserStat stat)
+        {
+            userStats[stat.stat_id] = stat;
+        }
+
+        private void onError(JsonRpcError error)
+        {
+            Logger.Log(error);
+        }
     }
 }

@@ -1,11 +1,17 @@
 using System;
+using System.Linq;
+using GalsaNia.BW.Game.Core.Game;
 using GalsaNia.BW.Game.Core.Resources;
+using GalsaNia.BW.Game.Core.Resources.Serialization;
+using GalsaNia.BW.Game.Core.Triggers;
+using GalsaNia.BW.Game.Core.Units;
+using GalsaNia.BW.Game.Core.Units.Filter;
+using Action = GalsaNia.BW.Game.Core.Triggers.Action;
 
 namespace GalsaNia.BW.Game.Core.Actions
 {
-    public class ActivateDialogTransitionActionLoader : GalsaNia.BW.Game.Core.Resources.Serialization.ILoader<GalsaNia.BW.Game.Core.Triggers.Action>
+    public class ActivateDialogTransitionActionLoader : ILoader<Action>
     {
-        // The type key this loader answers to (assumed from its name).
         private const string TypeKey = "ActivateDialogTransition";
 
         public string Name
@@ -13,24 +19,36 @@ namespace GalsaNia.BW.Game.Core.Actions
             get { return "Activate a dialog transition"; }
         }
 
-        public Triggers.Action CreateNew()
+        public Action CreateNew()
         {
             return new ActivateDialogTransition();
         }
 
-        public Triggers.Action Load(IGraphSerializer serializer)
+        public Action Load(IGraphSerializer serializer)
         {
             // Nodes of other types belong to other loaders.
             if (serializer.GetAttribute("type", "") != TypeKey)
                 return null;
-            throw new NotImplementedException();
+            return new ActivateDialogTransition
+            {
+                DialogName = serializer.GetAttribute("dialog", ""),
+                NodeName = serializer.GetAttribute("node", ""),
+                TransitionId = serializer.GetAttribute<int>("transition", 0),
+                Active = serializer.GetAttribute<bool>("active", true)
+            };
         }
 
-        public bool Save(Triggers.Action item, IGraphSerializer serializer)
+        public bool Save(Action item, IGraphSerializer serializer)
         {
-            if (!(item is ActivateDialogTransition))
+            var action = item as ActivateDialogTransition;
+            if (action == null)
                 return false;
-            throw new NotImplementedException();
+            serializer.SetAttribute("type", TypeKey);
+            serializer.SetAttribute("dialog", action.DialogName);
+            serializer.SetAttribute("node", action.NodeName);
+            serializer.SetAttribute("transition", action.TransitionId);
+            serializer.SetAttribute("active", action.Active);
+            return true;
         }
     }
 }

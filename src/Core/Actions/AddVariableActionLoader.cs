@@ -1,11 +1,46 @@
 using System;
+using System.Linq;
+using GalsaNia.BW.Game.Core.Game;
 using GalsaNia.BW.Game.Core.Resources;
+using GalsaNia.BW.Game.Core.Resources.Serialization;
+using GalsaNia.BW.Game.Core.Triggers;
+using GalsaNia.BW.Game.Core.Units;
+using GalsaNia.BW.Game.Core.Units.Filter;
+using Action = GalsaNia.BW.Game.Core.Triggers.Action;
 
 namespace GalsaNia.BW.Game.Core.Actions
 {
-    public class AddVariableActionLoader : GalsaNia.BW.Game.Core.Resources.Serialization.ILoader<GalsaNia.BW.Game.Core.Triggers.Action>
+
+    /// <summary>
+    /// Adds Value to an int variable; a variable not set yet starts at 0.
+    /// </summary>
+    public class AddVariable : Action
     {
-        // The type key this loader answers to (assumed from its name).
+        private VariablesManager _variables;
+
+        public string VariableName { get; set; }
+        public int Value { get; set; }
+
+        public override void RegisterWithGame(GameInstance game)
+        {
+            base.RegisterWithGame(game);
+            _variables = game.Variables;
+        }
+
+        public override void Execute(IEventContext e)
+        {
+            int current = _variables.GetNames().Contains(VariableName) ? _variables.GetValue<int>(VariableName) : 0;
+            _variables.SetValue(VariableName, current + Value);
+        }
+
+        public override string ToString()
+        {
+            return string.Format("Add {1} to variable {0}", VariableName, Value);
+        }
+    }
+
+    public class AddVariableActionLoader : ILoader<Action>
+    {
         private const string TypeKey = "AddVariable";
 
         public string Name
@@ -13,20 +48,32 @@ namespace GalsaNia.BW.Game.Core.Actions
             get { return "Add to a variable"; }
         }
 
-        public Triggers.Action CreateNew() { throw new NotImplementedException(); }
+        public Action CreateNew()
+        {
+            return new AddVariable();
+        }
 
-        public Triggers.Action Load(IGraphSerializer serializer)
+        public Action Load(IGraphSerializer serializer)
         {
             // Nodes of other types belong to other loaders.
             if (serializer.GetAttribute("type", "") != TypeKey)
                 return null;
-            throw new NotImplementedException();
+            return new AddVariable
+            {
+                VariableName = serializer.GetAttribute("variable", ""),
+                Value = serializer.GetAttribute<int>("value", 1)
+            };
         }
 
-        public bool Save(Triggers.Action item, IGraphSerializer serializer)
+        public bool Save(Action item, IGraphSerializer serializer)
         {
-            // The action class this loader is for is not written yet, so no item can be one.
-            return false;
+            var action = item as AddVariable;
+            if (action == null)
+                return false;
+            serializer.SetAttribute("type", TypeKey);
+            serializer.SetAttribute("variable", action.VariableName);
+            serializer.SetAttribute("value", action.Value);
+            return true;
         }
     }
 }

@@ -1,11 +1,56 @@
 using System;
+using System.Linq;
+using GalsaNia.BW.Game.Core.Game;
 using GalsaNia.BW.Game.Core.Resources;
+using GalsaNia.BW.Game.Core.Resources.Serialization;
+using GalsaNia.BW.Game.Core.Triggers;
+using GalsaNia.BW.Game.Core.Units;
+using GalsaNia.BW.Game.Core.Units.Filter;
+using Action = GalsaNia.BW.Game.Core.Triggers.Action;
 
 namespace GalsaNia.BW.Game.Core.Actions
 {
-    public class ChangeSquadActionLoader : GalsaNia.BW.Game.Core.Resources.Serialization.ILoader<GalsaNia.BW.Game.Core.Triggers.Action>
+
+    /// <summary>
+    /// Puts the event's unit, or every unit matching the filter, into the AI squad SquadName.
+    /// </summary>
+    public class ChangeSquad : Action
     {
-        // The type key this loader answers to (assumed from its name).
+        private UnitManager _units;
+        private AI.AiManager _ai;
+
+        public string SquadName { get; set; }
+        public IUnitFilter UnitFilter { get; set; }
+
+        public override void RegisterWithGame(GameInstance game)
+        {
+            base.RegisterWithGame(game);
+            _units = game.Units;
+            _ai = game.Ai;
+        }
+
+        public override void Execute(IEventContext e)
+        {
+            foreach (Unit unit in Targets(_units, UnitFilter, e))
+                _ai.ChangeSquad(unit, SquadName);
+        }
+
+        private static System.Collections.Generic.List<Unit> Targets(UnitManager units, IUnitFilter filter, IEventContext e)
+        {
+            // Without a filter the event's unit, with one every matching unit.
+            return filter == null
+                ? new System.Collections.Generic.List<Unit> { e.GetValue<Unit>("unit") }
+                : units.GetUnits().Where(filter.Match).ToList();
+        }
+
+        public override string ToString()
+        {
+            return string.Format("Move units to squad {0}", SquadName);
+        }
+    }
+
+    public class ChangeSquadActionLoader : ILoader<Action>
+    {
         private const string TypeKey = "ChangeSquad";
 
         public string Name
@@ -13,20 +58,33 @@ namespace GalsaNia.BW.Game.Core.Actions
             get { return "Change the squad of units"; }
         }
 
-        public Triggers.Action CreateNew() { throw new NotImplementedException(); }
+        public Action CreateNew()
+        {
+            return new ChangeSquad();
+        }
 
-        public Triggers.Action Load(IGraphSerializer serializer)
+        public Action Load(IGraphSerializer serializer)
         {
             // Nodes of other types belong to other loaders.
             if (serializer.GetAttribute("type", "") != TypeKey)
                 return null;
-            throw new NotImplementedException();
+            var action = new ChangeSquad { SquadName = serializer.GetAttribute("squad", "") };
+            IGraphSerializer filterNode = serializer.GetChildNode("filter");
+            if (filterNode != null)
+                action.UnitFilter = FilterFactory.CreateUnitFilter(filterNode);
+            return action;
         }
 
-        public bool Save(Triggers.Action item, IGraphSerializer serializer)
+        public bool Save(Action item, IGraphSerializer serializer)
         {
-            // The action class this loader is for is not written yet, so no item can be one.
-            return false;
+            var action = item as ChangeSquad;
+            if (action == null)
+                return false;
+            serializer.SetAttribute("type", TypeKey);
+            serializer.SetAttribute("squad", action.SquadName);
+            if (action.UnitFilter != null)
+                FilterFactory.SaveIUnitFilter(serializer.CreateChildNode("filter"), action.UnitFilter);
+            return true;
         }
     }
 }

@@ -1,11 +1,34 @@
 using System;
+using System.Linq;
+using GalsaNia.BW.Game.Core.Game;
 using GalsaNia.BW.Game.Core.Resources;
+using GalsaNia.BW.Game.Core.Resources.Serialization;
+using GalsaNia.BW.Game.Core.Triggers;
+using GalsaNia.BW.Game.Core.Units;
+using GalsaNia.BW.Game.Core.Units.Filter;
+using Action = GalsaNia.BW.Game.Core.Triggers.Action;
 
 namespace GalsaNia.BW.Game.Core.Actions
 {
-    public class EndBasicTutorialActionLoader : GalsaNia.BW.Game.Core.Resources.Serialization.ILoader<GalsaNia.BW.Game.Core.Triggers.Action>
+
+    /// <summary>
+    /// Ends the basic tutorial.
+    /// </summary>
+    public class EndBasicTutorial : Action
     {
-        // The type key this loader answers to (assumed from its name).
+        public override void Execute(IEventContext e)
+        {
+            GameApplication.Instance.HelpManager.EndBasicTutorial();
+        }
+
+        public override string ToString()
+        {
+            return "End the basic tutorial";
+        }
+    }
+
+    public class EndBasicTutorialActionLoader : ILoader<Action>
+    {
         private const string TypeKey = "EndBasicTutorial";
 
         public string Name
@@ -13,20 +36,27 @@ namespace GalsaNia.BW.Game.Core.Actions
             get { return "End the basic tutorial"; }
         }
 
-        public Triggers.Action CreateNew() { throw new NotImplementedException(); }
+        public Action CreateNew()
+        {
+            return new EndBasicTutorial();
+        }
 
-        public Triggers.Action Load(IGraphSerializer serializer)
+        public Action Load(IGraphSerializer serializer)
         {
             // Nodes of other types belong to other loaders.
             if (serializer.GetAttribute("type", "") != TypeKey)
                 return null;
-            throw new NotImplementedException();
+            return new EndBasicTutorial();
         }
 
-        public bool Save(Triggers.Action item, IGraphSerializer serializer)
+        public bool Save(Action item, IGraphSerializer serializer)
         {
-            // The action class this loader is for is not written yet, so no item can be one.
-            return false;
+            var action = item as EndBasicTutorial;
+            if (action == null)
+                return false;
+            serializer.SetAttribute("type", TypeKey);
+
+            return true;
         }
     }
 }

@@ -1,11 +1,44 @@
 using System;
+using System.Linq;
+using GalsaNia.BW.Game.Core.Game;
 using GalsaNia.BW.Game.Core.Resources;
+using GalsaNia.BW.Game.Core.Resources.Serialization;
+using GalsaNia.BW.Game.Core.Triggers;
+using GalsaNia.BW.Game.Core.Units;
+using GalsaNia.BW.Game.Core.Units.Filter;
+using Action = GalsaNia.BW.Game.Core.Triggers.Action;
 
 namespace GalsaNia.BW.Game.Core.Actions
 {
-    public class FocusFieldActionLoader : GalsaNia.BW.Game.Core.Resources.Serialization.ILoader<GalsaNia.BW.Game.Core.Triggers.Action>
+
+    /// <summary>
+    /// Turns the view to a field.
+    /// </summary>
+    public class FocusField : Action
     {
-        // The type key this loader answers to (assumed from its name).
+        private Map _map;
+
+        public Hex Field { get; set; }
+
+        public override void RegisterWithGame(GameInstance game)
+        {
+            base.RegisterWithGame(game);
+            _map = game.Map;
+        }
+
+        public override void Execute(IEventContext e)
+        {
+            _map.FocusField(Field);
+        }
+
+        public override string ToString()
+        {
+            return "Focus field " + Field;
+        }
+    }
+
+    public class FocusFieldActionLoader : ILoader<Action>
+    {
         private const string TypeKey = "FocusField";
 
         public string Name
@@ -13,20 +46,28 @@ namespace GalsaNia.BW.Game.Core.Actions
             get { return "Focus a field"; }
         }
 
-        public Triggers.Action CreateNew() { throw new NotImplementedException(); }
+        public Action CreateNew()
+        {
+            return new FocusField();
+        }
 
-        public Triggers.Action Load(IGraphSerializer serializer)
+        public Action Load(IGraphSerializer serializer)
         {
             // Nodes of other types belong to other loaders.
             if (serializer.GetAttribute("type", "") != TypeKey)
                 return null;
-            throw new NotImplementedException();
+            return new FocusField { Field = new Hex(serializer.GetAttribute<int>("x", 0), serializer.GetAttribute<int>("y", 0)) };
         }
 
-        public bool Save(Triggers.Action item, IGraphSerializer serializer)
+        public bool Save(Action item, IGraphSerializer serializer)
         {
-            // The action class this loader is for is not written yet, so no item can be one.
-            return false;
+            var action = item as FocusField;
+            if (action == null)
+                return false;
+            serializer.SetAttribute("type", TypeKey);
+            serializer.SetAttribute("x", action.Field.X);
+            serializer.SetAttribute("y", action.Field.Y);
+            return true;
         }
     }
 }

@@ -1,12 +1,30 @@
-using System;
+using GalsaNia.BW.Game.Core.Units;
+using GalsaNia.BW.Game.Core.Units.Modules;
 
 namespace GalsaNia.BW.Game.Core.Actions
 {
+    /// <summary>
+    /// Heals the event's unit to full health if its tags match (e.g. a repair station's enter
+    /// action).
+    /// </summary>
     public class HealUnit : GalsaNia.BW.Game.Core.Triggers.Action
     {
-        public GalsaNia.BW.Game.Core.Units.TagCollection IncludeTags { get; set; }
-        public GalsaNia.BW.Game.Core.Units.TagCollection ExcludeTags { get; set; }
+        public TagCollection IncludeTags { get; set; }
+        public TagCollection ExcludeTags { get; set; }
 
-        public override void Execute(GalsaNia.BW.Game.Core.Triggers.IEventContext e) { throw new NotImplementedException(); }
+        public override void Execute(GalsaNia.BW.Game.Core.Triggers.IEventContext e)
+        {
+            Unit unit = e.GetValue<Unit>("unit");
+            if (unit == null || !unit.Tags.AreMatching(IncludeTags, ExcludeTags))
+                return;
+            HealthModule health = unit.Modules.FindFirst<HealthModule>();
+            if (health != null && health.Hitpoints < health.MaxHitpoints)
+                health.ApplyHeal(health.MaxHitpoints - health.Hitpoints);
+        }
+
+        public override string ToString()
+        {
+            return "Heal unit";
+        }
     }
 }

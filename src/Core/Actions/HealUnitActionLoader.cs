@@ -1,11 +1,17 @@
 using System;
+using System.Linq;
+using GalsaNia.BW.Game.Core.Game;
 using GalsaNia.BW.Game.Core.Resources;
+using GalsaNia.BW.Game.Core.Resources.Serialization;
+using GalsaNia.BW.Game.Core.Triggers;
+using GalsaNia.BW.Game.Core.Units;
+using GalsaNia.BW.Game.Core.Units.Filter;
+using Action = GalsaNia.BW.Game.Core.Triggers.Action;
 
 namespace GalsaNia.BW.Game.Core.Actions
 {
-    public class HealUnitActionLoader : GalsaNia.BW.Game.Core.Resources.Serialization.ILoader<GalsaNia.BW.Game.Core.Triggers.Action>
+    public class HealUnitActionLoader : ILoader<Action>
     {
-        // The type key this loader answers to (assumed from its name).
         private const string TypeKey = "HealUnit";
 
         public string Name
@@ -13,24 +19,34 @@ namespace GalsaNia.BW.Game.Core.Actions
             get { return "Heal a unit"; }
         }
 
-        public Triggers.Action CreateNew()
+        public Action CreateNew()
         {
             return new HealUnit();
         }
 
-        public Triggers.Action Load(IGraphSerializer serializer)
+        public Action Load(IGraphSerializer serializer)
         {
             // Nodes of other types belong to other loaders.
             if (serializer.GetAttribute("type", "") != TypeKey)
                 return null;
-            throw new NotImplementedException();
+            return new HealUnit
+            {
+                IncludeTags = TagCollection.LoadTags(serializer, "include_for", false),
+                ExcludeTags = TagCollection.LoadTags(serializer, "exclude_for", false)
+            };
         }
 
-        public bool Save(Triggers.Action item, IGraphSerializer serializer)
+        public bool Save(Action item, IGraphSerializer serializer)
         {
-            if (!(item is HealUnit))
+            var action = item as HealUnit;
+            if (action == null)
                 return false;
-            throw new NotImplementedException();
+            serializer.SetAttribute("type", TypeKey);
+            if (action.IncludeTags != null)
+                action.IncludeTags.SaveTags(serializer, "include_for", false);
+            if (action.ExcludeTags != null)
+                action.ExcludeTags.SaveTags(serializer, "exclude_for", false);
+            return true;
         }
     }
 }

@@ -1,11 +1,17 @@
 using System;
+using System.Linq;
+using GalsaNia.BW.Game.Core.Game;
 using GalsaNia.BW.Game.Core.Resources;
+using GalsaNia.BW.Game.Core.Resources.Serialization;
+using GalsaNia.BW.Game.Core.Triggers;
+using GalsaNia.BW.Game.Core.Units;
+using GalsaNia.BW.Game.Core.Units.Filter;
+using Action = GalsaNia.BW.Game.Core.Triggers.Action;
 
 namespace GalsaNia.BW.Game.Core.Actions
 {
-    public class OrbitalExtractUnitsActionLoader : GalsaNia.BW.Game.Core.Resources.Serialization.ILoader<GalsaNia.BW.Game.Core.Triggers.Action>
+    public class OrbitalExtractUnitsActionLoader : ILoader<Action>
     {
-        // The type key this loader answers to (assumed from its name).
         private const string TypeKey = "OrbitalExtractUnits";
 
         public string Name
@@ -13,24 +19,32 @@ namespace GalsaNia.BW.Game.Core.Actions
             get { return "Extract units to orbit"; }
         }
 
-        public Triggers.Action CreateNew()
+        public Action CreateNew()
         {
             return new OrbitalExtractUnits();
         }
 
-        public Triggers.Action Load(IGraphSerializer serializer)
+        public Action Load(IGraphSerializer serializer)
         {
             // Nodes of other types belong to other loaders.
             if (serializer.GetAttribute("type", "") != TypeKey)
                 return null;
-            throw new NotImplementedException();
+            var action = new OrbitalExtractUnits();
+            IGraphSerializer filterNode = serializer.GetChildNode("filter");
+            if (filterNode != null)
+                action.UnitFilter = FilterFactory.CreateUnitFilter(filterNode);
+            return action;
         }
 
-        public bool Save(Triggers.Action item, IGraphSerializer serializer)
+        public bool Save(Action item, IGraphSerializer serializer)
         {
-            if (!(item is OrbitalExtractUnits))
+            var action = item as OrbitalExtractUnits;
+            if (action == null)
                 return false;
-            throw new NotImplementedException();
+            serializer.SetAttribute("type", TypeKey);
+            if (action.UnitFilter != null)
+                FilterFactory.SaveIUnitFilter(serializer.CreateChildNode("filter"), action.UnitFilter);
+            return true;
         }
     }
 }

@@ -1,11 +1,36 @@
 using System;
+using System.Linq;
+using GalsaNia.BW.Game.Core.Game;
 using GalsaNia.BW.Game.Core.Resources;
+using GalsaNia.BW.Game.Core.Resources.Serialization;
+using GalsaNia.BW.Game.Core.Triggers;
+using GalsaNia.BW.Game.Core.Units;
+using GalsaNia.BW.Game.Core.Units.Filter;
+using Action = GalsaNia.BW.Game.Core.Triggers.Action;
 
 namespace GalsaNia.BW.Game.Core.Actions
 {
-    public class ShowTextMessageActionLoader : GalsaNia.BW.Game.Core.Resources.Serialization.ILoader<GalsaNia.BW.Game.Core.Triggers.Action>
+
+    /// <summary>
+    /// Shows the text message of that name.
+    /// </summary>
+    public class ShowTextMessage : Action
     {
-        // The type key this loader answers to (assumed from its name).
+        public string MessageName { get; set; }
+
+        public override void Execute(IEventContext e)
+        {
+            GameApplication.Instance.HelpManager.ShowTextMessage(MessageName);
+        }
+
+        public override string ToString()
+        {
+            return "Show text message " + MessageName;
+        }
+    }
+
+    public class ShowTextMessageActionLoader : ILoader<Action>
+    {
         private const string TypeKey = "ShowTextMessage";
 
         public string Name
@@ -13,20 +38,27 @@ namespace GalsaNia.BW.Game.Core.Actions
             get { return "Show a text message"; }
         }
 
-        public Triggers.Action CreateNew() { throw new NotImplementedException(); }
+        public Action CreateNew()
+        {
+            return new ShowTextMessage();
+        }
 
-        public Triggers.Action Load(IGraphSerializer serializer)
+        public Action Load(IGraphSerializer serializer)
         {
             // Nodes of other types belong to other loaders.
             if (serializer.GetAttribute("type", "") != TypeKey)
                 return null;
-            throw new NotImplementedException();
+            return new ShowTextMessage { MessageName = serializer.GetAttribute("message", "") };
         }
 
-        public bool Save(Triggers.Action item, IGraphSerializer serializer)
+        public bool Save(Action item, IGraphSerializer serializer)
         {
-            // The action class this loader is for is not written yet, so no item can be one.
-            return false;
+            var action = item as ShowTextMessage;
+            if (action == null)
+                return false;
+            serializer.SetAttribute("type", TypeKey);
+            serializer.SetAttribute("message", action.MessageName);
+            return true;
         }
     }
 }

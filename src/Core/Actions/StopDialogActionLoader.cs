@@ -1,11 +1,42 @@
 using System;
+using System.Linq;
+using GalsaNia.BW.Game.Core.Game;
 using GalsaNia.BW.Game.Core.Resources;
+using GalsaNia.BW.Game.Core.Resources.Serialization;
+using GalsaNia.BW.Game.Core.Triggers;
+using GalsaNia.BW.Game.Core.Units;
+using GalsaNia.BW.Game.Core.Units.Filter;
+using Action = GalsaNia.BW.Game.Core.Triggers.Action;
 
 namespace GalsaNia.BW.Game.Core.Actions
 {
-    public class StopDialogActionLoader : GalsaNia.BW.Game.Core.Resources.Serialization.ILoader<GalsaNia.BW.Game.Core.Triggers.Action>
+
+    /// <summary>
+    /// Stops the running dialog.
+    /// </summary>
+    public class StopDialog : Action
     {
-        // The type key this loader answers to (assumed from its name).
+        private Dialogs.DialogManager _dialogs;
+
+        public override void RegisterWithGame(GameInstance game)
+        {
+            base.RegisterWithGame(game);
+            _dialogs = game.Dialogs;
+        }
+
+        public override void Execute(IEventContext e)
+        {
+            _dialogs.StopDialog();
+        }
+
+        public override string ToString()
+        {
+            return "Stop the dialog";
+        }
+    }
+
+    public class StopDialogActionLoader : ILoader<Action>
+    {
         private const string TypeKey = "StopDialog";
 
         public string Name
@@ -13,20 +44,27 @@ namespace GalsaNia.BW.Game.Core.Actions
             get { return "Stop the dialog"; }
         }
 
-        public Triggers.Action CreateNew() { throw new NotImplementedException(); }
+        public Action CreateNew()
+        {
+            return new StopDialog();
+        }
 
-        public Triggers.Action Load(IGraphSerializer serializer)
+        public Action Load(IGraphSerializer serializer)
         {
             // Nodes of other types belong to other loaders.
             if (serializer.GetAttribute("type", "") != TypeKey)
                 return null;
-            throw new NotImplementedException();
+            return new StopDialog();
         }
 
-        public bool Save(Triggers.Action item, IGraphSerializer serializer)
+        public bool Save(Action item, IGraphSerializer serializer)
         {
-            // The action class this loader is for is not written yet, so no item can be one.
-            return false;
+            var action = item as StopDialog;
+            if (action == null)
+                return false;
+            serializer.SetAttribute("type", TypeKey);
+
+            return true;
         }
     }
 }

@@ -146,7 +146,8 @@ namespace GalsaNia.BW.Game.Core.Chat
             // and the handlers are detached, so Login can try again.
             _galsaNiaServerConnection.ConnectionFailed += _galsaNiaServerConnection_Disconnected;
             _galsaNiaServerConnection.Disconnected += _galsaNiaServerConnection_Disconnected;
-            _galsaNiaServerConnection.Connect("203.0.113.10", 6667);
+            string[] address = (System.Environment.GetEnvironmentVariable("GAME_CHAT") ?? "203.0.113.10:6667").Split(':');
+            _galsaNiaServerConnection.Connect(address[0], int.Parse(address[1]));
         }
 
         private void chatLogin()

@@ -5,16 +5,46 @@ namespace GalsaNia.BW.Game.Core.Game
 {
     public class SettingsManager
     {
-        public BooleanSetting GetBool(string v) { throw new NotImplementedException(); }
+        private readonly Dictionary<string, ISetting> _settings = new Dictionary<string, ISetting>();
 
-        public EnumSetting<T> GetEnum<T>(string name) { throw new NotImplementedException(); }
+        public BooleanSetting GetBool(string v) { return (BooleanSetting)_settings[v]; }
 
-        public ListSetting GetList(string v) { throw new NotImplementedException(); }
+        public EnumSetting<T> GetEnum<T>(string name) { return (EnumSetting<T>)_settings[name]; }
 
-        public BooleanSetting InitBool(string v1, string v2, bool v3) { throw new NotImplementedException(); }
+        public ListSetting GetList(string v) { return (ListSetting)_settings[v]; }
 
-        public EnumSetting<T> InitEnum<T>(string name, string category, T defaultValue) { throw new NotImplementedException(); }
+        // An Init of a name already known hands back the existing setting with its current value.
+        public BooleanSetting InitBool(string v1, string v2, bool v3)
+        {
+            if (!_settings.ContainsKey(v1))
+            {
+                var setting = new BooleanSetting(v1, v2);
+                setting.Value = v3;
+                _settings[v1] = setting;
+            }
+            return GetBool(v1);
+        }
 
-        public ListSetting InitList(string name, string category, List<string> values, string defaultValue) { throw new NotImplementedException(); }
+        public EnumSetting<T> InitEnum<T>(string name, string category, T defaultValue)
+        {
+            if (!_settings.ContainsKey(name))
+            {
+                var setting = new EnumSetting<T>(name, category);
+                setting.Value = defaultValue;
+                _settings[name] = setting;
+            }
+            return GetEnum<T>(name);
+        }
+
+        public ListSetting InitList(string name, string category, List<string> values, string defaultValue)
+        {
+            if (!_settings.ContainsKey(name))
+            {
+                var setting = new ListSetting(name, category, values);
+                setting.Selection = defaultValue;
+                _settings[name] = setting;
+            }
+            return GetList(name);
+        }
     }
 }

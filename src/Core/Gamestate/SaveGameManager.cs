@@ -167,6 +167,7 @@ namespace GalsaNia.BW.Game.Core.Gamestate
 		private SaveGameDescriptor loadSavegameDescriptor(string filename)
 		{
 			var serializer = _resourceManager.GetFileAsSerializer(filename, "battleworldsdata");
+			if (serializer == null) return null;
 			SaveGameDescriptor descriptor = new SaveGameDescriptor();
 
 			descriptor.Filename = filename;

@@ -452,6 +452,7 @@ namespace GalsaNia.BW.Game.Core.Help
 		public void LoadEntries(string path)
 		{
 			LoadTutorialEntries(path + "/tutorial.xml");
+			Logger.Log("Help: " + _tutorialEntries.Count + " tutorial entries", LogLevel.Log);
 		}
 
 		public void LoadMap(IGraphSerializer element)

@@ -5,6 +5,15 @@ namespace GalsaNia.BW.Game.Core.Help
 {
     public class ShowTextMessageEventArgs : System.EventArgs
     {
-        public ShowTextMessageEventArgs(XmlHelper messageNode) { throw new NotImplementedException(); }
+        // Title and text are text keys: the message window translates them.
+        public ShowTextMessageEventArgs(XmlHelper messageNode)
+        {
+            Title = messageNode.GetAttribute("title", "messaging_message");
+            var textNode = messageNode.GetChildNode("text");
+            Text = textNode == null ? "" : textNode.Text.Trim();
+        }
+
+        public string Title { get; private set; }
+        public string Text { get; private set; }
     }
 }

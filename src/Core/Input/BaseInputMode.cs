@@ -2,6 +2,9 @@ using System;
 
 namespace GalsaNia.BW.Game.Core.Input
 {
+    /// <summary>
+    /// Tracks the hex under the pointer and the unit on it; a release selects that hex.
+    /// </summary>
     public class BaseInputMode : InputMode
     {
         protected BaseInputMode()
@@ -17,12 +20,31 @@ namespace GalsaNia.BW.Game.Core.Input
         public Hex mouseOverHex { get; set; }
         public Map map { get; set; }
 
-        public override void Start(Hex mouseOverHex) { throw new NotImplementedException(); }
+        public override void Start(Hex mouseOverHex)
+        {
+            setMouseOverHex(mouseOverHex);
+        }
 
-        protected virtual void update() { throw new NotImplementedException(); }
+        public override void setMouseOverHex(Hex mouseOverHex)
+        {
+            this.mouseOverHex = mouseOverHex;
+            mouseOverUnit = mouseOverHex != null && map.IsOnMap(mouseOverHex) ? map.Units[mouseOverHex] : null;
+            update();
+        }
 
-        public override void mouseUp(InputManager.MouseFunction button) { throw new NotImplementedException(); }
+        // Modes that mark a path or a target to the hovered hex do it here.
+        protected virtual void update()
+        {
+        }
 
-        public override void Stop() { throw new NotImplementedException(); }
+        public override void mouseUp(InputManager.MouseFunction button)
+        {
+            if (mouseOverHex != null && (button & InputManager.MouseFunction.SELECT) != 0)
+                map.SelectHex(mouseOverHex);
+        }
+
+        public override void Stop()
+        {
+        }
     }
 }

@@ -256,7 +256,7 @@ namespace GalsaNia.BW.Game.Core.Input
         public void SelectTarget(Hex hex)
         {
             // A null hex clears the highlight.
-            OnTargetSelectedInvoker(this, new TargetSelectedEventArgs(hex));
+            if (OnTargetSelectedInvoker != null) OnTargetSelectedInvoker(this, new TargetSelectedEventArgs(hex));
         }
     }
 }

@@ -15,12 +15,18 @@ namespace GalsaNia.BW.Game.Core.Input
 
         public virtual void setMouseOverHex(Hex mouseOverHex) { }
 
-        public void mouseDown(InputManager.MouseFunction flags) { throw new NotImplementedException(); }
+        // Modes act on the release; a press alone does nothing.
+        public void mouseDown(InputManager.MouseFunction flags) { }
 
-        public void mouseWheel(int delta) { throw new NotImplementedException(); }
+        // The wheel moves the camera, which is the view's part.
+        public void mouseWheel(int delta) { }
 
-        public void MiddleMouseDown() { throw new NotImplementedException(); }
+        public void MiddleMouseDown() { }
 
-        public void ExecuteOrder(Orders.Order order) { throw new NotImplementedException(); }
+        // An order from the UI (a popup menu entry, a hotkey) goes to the dispatcher as it is.
+        public void ExecuteOrder(Orders.Order order)
+        {
+            OrderDispatcher.Queue(order);
+        }
     }
 }

@@ -14,7 +14,7 @@ namespace GalsaNia.BW.Game.Core.Layers
             get { return _values.Count == 0; }
         }
 
-        public void Add(Hex field, int value)
+        public void Add(Hex field, float value)
         {
             float current;
             _values.TryGetValue(field, out current);

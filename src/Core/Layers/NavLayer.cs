@@ -306,7 +306,49 @@ namespace GalsaNia.BW.Game.Core.Layers
         /// Label-correcting search with a FIFO queue: a cell can be queued again whenever a cheaper
         /// cost reaches it, so results match a shortest-path search once the queue drains.
         /// </summary>
-        public IEnumerable<DistanceFieldNode> CalculateDistanceField(List<Hex> starts, INavNodeCostProvider costSource, Predicate<Hex> filter) { throw new NotImplementedException(); }
+        public IEnumerable<DistanceFieldNode> CalculateDistanceField(List<Hex> starts, INavNodeCostProvider costSource, Predicate<Hex> filter)
+        {
+            // The field is kept apart from the nodes' own cost and predecessor, so a flood in
+            // progress is left as it is.
+            var result = new Dictionary<Hex, DistanceFieldNode>();
+            var queue = new Queue<DistanceFieldNode>();
+            foreach (Hex start in starts)
+            {
+                if (this[start] == null || result.ContainsKey(start))
+                    continue;
+                var startNode = new DistanceFieldNode { HexPosition = start, CostSoFar = 0 };
+                result[start] = startNode;
+                queue.Enqueue(startNode);
+            }
+            while (queue.Count > 0)
+            {
+                var current = queue.Dequeue();
+                Hex source = current.HexPosition;
+                Hex last = current.Previous != null ? current.Previous.HexPosition : source;
+                foreach (var link in this[source].Links)
+                {
+                    Hex field = link.Field;
+                    if (filter != null && !filter(field))
+                        continue;
+                    var delta = costSource.GetNodeEntryCost(field, current.CostSoFar, source);
+                    if (delta < 0 || !costSource.Validate(last, source, field))
+                        continue;
+                    DistanceFieldNode next;
+                    if (!result.TryGetValue(field, out next))
+                    {
+                        next = new DistanceFieldNode { HexPosition = field, CostSoFar = int.MaxValue };
+                        result[field] = next;
+                    }
+                    if (current.CostSoFar < next.CostSoFar - delta)
+                    {
+                        next.CostSoFar = current.CostSoFar + delta;
+                        next.Previous = current;
+                        queue.Enqueue(next);
+                    }
+                }
+            }
+            return result.Values.Where(node => node.CostSoFar != int.MaxValue).ToList();
+        }
 
         public void Flood(Hex start, INavNodeCostProvider costSource)
         {

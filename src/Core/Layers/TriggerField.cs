@@ -6,5 +6,17 @@ namespace GalsaNia.BW.Game.Core.Layers
     {
         public event EventHandler<UnitFieldEventArgs> UnitEntered;
         public event EventHandler<UnitFieldEventArgs> UnitLeft;
+
+        internal void FireUnitEntered(object sender, UnitFieldEventArgs e)
+        {
+            if (UnitEntered != null)
+                UnitEntered(sender, e);
+        }
+
+        internal void FireUnitLeft(object sender, UnitFieldEventArgs e)
+        {
+            if (UnitLeft != null)
+                UnitLeft(sender, e);
+        }
     }
 }

@@ -77,7 +77,9 @@ namespace GalsaNia.BW.Game.Core.Network
 			// text and status instead of a result.
 			while (true)
 			{
-				var msg = context.ProcessOutgoing();
+				ProtoMessage msg;
+				try { msg = context.ProcessOutgoing(); }
+				catch (ThreadInterruptedException) { return; }
 				try
 				{
 					var result = WebRequestinJson(msg.url, msg.method, msg.postData);
@@ -94,6 +96,7 @@ namespace GalsaNia.BW.Game.Core.Network
 					// SendFailure.
 					context.ProcessIncomingError(msg, e.Message, WebExceptionStatus.SendFailure);
 				}
+				catch (ThreadInterruptedException) { return; }
 			}
 
 		}
@@ -259,7 +262,7 @@ namespace GalsaNia.BW.Game.Core.Network
 				{
 					foreach (var thread in writeThreads)
 					{
-						if (thread != null) { thread.Abort(); }
+						if (thread != null) { thread.Interrupt(); }
 					}
 
 					writeThreads = null;

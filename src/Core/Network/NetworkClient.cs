@@ -172,6 +172,12 @@
                 }
             }
 
+            public void Close()
+            {
+                Connected = false;
+                tcpClient.Close();
+            }
+
             /// <summary>
             /// Text is encoded with the current Encoding property, which defaults to
             /// Encoding.Default.

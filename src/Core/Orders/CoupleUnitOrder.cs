@@ -1,7 +1,11 @@
+using GalsaNia.BW.Game.Core.Resources;
+
 namespace GalsaNia.BW.Game.Core.Orders
 {
     public class CoupleUnitOrder : Order
     {
+        private string _unitToCoupleToId;
+
         public CoupleUnitOrder()
         {
         }
@@ -12,5 +16,23 @@ namespace GalsaNia.BW.Game.Core.Orders
         }
 
         public Units.Unit UnitToCoupleTo { get; set; }
+
+        public override bool Execute(ObjectRegistry executionContext)
+        {
+            UnitToCoupleTo = ResolveUnit(UnitToCoupleTo, _unitToCoupleToId, executionContext);
+            return base.Execute(executionContext);
+        }
+
+        public override void Serialize(IGraphSerializer orderNode)
+        {
+            base.Serialize(orderNode);
+            SerializeUnit(orderNode, "coupleto", UnitToCoupleTo);
+        }
+
+        public override void Deserialize(IGraphSerializer orderNode)
+        {
+            base.Deserialize(orderNode);
+            _unitToCoupleToId = orderNode.GetAttribute("coupleto", null);
+        }
     }
 }

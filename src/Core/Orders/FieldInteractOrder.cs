@@ -1,3 +1,5 @@
+using GalsaNia.BW.Game.Core.Resources;
+
 namespace GalsaNia.BW.Game.Core.Orders
 {
     public class FieldInteractOrder : Order
@@ -12,5 +14,17 @@ namespace GalsaNia.BW.Game.Core.Orders
         }
 
         public Hex TargetField { get; set; }
+
+        public override void Serialize(IGraphSerializer orderNode)
+        {
+            base.Serialize(orderNode);
+            SerializeHex(orderNode, "field", TargetField);
+        }
+
+        public override void Deserialize(IGraphSerializer orderNode)
+        {
+            base.Deserialize(orderNode);
+            TargetField = DeserializeHex(orderNode.GetChildNode("field"));
+        }
     }
 }

@@ -2,7 +2,7 @@ namespace GalsaNia.BW.Game.Core.Orders
 {
     public class InteractOrder : Order
     {
-        protected GalsaNia.BW.Game.Core.Units.Modules.InteractContext _context;
+        protected ObjectRegistry _context;
 
         public InteractOrder(Units.Unit executer) : base(executer)
         {
@@ -10,6 +10,12 @@ namespace GalsaNia.BW.Game.Core.Orders
 
         protected InteractOrder()
         {
+        }
+
+        public override bool Execute(ObjectRegistry executionContext)
+        {
+            _context = executionContext;
+            return base.Execute(executionContext);
         }
     }
 }

@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.Linq;
+using GalsaNia.BW.Game.Core.Resources;
 
 namespace GalsaNia.BW.Game.Core.Orders
 {
@@ -14,5 +16,19 @@ namespace GalsaNia.BW.Game.Core.Orders
         }
 
         public IEnumerable<Hex> MovePath { get; set; }
+
+        public override void Serialize(IGraphSerializer orderNode)
+        {
+            base.Serialize(orderNode);
+            IGraphSerializer pathNode = orderNode.CreateChildNode("path");
+            foreach (Hex hex in MovePath)
+                SerializeHex(pathNode, "hex", hex);
+        }
+
+        public override void Deserialize(IGraphSerializer orderNode)
+        {
+            base.Deserialize(orderNode);
+            MovePath = orderNode.GetChildNode("path").GetChildNodes("hex").Select(DeserializeHex).ToList();
+        }
     }
 }

@@ -1,3 +1,5 @@
+using GalsaNia.BW.Game.Core.Resources;
+
 namespace GalsaNia.BW.Game.Core.Orders
 {
     public class UnitInteractOrder : InteractOrder
@@ -11,6 +13,8 @@ namespace GalsaNia.BW.Game.Core.Orders
             Close
         }
 
+        private string _targetUnitId;
+
         public UnitInteractOrder()
         {
         }
@@ -22,5 +26,23 @@ namespace GalsaNia.BW.Game.Core.Orders
 
         public GalsaNia.BW.Game.Core.Units.Unit TargetUnit { get; set; }
         public UnitInteractPhase Phase { get; set; }
+
+        public override bool Execute(ObjectRegistry executionContext)
+        {
+            TargetUnit = ResolveUnit(TargetUnit, _targetUnitId, executionContext);
+            return base.Execute(executionContext);
+        }
+
+        public override void Serialize(IGraphSerializer orderNode)
+        {
+            base.Serialize(orderNode);
+            SerializeUnit(orderNode, "target", TargetUnit);
+        }
+
+        public override void Deserialize(IGraphSerializer orderNode)
+        {
+            base.Deserialize(orderNode);
+            _targetUnitId = orderNode.GetAttribute("target", null);
+        }
     }
 }

@@ -1,3 +1,5 @@
+using GalsaNia.BW.Game.Core.Resources;
+
 namespace GalsaNia.BW.Game.Core.Orders
 {
     public class UpgradeOrder : Order
@@ -15,5 +17,17 @@ namespace GalsaNia.BW.Game.Core.Orders
         /// The key of the upgrade in the unit's upgrade scheme.
         /// </summary>
         public string Upgrade { get; set; }
+
+        public override void Serialize(IGraphSerializer orderNode)
+        {
+            base.Serialize(orderNode);
+            orderNode.SetAttribute("upgrade", Upgrade);
+        }
+
+        public override void Deserialize(IGraphSerializer orderNode)
+        {
+            base.Deserialize(orderNode);
+            Upgrade = orderNode.GetAttribute("upgrade", "");
+        }
     }
 }

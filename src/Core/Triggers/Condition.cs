@@ -1,15 +1,23 @@
-using System;
-
 namespace GalsaNia.BW.Game.Core.Triggers
 {
+    /// <summary>
+    /// Decides whether a fired trigger runs its actions.
+    /// </summary>
     public abstract class Condition
     {
-        public virtual void RegisterWithGame(Game.GameInstance game) { }
+        public virtual void RegisterWithGame(Game.GameInstance game)
+        {
+        }
 
-        public virtual bool Evaluate(IEventContext iEventContext) { throw new NotImplementedException(); }
+        public abstract bool Evaluate(IEventContext iEventContext);
 
-        public void UnregisterFrom() { throw new NotImplementedException(); }
+        public virtual void UnregisterFrom()
+        {
+        }
 
-        public void Dispose() { throw new NotImplementedException(); }
+        public void Dispose()
+        {
+            UnregisterFrom();
+        }
     }
 }

@@ -1,20 +1,43 @@
-using System;
 using System.Collections.Generic;
 
 namespace GalsaNia.BW.Game.Core.Units
 {
+    /// <summary>
+    /// Move costs of an amphibious unit: those of the provider it wraps. Whether the unit is afloat
+    /// is kept by its movement module (the "afloat" tag).
+    /// </summary>
     public class AmphibiousMovementcostDecorator : IMoveCostProvider
     {
-        public AmphibiousMovementcostDecorator(IMoveCostProvider result) { throw new NotImplementedException(); }
+        private readonly IMoveCostProvider _inner;
 
-        public int GetCost(int moveCostId) { throw new NotImplementedException(); }
+        public AmphibiousMovementcostDecorator(IMoveCostProvider result)
+        {
+            _inner = result;
+        }
 
-        public int GetDefaultCost() { throw new NotImplementedException(); }
+        public int GetCost(int moveCostId)
+        {
+            return _inner.GetCost(moveCostId);
+        }
 
-        public int GetTransitCost(int fromMapId, int toMapId) { throw new NotImplementedException(); }
+        public int GetDefaultCost()
+        {
+            return _inner.GetDefaultCost();
+        }
 
-        public bool MayEnter(int moveCostId) { throw new NotImplementedException(); }
+        public int GetTransitCost(int fromMapId, int toMapId)
+        {
+            return _inner.GetTransitCost(fromMapId, toMapId);
+        }
 
-        public bool MayEnterAny(IEnumerable<int> moveCostIds) { throw new NotImplementedException(); }
+        public bool MayEnter(int moveCostId)
+        {
+            return _inner.MayEnter(moveCostId);
+        }
+
+        public bool MayEnterAny(IEnumerable<int> moveCostIds)
+        {
+            return _inner.MayEnterAny(moveCostIds);
+        }
     }
 }

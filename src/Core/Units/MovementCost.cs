@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 
 namespace GalsaNia.BW.Game.Core.Units
@@ -31,7 +30,13 @@ namespace GalsaNia.BW.Game.Core.Units
             return _movementCosts.TryGetValue(DefaultKey, out cost) ? cost : -1;
         }
 
-        public int GetTransitCost(int fromMapId, int toMapId) { throw new NotImplementedException(); }
+        /// <summary>
+        /// Plain move costs put no rule on changing from one ground to another.
+        /// </summary>
+        public int GetTransitCost(int fromMapId, int toMapId)
+        {
+            return 0;
+        }
 
         public bool MayEnter(int moveCostId)
         {

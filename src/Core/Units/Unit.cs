@@ -1,11 +1,33 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using GalsaNia.BW.Game.Core.Units.Modules;
+using GalsaNia.BW.Game.Core.Units.Modules.Interfaces;
 
 namespace GalsaNia.BW.Game.Core.Units
 {
-    public class Unit : GalsaNia.BW.Game.Core.Layers.NavLayer.IBlocker, GalsaNia.BW.Game.Core.Orders.IOrderExecuter
+    public class Unit : GalsaNia.BW.Game.Core.Layers.NavLayer.IBlocker, GalsaNia.BW.Game.Core.Orders.IOrderExecuter, IDamageSource
     {
-        public Unit(int id, UnitManager unitManager, UnitTemplate template, int team) { throw new NotImplementedException(); }
+        private readonly List<Properties.Aura> _auras = new List<Properties.Aura>();
+        private bool _displayed = true;
+
+        public Unit(int id, UnitManager unitManager, UnitTemplate template, int team)
+        {
+            Id = id;
+            UniqueID = "unit_" + id;
+            Manager = unitManager;
+            Template = template;
+            Team = team;
+            Name = template.Name;
+            ArmorClass = template.ArmorClass;
+            Tags = new TagCollection(template.Tags != null ? new List<string>(template.Tags) : new List<string>());
+            Resources = template.Resources != null ? template.Resources.Clone() : new GalsaNia.BW.Game.Core.Units.Resources.ResourceCollection();
+            Properties = new GalsaNia.BW.Game.Core.Units.Properties.PropertySet();
+            RecalculateProperties();
+            Placement = new UnitPlacement(this, template.BlockedHexes);
+            Modules = new ModuleContainer(this);
+            OwnerPlayer = unitManager.GetPlayerByTeam(team);
+        }
 
         public TagCollection Tags { get; set; }
         public GalsaNia.BW.Game.Core.Units.Resources.ResourceCollection Resources { get; set; }
@@ -23,7 +45,16 @@ namespace GalsaNia.BW.Game.Core.Units
         public EventHandler<HiddenEventArgs> HiddenChanged { get; set; }
         public UnitTemplate Template { get; set; }
         public string Name { get; set; }
-        public bool Displayed { get; set; }
+        public bool Displayed
+        {
+            get { return _displayed; }
+            set
+            {
+                if (_displayed == value) return;
+                _displayed = value;
+                Manager.UnitChangingDisplayedStatus(this);
+            }
+        }
         public UnitManager Manager { get; set; }
         public string UniqueID { get; set; }
         public bool IsHidden { get; set; }
@@ -35,75 +66,305 @@ namespace GalsaNia.BW.Game.Core.Units
         public event EventHandler<UnitEventArgs.AuraEventArgs> AuraAdded;
         public event EventHandler<UnitEventArgs.AuraEventArgs> AuraRemoved;
 
-        public void AddAura(Properties.Aura aura) { throw new NotImplementedException(); }
+        public void AddAura(Properties.Aura aura)
+        {
+            _auras.Add(aura);
+            RecalculateProperties();
+            if (AuraAdded != null) AuraAdded(this, new UnitEventArgs.AuraEventArgs(this, aura));
+        }
 
-        public void AddToMap(Map map, Hex validHex, SegmentDirection direction) { throw new NotImplementedException(); }
+        public Properties.Aura RemoveAura(string auraName)
+        {
+            return RemoveAura(_auras.FirstOrDefault(each => each.Name == auraName));
+        }
 
-        public void ChangeTeam(int newTeam, bool triggered) { throw new NotImplementedException(); }
+        public Properties.Aura RemoveAura(Properties.Aura aura)
+        {
+            if (aura == null || !_auras.Remove(aura)) return null;
+            RecalculateProperties();
+            if (AuraRemoved != null) AuraRemoved(this, new UnitEventArgs.AuraEventArgs(this, aura));
+            return aura;
+        }
 
-        public void Destroy() { throw new NotImplementedException(); }
+        public bool HasAura(string v)
+        {
+            return _auras.Any(each => each.Name == v);
+        }
 
-        public Weapons.Tool.FactionRelation GetFactionRelation(Unit targetUnit) { throw new NotImplementedException(); }
+        /// <summary>
+        /// The template's values with every aura applied in the order the auras came.
+        /// </summary>
+        private void RecalculateProperties()
+        {
+            Properties.Clear();
+            if (Template.Properties != null)
+                foreach (var each in Template.Properties)
+                    Properties.Set(each.Key, each.Value);
+            foreach (var aura in _auras)
+                foreach (var mod in aura.PropertyMods)
+                {
+                    // Scaling a value the unit does not have leaves it without one.
+                    if (mod.Operation == GalsaNia.BW.Game.Core.Units.Properties.PropertyModifierOperation.MULTIPLY && !Properties.Has(mod.ValueName))
+                        continue;
+                    Properties.Set(mod.ValueName, Apply(mod, Properties.Get(mod.ValueName)));
+                }
+        }
 
-        public Modules.MovementModule.PathPruning GetPathPruning(object unit) { throw new NotImplementedException(); }
+        private static float Apply(Properties.PropertyMod mod, float value)
+        {
+            switch (mod.Operation)
+            {
+                case GalsaNia.BW.Game.Core.Units.Properties.PropertyModifierOperation.SET: return mod.Value;
+                case GalsaNia.BW.Game.Core.Units.Properties.PropertyModifierOperation.ADD: return value + mod.Value;
+                default: return value * mod.Value;
+            }
+        }
 
-        public int GetTeam() { throw new NotImplementedException(); }
+        /// <summary>
+        /// Applies the auras' modifiers of the property, and those keyed by the tool type, to a
+        /// value the unit does not hold itself (a tool's range or damage, a move cost).
+        /// </summary>
+        public float ModifyProperty(string type, string propertyName, float v)
+        {
+            foreach (var aura in _auras)
+                foreach (var mod in aura.PropertyMods)
+                    if (mod.ValueName == propertyName || (type != null && mod.ValueName == type))
+                        v = Apply(mod, v);
+            return v;
+        }
 
-        public bool HasActiveAbilities() { throw new NotImplementedException(); }
+        public void AddToMap(Map map, Hex validHex, SegmentDirection direction)
+        {
+            Placement.PlaceOnMap(map, validHex, direction);
+            foreach (IMapListener listener in Modules.Find<IMapListener>())
+                listener.AddToMap(map, validHex, direction);
+        }
 
-        public bool HasAura(string v) { throw new NotImplementedException(); }
+        public void MoveTo(Hex hex, SegmentDirection arrival_direction)
+        {
+            Unit other = Placement.Map.Units[hex];
+            if (other != null && other != this)
+            {
+                foreach (IMapListener listener in other.Modules.Find<IMapListener>())
+                {
+                    // A unit that takes the mover in (a carrier) ends the move here.
+                    Unit kept = listener.OtherUnitMovedOnYou(this);
+                    if (kept != null && kept != this) return;
+                }
+            }
 
-        public void Hide() { throw new NotImplementedException(); }
+            Placement.SetPosition(hex, arrival_direction);
+            foreach (IMapListener listener in Modules.Find<IMapListener>())
+                listener.MoveTo(hex, arrival_direction);
+        }
 
-        public bool InSensorRange(object position) { throw new NotImplementedException(); }
+        public void RemoveFromMap()
+        {
+            if (!Placement.IsOnMap) return;
+            foreach (IMapListener listener in Modules.Find<IMapListener>())
+                listener.RemoveFromMap();
+            Placement.RemoveFromMap();
+            Manager.RemovedFromMap(this);
+        }
 
-        public bool IsActive() { throw new NotImplementedException(); }
+        public void ChangeTeam(int newTeam, bool triggered)
+        {
+            int oldTeam = Team;
+            Team = newTeam;
+            OwnerPlayer = Manager.GetPlayerByTeam(newTeam);
+            foreach (ITeamListener listener in Modules.Find<ITeamListener>())
+                listener.ChangeTeam(oldTeam, newTeam, triggered);
+        }
 
-        public bool IsAlly(int team) { throw new NotImplementedException(); }
+        public void Destroy()
+        {
+            Modules.Deinit();
+        }
 
-        public bool IsEnemy(Unit target) { throw new NotImplementedException(); }
+        /// <summary>
+        /// Tells the manager that the unit has no hit points left; it leaves its wreck and is
+        /// removed.
+        /// </summary>
+        internal void Die(IDamageSource source)
+        {
+            if (Died != null) Died(this, new UnitEventArgs.DieEventArgs(this, source));
+        }
 
-        public bool IsFacility() { throw new NotImplementedException(); }
+        public Weapons.Tool.FactionRelation GetFactionRelation(Unit targetUnit)
+        {
+            if (targetUnit == null) return Weapons.Tool.FactionRelation.NONE;
+            if (IsMyTeam(targetUnit) || IsAlly(targetUnit.Team)) return Weapons.Tool.FactionRelation.FRIEND;
+            if (IsEnemy(targetUnit)) return Weapons.Tool.FactionRelation.ENEMY;
+            return Weapons.Tool.FactionRelation.NEUTRAL;
+        }
 
-        public bool IsHiddenFor(int team) { throw new NotImplementedException(); }
+        public Modules.MovementModule.PathPruning GetPathPruning(object unit)
+        {
+            foreach (IFieldOccupationProvider provider in Modules.Find<IFieldOccupationProvider>())
+            {
+                var pruning = provider.GetPathPruning(unit as Unit);
+                if (pruning != MovementModule.PathPruning.None) return pruning;
+            }
+            return MovementModule.PathPruning.None;
+        }
 
-        public bool IsMyTeam(Unit unit) { throw new NotImplementedException(); }
+        public int GetTeam()
+        {
+            return Team;
+        }
 
-        public bool IsMyTeam(int team) { throw new NotImplementedException(); }
+        public bool HasActiveAbilities()
+        {
+            ActionModule actions = Modules.FindFirst<ActionModule>();
+            return actions != null && actions.Actions.Length > 0;
+        }
 
-        public bool MayHideOn(Hex position) { throw new NotImplementedException(); }
+        public void Hide()
+        {
+            SetHidden(true);
+        }
 
-        public float ModifyProperty(string type, string propertyName, float v) { throw new NotImplementedException(); }
+        public void UnHide()
+        {
+            SetHidden(false);
+        }
 
-        public void MoveTo(Hex hex, SegmentDirection arrival_direction) { throw new NotImplementedException(); }
+        private void SetHidden(bool hidden)
+        {
+            if (IsHidden == hidden) return;
+            IsHidden = hidden;
+            VisualisationModule visualisation = Modules.FindFirst<VisualisationModule>();
+            if (visualisation != null) visualisation.OnVisualizeHideStatus(hidden);
+            if (HiddenChanged != null) HiddenChanged(this, new HiddenEventArgs(this, hidden));
+        }
 
-        public void OnOrderVisualized(UnitEventArgs.UnitOrderVisualisationEventArgs orderEventArgs) { throw new NotImplementedException(); }
+        /// <summary>
+        /// A unit senses the fields within its "sensorrange" property, at least its neighbours.
+        /// </summary>
+        public bool InSensorRange(object position)
+        {
+            Hex hex = position as Hex;
+            if (hex == null || !Placement.IsOnMap) return false;
+            return Placement.GetDistance(hex) <= Math.Max(1, (int)Properties.Get("sensorrange"));
+        }
 
-        public void Plan() { throw new NotImplementedException(); }
+        public bool IsActive()
+        {
+            ActionModule actions = Modules.FindFirst<ActionModule>();
+            return actions != null && actions.IsActive();
+        }
 
-        public void Prepare() { throw new NotImplementedException(); }
+        public bool IsAlly(int team)
+        {
+            return Manager.AreAllies(Team, team);
+        }
 
-        public void QueueUnitEffect(string effectName, Unit otherUnit) { throw new NotImplementedException(); }
+        public bool IsEnemy(Unit target)
+        {
+            return target != null && IsEnemy(target.Team);
+        }
 
-        public Properties.Aura RemoveAura(string auraName) { throw new NotImplementedException(); }
+        public bool IsEnemy(int team)
+        {
+            return Manager.AreEnemies(Team, team);
+        }
 
-        public Properties.Aura RemoveAura(Properties.Aura aura) { throw new NotImplementedException(); }
+        public bool IsFacility()
+        {
+            return Template.Category == "Buildings";
+        }
 
-        public void RemoveFromMap() { throw new NotImplementedException(); }
+        public bool IsHiddenFor(int team)
+        {
+            return IsHidden && !IsMyTeam(team) && !IsAlly(team);
+        }
 
-        public void TrackCombat(bool v) { throw new NotImplementedException(); }
+        public bool IsMyTeam(Unit unit)
+        {
+            return unit != null && unit.Team == Team;
+        }
 
-        public void TurnEnded(object player) { throw new NotImplementedException(); }
+        public bool IsMyTeam(int team)
+        {
+            return Team == team;
+        }
 
-        public void TurnStarted(object ownerPlayer, bool v) { throw new NotImplementedException(); }
+        public bool MayHideOn(Hex position)
+        {
+            return !Manager.GetUnitsOnMap().Any(each => IsEnemy(each) && each.InSensorRange(position));
+        }
 
-        public void UnHide() { throw new NotImplementedException(); }
+        public IEnumerable<Unit> UnitsSensoringMe()
+        {
+            return Manager.GetUnitsOnMap().Where(each => each != this && each.InSensorRange(Placement.Position)).ToList();
+        }
 
-        public IEnumerable<Unit> UnitsSensoringMe() { throw new NotImplementedException(); }
-        public bool IsEnemy(int team) { throw new NotImplementedException(); }
+        public void OnOrderVisualized(UnitEventArgs.UnitOrderVisualisationEventArgs orderEventArgs)
+        {
+            foreach (Module module in Modules.ToArray())
+                module.OnOrderVisualized(orderEventArgs);
+            if (OrderVisualized != null) OrderVisualized(this, orderEventArgs);
+        }
 
-        public void GetOccupationFlags(Unit unit, Hex field, ref Layers.NavLayer.FieldOccupationFlags flags) { throw new NotImplementedException(); }
+        public bool ExecuteOrder(Orders.Order o)
+        {
+            if (OrderReceived != null) OrderReceived(this, new UnitEventArgs.UnitEventArgs(this));
+            return Modules.ExecuteOrder(o);
+        }
 
-        public bool ExecuteOrder(Orders.Order o) { throw new NotImplementedException(); }
+        public void QueueUnitEffect(string effectName, Unit otherUnit)
+        {
+            if (string.IsNullOrEmpty(effectName)) return;
+            Manager.QueueUnitEffect(this, effectName, otherUnit);
+        }
+
+        public void TrackCombat(bool v)
+        {
+            ExperienceModule experience = Modules.FindFirst<ExperienceModule>();
+            if (experience != null) experience.AddCombat(v);
+            Manager.UnitFought(this);
+        }
+
+        public void TurnStarted(object ownerPlayer, bool v)
+        {
+            GalsaNia.BW.Game.Core.Game.Player player = ownerPlayer as GalsaNia.BW.Game.Core.Game.Player;
+            IsOnTurn = player != null && player.Team == Team;
+            if (IsOnTurn && !v) Resources.ApplyTurnChanges();
+            foreach (IGameProcessorListener listener in Modules.Find<IGameProcessorListener>())
+                listener.TurnStarted(player, v);
+        }
+
+        public void TurnEnded(object player)
+        {
+            GalsaNia.BW.Game.Core.Game.Player endingPlayer = player as GalsaNia.BW.Game.Core.Game.Player;
+            foreach (IGameProcessorListener listener in Modules.Find<IGameProcessorListener>())
+                listener.TurnEnded(endingPlayer);
+
+            if (endingPlayer == null || endingPlayer.Team != Team) return;
+            IsOnTurn = false;
+            // Auras with a duration run out at the end of their owner's turns.
+            foreach (var aura in _auras.Where(each => each.Duration > 0).ToList())
+            {
+                aura.Duration--;
+                if (aura.Duration == 0) RemoveAura(aura);
+            }
+        }
+
+        public void GetOccupationFlags(Unit unit, Hex field, ref Layers.NavLayer.FieldOccupationFlags flags)
+        {
+            if (unit == this) return;
+            Layers.NavLayer.FieldOccupationFlags before = flags;
+            foreach (IFieldOccupationProvider provider in Modules.Find<IFieldOccupationProvider>())
+                provider.GetOccupationFlags(unit, field, ref flags);
+            // Without a module that says otherwise, the unit blocks its field; a hidden one only for
+            // those who cannot see it.
+            if (flags == before)
+                flags |= (unit != null && IsHiddenFor(unit.Team)) ? Layers.NavLayer.FieldOccupationFlags.HIDDEN_UNIT : Layers.NavLayer.FieldOccupationFlags.BLOCKED;
+        }
+
+        public override string ToString()
+        {
+            return Name + "#" + Id + " (team " + Team + ")";
+        }
     }
 }

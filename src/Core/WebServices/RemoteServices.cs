@@ -24,8 +24,9 @@ namespace GalsaNia.BW.Game.Core.WebServices {
 		 * to start the communication with the backend */
 		public RemoteServices(Action<IEnumerator> startCoroutine) {
 			_startCoroutine = startCoroutine;
-			string bwplUrl = "https://secure.portal.example/portalapi";
-			string beta = "http://203.0.113.10/api/";
+			string server = Environment.GetEnvironmentVariable("GAME_SERVER");
+			string bwplUrl = server == null ? "https://secure.portal.example/portalapi" : server + "/portalapi";
+			string beta = server == null ? "http://203.0.113.10/api/" : server + "/api/";
 			queue = new JsonRpcMessageQueue(_startCoroutine);
 
 			PlayerService = new PlayerService(queue, beta + "userservice.php");

@@ -1,9 +1,15 @@
-using System;
+using GalsaNia.BW.Game.Core.Game;
 
 namespace GalsaNia.BW.Game.Unity.Components
 {
     public class CutsceneComponent : GameComponent
     {
-        public static void InitSettings(Core.Game.SettingsManager settings) { throw new NotImplementedException(); }
+        /// <summary>
+        /// Cutscenes play unless the player switches them off.
+        /// </summary>
+        public static void InitSettings(SettingsManager settings)
+        {
+            settings.InitBool("PlayCutscenes", "Game", true);
+        }
     }
 }

@@ -1,25 +1,90 @@
 using System;
+using GalsaNia.BW.Game.Unity.Terrain;
+using UnityEngine;
 
 namespace GalsaNia.BW.Game.Unity.Components
 {
+    /// <summary>
+    /// The game's view on the map: the camera's footprint on the ground plane (y = 0) in world and
+    /// hex coordinates.
+    /// </summary>
     public class GameViewComponent : GameComponent
     {
         public event EventHandler ViewChanged;
-        public UnityEngine.Vector3 TopLeftWorld { get; set; }
-        public UnityEngine.Vector3 TopRightWorld { get; set; }
-        public UnityEngine.Vector3 BottomRightWorld { get; set; }
-        public UnityEngine.Vector3 BottomLeftWorld { get; set; }
+        public Vector3 TopLeftWorld { get; private set; }
+        public Vector3 TopRightWorld { get; private set; }
+        public Vector3 BottomRightWorld { get; private set; }
+        public Vector3 BottomLeftWorld { get; private set; }
 
-        protected virtual void UpdateVisibleArea() { throw new NotImplementedException(); }
+        private Camera ViewCamera
+        {
+            get
+            {
+                Camera cam = camera;
+                if (cam == null) cam = Camera.main;
+                return cam;
+            }
+        }
 
-        public UnityEngine.Vector3 HexToWorld(Core.Hex hex) { throw new NotImplementedException(); }
+        /// <summary>
+        /// Stores the ground points under the four screen corners and tells the listeners.
+        /// </summary>
+        protected virtual void UpdateVisibleArea()
+        {
+            TopLeftWorld = ViewToWorld(new Vector3(0, 1));
+            TopRightWorld = ViewToWorld(new Vector3(1, 1));
+            BottomRightWorld = ViewToWorld(new Vector3(1, 0));
+            BottomLeftWorld = ViewToWorld(new Vector3(0, 0));
+            OnViewChangedInvoker(this, null);
+        }
 
-        public Pixelpracht.Geometry2D.Rectangle2D GetVisibleArea() { throw new NotImplementedException(); }
+        public Vector3 HexToWorld(Core.Hex hex)
+        {
+            return HexGrid.HexToWorldPos(hex, HexEdge);
+        }
 
-        public UnityEngine.Vector3 ViewToWorld(UnityEngine.Vector3 vector3) { throw new NotImplementedException(); }
+        /// <summary>
+        /// The hexes under the camera as it is now: the bounds of the four corner hexes, grown by
+        /// one hex so that fields cut by the screen edge count as visible.
+        /// </summary>
+        public Pixelpracht.Geometry2D.Rectangle2D GetVisibleArea()
+        {
+            Core.Hex first = HexGrid.WorldToHex(ViewToWorld(new Vector3(0, 1)), HexEdge);
+            var area = new Pixelpracht.Geometry2D.Rectangle2D(first.X, first.Y, 0, 0);
+            foreach (var corner in new[] { new Vector3(1, 1), new Vector3(1, 0), new Vector3(0, 0) })
+            {
+                Core.Hex hex = HexGrid.WorldToHex(ViewToWorld(corner), HexEdge);
+                area.Add(hex.X, hex.Y);
+            }
+            area.ApplyMargin(1, 1);
+            return area;
+        }
 
-        protected void OnViewChangedInvoker(ManualCamMovement manualCamMovement, object value) { throw new NotImplementedException(); }
+        /// <summary>
+        /// The ground point under a viewport position (0..1 on both axes, origin bottom left).
+        /// </summary>
+        public Vector3 ViewToWorld(Vector3 viewportPosition)
+        {
+            Camera cam = ViewCamera;
+            return ScreenToWorld(new Vector3(viewportPosition.x * cam.pixelWidth, viewportPosition.y * cam.pixelHeight));
+        }
 
-        protected UnityEngine.Vector3 ScreenToWorld(UnityEngine.Vector3 mouse) { throw new NotImplementedException(); }
+        protected void OnViewChangedInvoker(object sender, object value)
+        {
+            if (ViewChanged != null)
+                ViewChanged(sender, EventArgs.Empty);
+        }
+
+        /// <summary>
+        /// The ground point under a screen position in pixels.
+        /// </summary>
+        protected Vector3 ScreenToWorld(Vector3 mouse)
+        {
+            Ray ray = ViewCamera.ScreenPointToRay(mouse);
+            Plane ground = new Plane(Vector3.up, Vector3.zero);
+            float enter;
+            ground.Raycast(ray, out enter);
+            return ray.GetPoint(enter);
+        }
     }
 }

@@ -207,7 +207,7 @@ namespace GalsaNia.BW.Game.Unity.Components
             HighlightHexMeshSource meshes = new HighlightHexMeshSource();
 
             var material = new Material(OverlayMaterial);
-            material.color = new Color(set.color.Red, set.color.Green, set.color.Blue, set.color.Alpha);
+            material.color = new Color((float)set.color.Red, (float)set.color.Green, (float)set.color.Blue, (float)set.color.Alpha);
             material.renderQueue = 2700;
 
 

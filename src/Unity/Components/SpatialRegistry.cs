@@ -78,7 +78,20 @@ namespace GalsaNia.BW.Game.Unity.Components
             }
         }
 
-        public IEnumerable<T> GetEntries(Pixelpracht.Geometry2D.Rectangle2D range, int flags) { throw new NotImplementedException(); }
+        /// <summary>
+        /// The entries of the regions that overlap the range and have all the given flag bits set.
+        /// </summary>
+        public IEnumerable<T> GetEntries(Pixelpracht.Geometry2D.Rectangle2D range, int flags)
+        {
+            foreach (int id in GetRegionIDs(flags))
+            {
+                var rect = _regions[id].Rect;
+                if (rect.Left > range.Right || rect.Right < range.Left || rect.Y > range.Bottom || rect.Bottom < range.Y)
+                    continue;
+                foreach (T entry in _regions[id])
+                    yield return entry;
+            }
+        }
 
         public int GetNumRegions()
         {

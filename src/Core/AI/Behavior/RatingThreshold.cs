@@ -1,19 +1,46 @@
-using System;
+using GalsaNia.BW.Game.Core.AI.Intel;
+using GalsaNia.BW.Game.Core.Orders;
 
 namespace GalsaNia.BW.Game.Core.AI.Behavior
 {
+    /// <summary>
+    /// Lets its child act only when the child's rating reaches the threshold; below it the node's
+    /// priority is 0.
+    /// </summary>
     public class RatingThreshold : IBehaviorTreeNode
     {
-        public RatingThreshold(float threshold, IBehaviorTreeNode child) { throw new NotImplementedException(); }
+        private readonly float _threshold;
+        private readonly IBehaviorTreeNode _child;
 
-        public float Rating { get { throw new NotImplementedException(); } }
+        public RatingThreshold(float threshold, IBehaviorTreeNode child)
+        {
+            _threshold = threshold;
+            _child = child;
+        }
 
-        public int Priority { get { throw new NotImplementedException(); } }
+        public float Rating
+        {
+            get { return _child.Rating; }
+        }
 
-        public Orders.Order Act() { throw new NotImplementedException(); }
+        public int Priority
+        {
+            get { return _child.Rating >= _threshold ? _child.Priority : 0; }
+        }
 
-        public void Plan() { throw new NotImplementedException(); }
+        public Order Act()
+        {
+            return _child.Act();
+        }
 
-        public void Simulate(Intel.Forecast forecast) { throw new NotImplementedException(); }
+        public void Plan()
+        {
+            _child.Plan();
+        }
+
+        public void Simulate(Forecast forecast)
+        {
+            _child.Simulate(forecast);
+        }
     }
 }

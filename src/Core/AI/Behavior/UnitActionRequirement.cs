@@ -1,19 +1,51 @@
-using System;
+using GalsaNia.BW.Game.Core.AI.Intel;
+using GalsaNia.BW.Game.Core.Orders;
 
 namespace GalsaNia.BW.Game.Core.AI.Behavior
 {
+    /// <summary>
+    /// Lets its child act only while the unit has all the given actions left (a joker stands in for
+    /// any); checked when the node is planned.
+    /// </summary>
     public class UnitActionRequirement : IBehaviorTreeNode
     {
-        public UnitActionRequirement(UnitPerspective unitPerspective, Units.ActionType[] actionTypes, IBehaviorTreeNode child) { throw new NotImplementedException(); }
+        private readonly UnitPerspective _unit;
+        private readonly Units.ActionType[] _actionTypes;
+        private readonly IBehaviorTreeNode _child;
+        private bool _fulfilled = false;
 
-        public float Rating { get { throw new NotImplementedException(); } }
+        public UnitActionRequirement(UnitPerspective unitPerspective, Units.ActionType[] actionTypes, IBehaviorTreeNode child)
+        {
+            _unit = unitPerspective;
+            _actionTypes = actionTypes;
+            _child = child;
+        }
 
-        public int Priority { get { throw new NotImplementedException(); } }
+        public float Rating
+        {
+            get { return _child.Rating; }
+        }
 
-        public Orders.Order Act() { throw new NotImplementedException(); }
+        public int Priority
+        {
+            get { return _fulfilled ? _child.Priority : 0; }
+        }
 
-        public void Plan() { throw new NotImplementedException(); }
+        public Order Act()
+        {
+            return _child.Act();
+        }
 
-        public void Simulate(Intel.Forecast forecast) { throw new NotImplementedException(); }
+        public void Plan()
+        {
+            _fulfilled = _unit.VerifyActionsAvailable(_actionTypes);
+            if (_fulfilled)
+                _child.Plan();
+        }
+
+        public void Simulate(Forecast forecast)
+        {
+            _child.Simulate(forecast);
+        }
     }
 }

@@ -30,6 +30,14 @@ namespace GalsaNia.BW.Game.Core.AI.Intel
             _mcLookup.Clear();
         }
 
+        /// <summary>
+        /// Entry costs are in percent of one full move.
+        /// </summary>
+        public int CostOfMoving
+        {
+            get { return 100; }
+        }
+
         public bool Validate(Hex lastHex, Hex fromHex, Hex nextHex)
         {
             return true;

@@ -1,9 +1,15 @@
-using System;
+using System.Linq;
 
 namespace GalsaNia.BW.Game.Core.Units.Filter
 {
     public class LastCreated : IUnitFilter
     {
-        public bool Match(Unit unit) { throw new NotImplementedException(); }
+        /// <summary>
+        /// The last created unit is the one with the highest id.
+        /// </summary>
+        public bool Match(Unit unit)
+        {
+            return unit != null && unit.Manager.GetUnits().Max(each => each.Id) == unit.Id;
+        }
     }
 }

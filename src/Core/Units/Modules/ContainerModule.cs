@@ -103,6 +103,26 @@ namespace GalsaNia.BW.Game.Core.Units.Modules
             base.Init(moduleContainer);
             Container.RegisterCallback<UnloadUnitOrder>(ExecuteUnloadOrder);
             Container.RegisterCallback<RepairUnitOrder>(ExecuteRepairOrder);
+            Container.RegisterCallback<ProduceUnitOrder>(ExecuteProduceOrder);
+        }
+
+        /// <summary>
+        /// Builds a unit of the ordered type inside the container for its build cost in material.
+        /// The new unit is locked, so it leaves the container from the next turn on.
+        /// </summary>
+        private bool ExecuteProduceOrder(ProduceUnitOrder order)
+        {
+            UnitManager manager = Container.Unit.Manager;
+            if (!manager.UnitTemplates.Contains(order.UnitType) || _loadedUnits.Count >= _capacity) return false;
+            UnitTemplate template = manager.UnitTemplates.GetEntry(order.UnitType);
+            if (!new TagCollection(template.Tags).AreMatching(_includeTags, _excludeTags)) return false;
+
+            Units.Resources.ResourceCostCollection cost = new Units.Resources.ResourceCostCollection();
+            cost.AddCost("material", template.BuildInfo.Cost);
+            if (!cost.Pay(Container.Unit.Resources)) return false;
+
+            LoadUnit(manager.Create(template, Container.Unit.Team), true);
+            return true;
         }
 
         /// <summary>

@@ -1,19 +1,102 @@
 using System;
+using GalsaNia.BW.Game.Core.Game;
+using GalsaNia.BW.Game.Core.Orders;
+using GalsaNia.BW.Game.Core.Resources;
+using GalsaNia.BW.Game.Core.Units.Modules.Interfaces;
 
 namespace GalsaNia.BW.Game.Core.Units.Modules
 {
-    public class HealthModule : Module
+    /// <summary>
+    /// Hit points of a unit; at 0 the unit dies. Health is the share of the maximum left.
+    /// </summary>
+    public class HealthModule : Module, IGameProcessorListener, IGamestateListener
     {
-        public float Health { get; set; }
+        public HealthModule(int maxHitpoints)
+        {
+            MaxHitpoints = maxHitpoints;
+            Hitpoints = maxHitpoints;
+        }
+
+        public float Health
+        {
+            get { return MaxHitpoints > 0 ? (float)Hitpoints / MaxHitpoints : 0f; }
+        }
         public int MaxHitpoints { get; set; }
         public int Hitpoints { get; set; }
         public event EventHandler<UnitEventArgs.PreviewAttackResultOrder> PreviewAttack;
         public event EventHandler<UnitEventArgs.HealTakenEventArgs> HealTaken;
 
-        public void ApplyDamage(Unit attacker, int damage) { throw new NotImplementedException(); }
+        public override void Init(IModuleContainer moduleContainer)
+        {
+            base.Init(moduleContainer);
+            Container.RegisterCallback<UnitEffectOrder>(ExecuteUnitEffectOrder);
+        }
 
-        public void ApplyHeal(object v) { throw new NotImplementedException(); }
+        public void ApplyDamage(Unit attacker, int damage)
+        {
+            if (Hitpoints <= 0) return;
+            Hitpoints = Math.Max(0, Hitpoints - damage);
+            if (Hitpoints == 0) Container.Unit.Die(attacker);
+        }
 
-        public void Destroy(object unit) { throw new NotImplementedException(); }
+        /// <summary>
+        /// Rounds the amount up and heals no further than the maximum.
+        /// </summary>
+        public void ApplyHeal(object v)
+        {
+            if (Hitpoints <= 0) return;
+            int amount = (int)Math.Ceiling(Convert.ToSingle(v));
+            int before = Hitpoints;
+            Hitpoints = Math.Min(MaxHitpoints, Hitpoints + Math.Max(0, amount));
+            if (Hitpoints > before && HealTaken != null)
+                HealTaken(this, new UnitEventArgs.HealTakenEventArgs(Container.Unit, Hitpoints - before));
+        }
+
+        public void Destroy(object unit)
+        {
+            if (Hitpoints <= 0) return;
+            Hitpoints = 0;
+            Container.Unit.Die(unit as IDamageSource);
+        }
+
+        /// <summary>
+        /// "destruction" kills the unit (it leaves its wreck), "remove" takes it off the game.
+        /// </summary>
+        private bool ExecuteUnitEffectOrder(UnitEffectOrder order)
+        {
+            if (order.Effect == "destruction")
+            {
+                Destroy(Container.Unit);
+                return true;
+            }
+            if (order.Effect == "remove")
+            {
+                Container.Unit.Manager.Remove(Container.Unit);
+                return true;
+            }
+            return false;
+        }
+
+        public void TurnStarted(Player player, bool isRestart)
+        {
+            if (isRestart || player == null || player.Team != Container.Unit.Team) return;
+            float selfheal = Container.Unit.Properties.Get("selfheal");
+            if (selfheal > 0) ApplyHeal(selfheal * MaxHitpoints);
+        }
+
+        public void TurnEnded(Player player)
+        {
+        }
+
+        public void LoadGameState(IGraphSerializer unitNode)
+        {
+            IGraphSerializer health = unitNode.GetChildNode("health");
+            if (health != null) Hitpoints = health.GetAttribute<int>("hitpoints", MaxHitpoints);
+        }
+
+        public void SaveGameState(IGraphSerializer unitNode)
+        {
+            if (Hitpoints != MaxHitpoints) unitNode.CreateChildNode("health").SetAttribute("hitpoints", (object)Hitpoints);
+        }
     }
 }

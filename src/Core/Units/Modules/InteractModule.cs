@@ -32,8 +32,6 @@ namespace GalsaNia.BW.Game.Core.Units.Modules
             get { return _defenderHealth; }
             set { _defenderHealth = value; }
         }
-
-        public T Find<T>(string id) where T : class { throw new NotImplementedException(); }
     }
 
     /// <summary>

@@ -27,5 +27,10 @@ namespace GalsaNia.BW.Game.Core.Units.Properties
         {
             _values[propertyName] = value;
         }
+
+        internal void Clear()
+        {
+            _values.Clear();
+        }
     }
 }

@@ -6,6 +6,8 @@ namespace GalsaNia.BW.Game.Core.Units.UnitEventArgs
         {
             Unit = sourceUnit;
             AttackResult = result;
+            TargetUnit = result.Defender;
+            Tool = result.Weapon;
         }
 
         public GalsaNia.BW.Game.Core.Units.AttackResult AttackResult { get; set; }

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 
 namespace GalsaNia.BW.Game.Core.Units.Upgrades
@@ -20,8 +19,14 @@ namespace GalsaNia.BW.Game.Core.Units.Upgrades
             _upgrades.Add(upgradeScemeEntry);
         }
 
-        public UpgradeScemeEntry Get(string prerequisite) { throw new NotImplementedException(); }
+        public UpgradeScemeEntry Get(string prerequisite)
+        {
+            return _upgrades.Find(each => each.Name == prerequisite);
+        }
 
-        public string GetKey(UpgradeScemeEntry upgrade) { throw new NotImplementedException(); }
+        public string GetKey(UpgradeScemeEntry upgrade)
+        {
+            return upgrade.Name;
+        }
     }
 }

@@ -1,6 +1,9 @@
+using GalsaNia.BW.Game.Core.League;
+
 namespace GalsaNia.BW.Game.Core.WebServices.DataTransfer
 {
     public class GetLeaguesResponse
     {
+        public OnlineLeague[] leagues { get; set; }
     }
 }

@@ -1,26 +1,39 @@
-using System;
+using GalsaNia.BW.Game.Core.Orders;
 
 namespace GalsaNia.BW.Game.Core.AI.Behavior.Activities
 {
+    /// <summary>
+    /// A leaf of a unit's behaviour tree: Plan works out what the unit would do, Priority above 0
+    /// says it can, Rating how good it is, and Act gives the order for it.
+    /// </summary>
     public abstract class UnitActivity : IBehaviorTreeNode
     {
-        protected UnitActivity(UnitPerspective p) { throw new NotImplementedException(); }
-
+        /// <summary>
+        /// The priority an activity reports while it can act; inside an InSequence selector only
+        /// "above 0" counts, inside InParallel the higher one wins.
+        /// </summary>
         public enum Priorities {
-            Takeover,
-            RetreatToSafety,
-            MoveToAttack,
-            SupportAttack
+            Takeover = 3,
+            RetreatToSafety = 1,
+            MoveToAttack = 2,
+            SupportAttack = 2
         }
+
+        protected UnitActivity(UnitPerspective p)
+        {
+            Actor = p;
+        }
+
+        public UnitPerspective Actor { get; private set; }
 
         public virtual void Plan() { }
 
-        public virtual Orders.Order Act() { throw new NotImplementedException(); }
+        public abstract Order Act();
 
-        public virtual int Priority { get; set; }
-        public virtual float Rating { get; set; }
-        public GalsaNia.BW.Game.Core.AI.UnitPerspective Actor { get; set; }
-        protected UnitActivity() { }
+        public abstract int Priority { get; }
+
+        public abstract float Rating { get; }
+
         public virtual void Simulate(Intel.Forecast forecast) { }
     }
 }

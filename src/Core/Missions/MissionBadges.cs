@@ -1,8 +1,0 @@
-namespace GalsaNia.BW.Game.Core.Missions
-{
-    public class MissionBadges
-    {
-        public int MaxRounds { get; set; }
-        public int MaxUnitsLost { get; set; }
-    }
-}

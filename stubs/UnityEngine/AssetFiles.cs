@@ -1,0 +1,165 @@
+// Stand-in for the Unity engine API (only what the game calls); draws and sounds nothing.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Reflection;
+
+namespace UnityEngine
+{
+    // The engine's own assets in dataPath/Resources besides text, in a plain text form of the
+    // stand-in (the art is missing, so these are blank placeholders that carry the game's values):
+    //
+    // X.asset, a ScriptableObject: a line "type: Full.Type.Name", then "Member: value" lines for its
+    // public fields and properties. Values: numbers, true/false, text, enum names, "r,g,b,a" (0..1)
+    // for a Color, "x,y" / "x,y,z" for vectors, a shader name for a Material, a Resources path for
+    // a GameObject (a prefab).
+    //
+    // X.prefab, a GameObject: one object a line, indented two spaces a level under its parent:
+    // its name, then "tag=T" and the type names of its components, e.g. "model tag=Unit Animation".
+    //
+    // Both load once and are assets, not scene objects: Instantiate makes the scene copy.
+    internal static class AssetFiles
+    {
+        private static readonly Dictionary<string, Object> Cache = new Dictionary<string, Object>();
+
+        internal static readonly string[] Extensions = { ".asset", ".prefab" };
+
+        internal static Object Load(string basePath)
+        {
+            lock (Cache)
+            {
+                foreach (string ext in Extensions)
+                {
+                    string file = Path.GetFullPath(basePath + ext);
+                    if (!File.Exists(file)) continue;
+                    if (!Cache.TryGetValue(file, out Object asset))
+                    {
+                        asset = ext == ".asset" ? LoadScriptableObject(file) : LoadPrefab(file);
+                        Cache[file] = asset;
+                    }
+                    return asset;
+                }
+                return null;
+            }
+        }
+
+        private static ScriptableObject LoadScriptableObject(string file)
+        {
+            string[] lines = File.ReadAllLines(file);
+            ScriptableObject asset = null;
+            foreach (string raw in lines)
+            {
+                string line = raw.Trim();
+                if (line.Length == 0 || line.StartsWith("#")) continue;
+                int colon = line.IndexOf(':');
+                if (colon < 0) throw new FormatException(file + ": not a \"Member: value\" line: " + line);
+                string key = line.Substring(0, colon).Trim();
+                string value = line.Substring(colon + 1).Trim();
+                if (asset == null)
+                {
+                    if (key != "type") throw new FormatException(file + ": the first line must name the type");
+                    Type type = FindType(value, typeof(ScriptableObject));
+                    asset = (ScriptableObject)Activator.CreateInstance(type, true);
+                    asset.name = Path.GetFileNameWithoutExtension(file);
+                    continue;
+                }
+                SetMember(asset, key, value, file);
+            }
+            if (asset == null) throw new FormatException(file + ": empty asset");
+            Engine.CallMessage(asset, "Awake");
+            Engine.CallMessage(asset, "OnEnable");
+            return asset;
+        }
+
+        private static void SetMember(object target, string name, string value, string file)
+        {
+            Type type = target.GetType();
+            const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+            FieldInfo field = type.GetField(name, flags);
+            if (field != null)
+            {
+                field.SetValue(target, Parse(field.FieldType, value));
+                return;
+            }
+            PropertyInfo property = type.GetProperty(name, flags);
+            if (property == null || !property.CanWrite) throw new FormatException(file + ": " + type.Name + " has no member " + name);
+            property.SetValue(target, Parse(property.PropertyType, value));
+        }
+
+        private static object Parse(Type type, string value)
+        {
+            CultureInfo c = CultureInfo.InvariantCulture;
+            if (type == typeof(string)) return value;
+            if (type.IsEnum) return Enum.Parse(type, value);
+            if (type == typeof(Color))
+            {
+                float[] v = Floats(value, 4);
+                return new Color(v[0], v[1], v[2], v[3]);
+            }
+            if (type == typeof(Vector2))
+            {
+                float[] v = Floats(value, 2);
+                return new Vector2(v[0], v[1]);
+            }
+            if (type == typeof(Vector3))
+            {
+                float[] v = Floats(value, 3);
+                return new Vector3(v[0], v[1], v[2]);
+            }
+            if (type == typeof(Material)) return new Material(Shader.Find(value)) { name = value };
+            if (type == typeof(GameObject)) return Resources.Load(value) as GameObject;
+            return Convert.ChangeType(value, type, c);
+        }
+
+        private static float[] Floats(string value, int count)
+        {
+            string[] parts = value.Split(',');
+            if (parts.Length != count) throw new FormatException("\"" + value + "\" needs " + count + " numbers");
+            float[] result = new float[count];
+            for (int i = 0; i < count; i++) result[i] = float.Parse(parts[i].Trim(), CultureInfo.InvariantCulture);
+            return result;
+        }
+
+        private static GameObject LoadPrefab(string file)
+        {
+            var parents = new List<GameObject>();
+            GameObject root = null;
+            foreach (string raw in File.ReadAllLines(file))
+            {
+                if (raw.Trim().Length == 0 || raw.Trim().StartsWith("#")) continue;
+                int depth = (raw.Length - raw.TrimStart(' ').Length) / 2;
+                string[] tokens = raw.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                if (depth > parents.Count || (root != null && depth == 0)) throw new FormatException(file + ": bad indentation: " + raw);
+                GameObject go = new GameObject(tokens[0]);
+                if (depth > 0) go.transform.parent = parents[depth - 1].transform;
+                else root = go;
+                for (int i = 1; i < tokens.Length; i++)
+                {
+                    if (tokens[i].StartsWith("tag=")) go.tag = tokens[i].Substring(4);
+                    else go.AddComponentInternal(FindType(tokens[i], typeof(Component)));
+                }
+                parents.RemoveRange(depth, parents.Count - depth);
+                parents.Add(go);
+            }
+            if (root == null) throw new FormatException(file + ": empty prefab");
+            Engine.Unregister(root);
+            return root;
+        }
+
+        private static Type FindType(string name, Type baseType)
+        {
+            foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                Type[] types;
+                try { types = assembly.GetTypes(); }
+                catch (ReflectionTypeLoadException e) { types = e.Types; }
+                foreach (Type t in types)
+                {
+                    if (t != null && (t.FullName == name || t.Name == name) && baseType.IsAssignableFrom(t)) return t;
+                }
+            }
+            throw new FormatException("No " + baseType.Name + " type named " + name);
+        }
+    }
+}

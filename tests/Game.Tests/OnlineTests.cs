@@ -1,0 +1,304 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Runtime.CompilerServices;
+using System.Threading;
+using GalsaNia.BW.Game.Core;
+using GalsaNia.BW.Game.Core.Achievements;
+using GalsaNia.BW.Game.Core.Maps;
+using GalsaNia.BW.Game.Core.Multiplayer;
+using GalsaNia.BW.Game.Core.Profiles;
+using GalsaNia.BW.Game.Core.WebServices;
+using GalsaNia.BW.Game.Unity.Resources;
+using GalsaNia.BW.Game.Core.Model;
+using GalsaNia.BW.Game.Core.Resources;
+using GalsaNia.BW.Game.Core.Utils;
+using GalsaNia.BW.Game.Core.WebServices.DataTransfer;
+using Xunit;
+
+namespace GalsaNia.BW.Game.Tests
+{
+    /// <summary>
+    /// Runs stubs/GameServer on a free loopback port for the tests of one class, and stops it.
+    /// </summary>
+    public class GameServerFixture : IDisposable
+    {
+        private readonly Process _server;
+
+        public int Port { get; private set; }
+
+        public GameServerFixture()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            Port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            var start = new ProcessStartInfo("dotnet")
+            {
+                RedirectStandardOutput = true,
+                UseShellExecute = false
+            };
+            start.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "GameServer.dll"));
+            start.ArgumentList.Add("--port");
+            start.ArgumentList.Add(Port.ToString());
+            start.ArgumentList.Add("--version");
+            start.ArgumentList.Add("test-1");
+            _server = Process.Start(start);
+            Assert.Contains("listening", _server.StandardOutput.ReadLine());
+        }
+
+        /// <summary>
+        /// The online part of the application, joined as GameApplication's constructor joins it.
+        /// One client per host name: the client keeps one cookie set for the whole process, so a
+        /// second user in the same process talks to the server under another host name.
+        /// </summary>
+        public GameApplication NewApp(string host = "127.0.0.1")
+        {
+            lock (typeof(GameApplication))
+            {
+                Environment.SetEnvironmentVariable("GAME_SERVER", "http://" + host + ":" + Port);
+                GameApplication.Version = "test-1";
+                var app = (GameApplication)RuntimeHelpers.GetUninitializedObject(typeof(GameApplication));
+                GameApplication.Instance = app;
+                app.Web = new RemoteServices(routine => { });
+                app.Resources = new FileResourceManager(new WWWResourceManager());
+                app.MapRepository = new MapRepository(app.Resources, app.Web.MapService);
+                app.Profiles = new ProfileManager(app.Resources);
+                app.Community = new CommunityManager();
+                app.Multiplayer = new MultiplayerGameManager(app);
+                app.Achievements = new AchievementManager();
+                return app;
+            }
+        }
+
+        public RemoteServices NewWeb(string host)
+        {
+            lock (typeof(GameApplication))
+            {
+                Environment.SetEnvironmentVariable("GAME_SERVER", "http://" + host + ":" + Port);
+                return new RemoteServices(routine => { });
+            }
+        }
+
+        public static void Pump(Func<bool> done, params GameApplication[] apps)
+        {
+            Pump(done, apps.Select(app => app.Web).ToArray());
+        }
+
+        public static void Pump(Func<bool> done, params RemoteServices[] webs)
+        {
+            var clock = Stopwatch.StartNew();
+            while (!done())
+            {
+                Assert.True(clock.Elapsed < TimeSpan.FromSeconds(15), "timed out");
+                foreach (var web in webs)
+                    web.Update();
+                Thread.Sleep(10);
+            }
+        }
+
+        /// <summary>
+        /// Signs in with the plain login call, which leaves the local profile alone.
+        /// </summary>
+        public static void SignIn(GameApplication app, string email)
+        {
+            app.Web.PlayerService.Login(email, "secret", GameApplication.Version);
+            Pump(() => app.Multiplayer.CurrentUser != null, app);
+        }
+
+        public void Dispose()
+        {
+            _server.Kill();
+            _server.WaitForExit();
+        }
+    }
+
+    [Collection("online")]
+    public class OnlineTests : IClassFixture<GameServerFixture>
+    {
+        private readonly GameServerFixture _server;
+
+        public OnlineTests(GameServerFixture server)
+        {
+            _server = server;
+        }
+
+        private static T Await<T>(GalsaNia.BW.Game.Core.Network.AsyncCall<T> call, Action send, GameApplication app)
+        {
+            return Await(call, send, app.Web);
+        }
+
+        private static T Await<T>(GalsaNia.BW.Game.Core.Network.AsyncCall<T> call, Action send, RemoteServices web)
+        {
+            T result = default(T);
+            bool done = false;
+            GalsaNia.BW.Game.Core.Network.AsyncCall<T>.AsyncCallComplete handler = r => { result = r; done = true; };
+            call.onComplete += handler;
+            send();
+            GameServerFixture.Pump(() => done, web);
+            call.onComplete -= handler;
+            return result;
+        }
+
+        [Fact]
+        public void SignInByPortalTokenThenLoginByTokenThenProfile()
+        {
+            var web = _server.NewWeb("127.0.0.1");
+
+            var token = Await(web.PortalService.getAccessToken, () => web.PortalService.GetAccessToken("carol@example.test", "pw"), web);
+            var user = Await(web.PlayerService.loginByToken, () => web.PlayerService.LoginByToken("carol@example.test", token.access_token, "test-1"), web);
+            var profile = Await(web.PlayerService.getProfile, () => web.PlayerService.GetProfile(user.userId), web);
+
+            Assert.True(token.success);
+            Assert.False(token.bwk_owner);
+            Assert.Equal("carol", user.name);
+            Assert.Equal(user.userId, profile.user.userId);
+        }
+
+        [Fact]
+        public void RefusedSignInRaisesLoginFailed()
+        {
+            var first = _server.NewWeb("127.0.0.1");
+            Await(first.PlayerService.login, () => first.PlayerService.Login("ivan@example.test", "right", "test-1"), first);
+            var app = _server.NewApp();
+            app.Profiles.CurrentProfile = new PlayerProfile();
+            int code = 0;
+            app.Multiplayer.LoginFailed += (s, e) => code = e.ErrorCode;
+
+            app.Multiplayer.Login("ivan@example.test", "wrong");
+            GameServerFixture.Pump(() => code != 0, app);
+
+            Assert.Equal(100, code);
+            Assert.Null(app.Multiplayer.CurrentUser);
+        }
+
+        [Fact]
+        public void ServerErrorReachesTheClientsErrorHandler()
+        {
+            var app = _server.NewApp();
+            GameServerFixture.SignIn(app, "dave@example.test");
+            var logged = new List<string>();
+            LogEventHandler log = (s, e) => { if (e.level == LogLevel.Error) lock (logged) logged.Add(e.message); };
+            Logger.LoggingMessage += log;
+            try
+            {
+                app.Multiplayer.EnterGame(987654);
+                GameServerFixture.Pump(() => { lock (logged) return logged.Any(m => m.Contains("no game 987654")); }, app);
+            }
+            finally
+            {
+                Logger.LoggingMessage -= log;
+            }
+            Assert.False(app.Multiplayer.IsOnlineGameRunning);
+        }
+
+        [Fact]
+        public void OnlineGameCarriesOrdersFromOnePlayerToTheOther()
+        {
+            var alice = _server.NewWeb("127.0.0.1");
+            var bob = _server.NewWeb("localhost");
+            Await(alice.PlayerService.login, () => alice.PlayerService.Login("alice.game@example.test", "pw", "test-1"), alice);
+            Await(bob.PlayerService.login, () => bob.PlayerService.Login("bob.game@example.test", "pw", "test-1"), bob);
+            var players = new[]
+            {
+                new OnlineGamePlayer { team = 1, color = "#ff0000" },
+                new OnlineGamePlayer { team = 2, color = "#0000ff" }
+            };
+            string mapData = ResourceManager.PackBase64(ResourceManager.CreateSerializer("battleworldsmap"));
+
+            int gameId = Await(alice.GameService.createOpenGame, () => alice.GameService.CreateOpenGame("duel", Guid.NewGuid(), mapData, players, 24, false), alice).id;
+            Await(bob.GameService.joinGame, () => bob.GameService.JoinGame(gameId, 2), bob);
+            var entered = Await(alice.GameService.enterGame, () => alice.GameService.EnterGame(gameId), alice);
+            Await(bob.GameService.enterGame, () => bob.GameService.EnterGame(gameId), bob);
+            var order = new OnlineGameOrder { orderId = 1, orderData = "<order type=\"move\" />" };
+            Await(alice.GameService.logOrders, () => alice.GameService.LogOrders(1, false, 0, new[] { order }), alice);
+            var open = Await(bob.GameService.getOrders, () => bob.GameService.GetOrders(1), bob);
+            Await(alice.GameService.logOrders, () => alice.GameService.LogOrders(1, true, 0, new OnlineGameOrder[0]), alice);
+            var turns = Await(bob.GameService.getTurns, () => bob.GameService.GetTurns(0), bob);
+            Await(bob.GameService.endGame, () => bob.GameService.EndGame(gameId, entered.players[1].playerId), bob);
+            var games = Await(alice.GameService.getGames, () => alice.GameService.GetGames(), alice);
+
+            Assert.Equal("running", entered.game.state);
+            Assert.Equal(mapData, entered.mapData);
+            Assert.Equal(new[] { "alice_game", "bob_game" }, entered.players.Select(p => p.name));
+            Assert.Equal(order.orderData, open.orders.Single().orderData);
+            Assert.Equal("<orders><order type=\"move\" /></orders>", turns.turns.Single().turnData);
+            Assert.True(turns.pollCooldown >= 3);
+            Assert.Equal("ended", games.myGames.Single().state);
+        }
+
+        [Fact]
+        public void MapUploadListRateDownloadDelete()
+        {
+            var app = _server.NewApp();
+            GameServerFixture.SignIn(app, "erin@example.test");
+            var maps = app.Web.MapService;
+            var data = ResourceManager.CreateSerializer("battleworldsmap");
+            data.CreateChildNode("grounds").Text = "1|1|1";
+            var demo = new OnlineMapDescriptor { name = "Demo map", tags = new List<string> { "Demo" }, mapType = OnlineMapType.Multiplayer, uid = Guid.NewGuid().ToByteArray() };
+            var trains = new OnlineMapDescriptor { name = "Train map", tags = new List<string> { "Demo", "Trains" }, mapType = OnlineMapType.Multiplayer, uid = Guid.NewGuid().ToByteArray() };
+            var plain = new OnlineMapDescriptor { name = "Full map", tags = new List<string>(), mapType = OnlineMapType.Multiplayer, uid = Guid.NewGuid().ToByteArray() };
+            foreach (var map in new[] { demo, trains, plain })
+                Await(maps.updateMap, () => maps.UpdateMap(map, data), app);
+            var listed = new List<MapDescriptor>();
+            app.MapRepository.OnMapsRefreshed += (s, e) => { if (e.Classification == MapClassification.Custom) listed.AddRange(e.Maps); };
+
+            app.MapRepository.RefreshCustomMapRepository();
+            GameServerFixture.Pump(() => listed.Count > 0, app);
+            Assert.Equal(new[] { "Demo map" }, listed.Select(m => m.DisplayName));
+
+            int id = Await(maps.getMapDescriptors, () => maps.GetMapDescriptors(), app).descriptors.Single(d => d.name == "Demo map").id;
+            var downloaded = Await(maps.getMapData, () => maps.GetMapData(id), app);
+            Assert.Equal("1|1|1", ResourceManager.UnpackBase64(downloaded.data, "battleworldsmap").GetChildNode("grounds", 0).Text);
+            Await(maps.submitMapRating, () => maps.SubmitMapRating(id, "nice", 4, 1), app);
+            var ratings = Await(maps.getMapRatings, () => maps.GetMapRatings(id), app);
+            Assert.Equal(4, ratings.ratings.Single().rating);
+            Await(maps.deleteMap, () => maps.DeleteMap(id), app);
+            Assert.DoesNotContain(Await(maps.getMapDescriptors, () => maps.GetMapDescriptors(), app).descriptors, d => d.id == id);
+        }
+
+        [Fact]
+        public void LeagueCreateJoinDetailsLeave()
+        {
+            var frank = _server.NewApp("127.0.0.1");
+            var gina = _server.NewApp("localhost");
+            GameServerFixture.SignIn(frank, "frank@example.test");
+            GameServerFixture.SignIn(gina, "gina@example.test");
+            var leagues = frank.Web.LeagueService;
+            var hers = gina.Web.LeagueService;
+
+            int id = Await(leagues.createLeague, () => leagues.CreateLeague("Weekend", "flag", "pw"), frank).league_id;
+            Assert.False(Await(hers.joinLeague, () => hers.JoinLeague(gina.Multiplayer.CurrentUser.userId, id, "wrong"), gina).result);
+            Assert.True(Await(hers.joinLeague, () => hers.JoinLeague(gina.Multiplayer.CurrentUser.userId, id, "pw"), gina).result);
+            var details = Await(leagues.getLeagueDetails, () => leagues.GetLeagueDetails(id), frank);
+            Assert.Equal(new[] { "frank", "gina" }, details.member.Select(m => m.user.name));
+            Await(hers.leaveLeague, () => hers.LeaveLeague(gina.Multiplayer.CurrentUser.userId, id), gina);
+            var mine = Await(hers.getMyLeagues, () => hers.GetMyLeagues(gina.Multiplayer.CurrentUser.userId), gina);
+            Assert.Empty(mine.myLeagues);
+            Assert.Equal(1, Await(leagues.getLeagues, () => leagues.GetLeagues(), frank).leagues.Single(l => l.id == id).playerCount);
+        }
+
+        [Fact]
+        public void AchievementsAndStatsAreKeptPerUser()
+        {
+            var app = _server.NewApp();
+            GameServerFixture.SignIn(app, "hank@example.test");
+            var achievements = app.Achievements;
+            var service = app.Web.AchievementService;
+
+            Assert.True(Await(service.setAchievement, () => achievements.SetAchievement(15), app).result);
+            Await(service.increaseStat, () => achievements.IncreaseStat(36), app);
+            Await(service.increaseStat, () => achievements.IncreaseStat(36), app);
+            Assert.False(Await(service.setAchievement, () => achievements.SetAchievement(15), app).result);
+            achievements.init(app.Multiplayer.CurrentUser.userId);
+            GameServerFixture.Pump(() => achievements.userAchievements.ContainsKey(15) && achievements.userStats.ContainsKey(36), app);
+
+            Assert.Equal(2, achievements.userStats[36].value);
+            Assert.Single(achievements.userAchievements);
+        }
+    }
+}
