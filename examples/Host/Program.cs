@@ -16,7 +16,7 @@ using GalsaNia.BW.Game.Core.Units.Modules;
 using GalsaNia.BW.Game.Unity.Components;
 using UnityEngine;
 
-public static class Program
+public static partial class Program
 {
     private static GameApplication _app;
     private static Dictionary<string, string> _args;
@@ -43,8 +43,20 @@ public static class Program
         if (_args.ContainsKey("profile")) Profile(_args["profile"]);
         if (_args.ContainsKey("list-maps")) ListMaps();
         if (_args.ContainsKey("campaign")) Campaign();
+        if (_args.ContainsKey("notifications")) Notifications();
+        if (_args.ContainsKey("log-triggers")) LogTriggers();
         if (_args.ContainsKey("map")) PlayMap(FindMap(_args["map"]), 0, 0);
+        if (_args.ContainsKey("dump-view")) DumpView();
+        if (_args.ContainsKey("saves")) ListSaves();
         if (_args.ContainsKey("load")) LoadGame(_args["load"]);
+        if (_args.ContainsKey("online")) Online(_args["online"]);
+        if (_args.ContainsKey("abilities")) Abilities();
+        if (_args.ContainsKey("restart")) Restart();
+        if (_args.ContainsKey("random")) RandomMap(FindMap(Arg("random", "Demo")));
+        if (_args.ContainsKey("map-data")) MapDataByGuid(_args["map-data"]);
+        if (_args.ContainsKey("help-entries")) HelpEntries();
+        if (_args.ContainsKey("highscores")) HighScores();
+        if (_args.ContainsKey("translate")) Translate(_args["translate"]);
 
         Frames(int.Parse(Arg("frames", "60")));
         Console.WriteLine("Stopped after frame " + Time.frameCount);
@@ -151,6 +163,12 @@ public static class Program
     {
         if (map == null)
             return;
+        StartMap(map, campaignId, campaignNodeId);
+        PlayTurns(int.Parse(Arg("turns", "3")));
+    }
+
+    private static void StartMap(MapDescriptor map, int campaignId, int campaignNodeId)
+    {
         MapData data = null;
         _app.MapRepository.GetMapDataByGuid(map.Uid, loaded => data = loaded);
         while (data == null)
@@ -160,7 +178,6 @@ public static class Program
         BuildScene();
         WaitForLoading();
         Console.WriteLine("Started " + _app.I18n.Translate(map.DisplayName) + ": " + _app.Game.Units.GetUnits().Count() + " units");
-        PlayTurns(int.Parse(Arg("turns", "3")));
     }
 
     // The game scene's objects, as the engine loads them after a start: the components register
@@ -191,7 +208,8 @@ public static class Program
         units.UnitHUDPrefab = hud;
         units.HUDParent = new GameObject("HUDs").transform;
         units.CorpseNode = new GameObject("Corpses").transform;
-        Add<MapObjectManagerComponent>("MapObjects");
+        Add<MapObjectManagerComponent>("MapObjects").DummyPrefab = new GameObject("Dummy");
+        BuildSceneView(cameraObject.GetComponent<Camera>());
     }
 
     private static void WaitForLoading()
@@ -212,22 +230,6 @@ public static class Program
         return new Material(Shader.Find(shader));
     }
 
-    private static void LoadGame(string name)
-    {
-        var save = _app.SaveGameManager.GetSavegames().FirstOrDefault(each => each.Name == name);
-        if (save == null)
-        {
-            Console.WriteLine("No save named " + name);
-            return;
-        }
-        _app.StateHandler.LoadGame(save.GameState, save.CampaignId, save.CampaignNodeId, save.MapGuid);
-        BuildScene();
-        WaitForLoading();
-        Console.WriteLine("Loaded " + name + ": round " + _app.Game.Processor.CurrentRound + ", team "
-            + _app.Game.Processor.CurrentPlayer.Team + " on turn, state hash " + _app.Game.GetStateHash());
-        PlayTurns(int.Parse(Arg("turns", "1")));
-    }
-
     // Plays until the human player has ended the given number of turns or the game ends.
     private static void PlayTurns(int turns)
     {
@@ -241,8 +243,11 @@ public static class Program
                 || _app.Game.Units.AnyUnitsBusy)
                 continue;
             Console.WriteLine("Round " + processor.CurrentRound + ", team " + player.Team + " plays");
+            if (played == 0) MoveOutOfReach(_app.Game.Units.GetUnitsOfTeam(player.Team).First(each => each.Placement.IsOnMap));
             foreach (Unit unit in _app.Game.Units.GetUnitsOfTeam(player.Team).Where(each => each.Placement.IsOnMap).ToList())
-                PlayUnit(unit);
+                if (_app.StateHandler.CurrentState == "Game") PlayUnit(unit);
+            // A mission that ended during the turn has left the game: no turn to end.
+            if (_app.StateHandler.CurrentState != "Game") break;
             played++;
             if (played == turns && _args.ContainsKey("save"))
                 Save(Arg("save", "host"));
@@ -298,12 +303,5 @@ public static class Program
     {
         _app.Input.injectMouseOverHex(hex);
         _app.Input.injectMouseUp(InputManager.MouseFunction.SELECT | InputManager.MouseFunction.INTERACT);
-    }
-
-    private static void Save(string name)
-    {
-        var descriptor = _app.SaveGameManager.CreateSavegame(name);
-        Console.WriteLine("Saved " + name + " to " + descriptor.Filename + ": round " + _app.Game.Processor.CurrentRound
-            + ", state hash " + _app.Game.GetStateHash());
     }
 }

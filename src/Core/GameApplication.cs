@@ -49,6 +49,7 @@ namespace GalsaNia.BW.Game.Core
             News = new GalsaNia.BW.Game.Core.News.NewsManager();
             HighScoreManager = new GalsaNia.BW.Game.Core.Maps.HighScoreManager(this);
             Multiplayer = new GalsaNia.BW.Game.Core.Multiplayer.MultiplayerGameManager(this);
+            Chat = new GalsaNia.BW.Game.Core.Chat.ChatConnection(this);
             Achievements = new GalsaNia.BW.Game.Core.Achievements.AchievementManager();
             Notification = new GalsaNia.BW.Game.Core.Notifications.NotificationManager(this);
         }
@@ -62,6 +63,7 @@ namespace GalsaNia.BW.Game.Core
         public GalsaNia.BW.Game.Core.Maps.CampaignManager CampaignManager { get; set; }
         public GalsaNia.BW.Game.Core.WebServices.RemoteServices Web { get; set; }
         public GalsaNia.BW.Game.Core.Multiplayer.MultiplayerGameManager Multiplayer { get; set; }
+        public GalsaNia.BW.Game.Core.Chat.ChatConnection Chat { get; set; }
         public GalsaNia.BW.Game.Core.Components.ComponentRegistry Components { get; set; }
         public Translator I18n { get; set; }
         public IApplicationStateHandler StateHandler { get; set; }

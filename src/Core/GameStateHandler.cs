@@ -48,6 +48,9 @@ namespace GalsaNia.BW.Game.Core
         {
             _app = app;
             _app.Game.Mission.MissionEnded += Mission_MissionEnded;
+            // Achievements unlock from the events of the games this handler runs; its handlers
+            // keep it alive.
+            new GalsaNia.BW.Game.Core.Achievements.AchievementUnlockManager(_app.Achievements, _app);
         }
 
         public void LeaveCustomScene()
@@ -139,10 +142,12 @@ namespace GalsaNia.BW.Game.Core
             if (pending > 0)
                 return;
             var processor = _app.Game.Processor;
-            if (_startedPlayers != null)
+            // A save's players are read from its processor before its units load, as a start's are.
+            var players = (IEnumerable<Player>)_startedPlayers ?? GameProcessor.LoadPlayers(_startedState.GetChildNode("state/processor"));
+            if (players != null)
             {
                 processor.ClearPlayers();
-                foreach (Player player in _startedPlayers)
+                foreach (Player player in players)
                     processor.AddPlayer(player);
             }
             _app.Game.Load(_startedState);
@@ -165,6 +170,9 @@ namespace GalsaNia.BW.Game.Core
             {
                 processor.StartAfterLoad();
             }
+            // An entered online game syncs from the loaded state on.
+            if (_app.Multiplayer.IsOnlineGameRunning)
+                _app.Multiplayer.CurrentOnlineGame.Start();
         }
 
         private void Mission_MissionEnded(object sender, MissionEndEventArgs e)

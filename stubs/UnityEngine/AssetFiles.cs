@@ -62,6 +62,11 @@ namespace UnityEngine
                     Type type = FindType(value, typeof(ScriptableObject));
                     asset = (ScriptableObject)Activator.CreateInstance(type, true);
                     asset.name = Path.GetFileNameWithoutExtension(file);
+                    // The engine's serializer leaves no string empty as null.
+                    foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public))
+                        if (f.FieldType == typeof(string) && f.GetValue(asset) == null) f.SetValue(asset, "");
+                    foreach (PropertyInfo p in type.GetProperties(BindingFlags.Instance | BindingFlags.Public))
+                        if (p.PropertyType == typeof(string) && p.CanWrite && p.GetIndexParameters().Length == 0 && p.GetValue(asset) == null) p.SetValue(asset, "");
                     continue;
                 }
                 SetMember(asset, key, value, file);

@@ -149,7 +149,7 @@ namespace UnityEngine
             }
             bool active = go.activeInHierarchy;
             foreach (Component c in go.components.ToArray()) DestroyComponent(c, active);
-            if (t != null && !ReferenceEquals(t.parentRef, null)) t.parentRef.children.Remove(t);
+            if (!ReferenceEquals(t, null) && !ReferenceEquals(t.parentRef, null)) t.parentRef.children.Remove(t);
             go.destroyed = true;
         }
 

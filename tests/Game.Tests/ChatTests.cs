@@ -40,8 +40,8 @@ namespace GalsaNia.BW.Game.Tests
             var bob = _server.NewApp("localhost");
             GameServerFixture.SignIn(alice, "alice.chat@example.test");
             GameServerFixture.SignIn(bob, "bob.chat@example.test");
-            var aliceChat = new ChatConnection(alice);
-            var bobChat = new ChatConnection(bob);
+            var aliceChat = alice.Chat;
+            var bobChat = bob.Chat;
             aliceChat.Login();
             bobChat.Login();
             WaitFor(() => aliceChat.State == ChatConnection.ChatState.loggedIn && bobChat.State == ChatConnection.ChatState.loggedIn);

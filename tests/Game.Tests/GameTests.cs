@@ -191,6 +191,7 @@ namespace GalsaNia.BW.Game.Tests
                 game.SaveGamestate(node);
                 File.WriteAllText(Path.Combine(folder, "savegame1.bwg"), doc.GetAsString());
                 File.WriteAllText(Path.Combine(folder, "savegame2.bwg"), "");
+                File.WriteAllText(Path.Combine(folder, "savegame3.bwg"), doc.GetAsString().Substring(0, 60));
 
                 var saves = new SaveGameManager(new FileResourceManager(), game) { SaveGamePath = folder };
                 var list = saves.GetSavegames();
@@ -202,6 +203,25 @@ namespace GalsaNia.BW.Game.Tests
             {
                 Directory.Delete(folder, true);
             }
+        }
+
+        [Fact]
+        public void RestartStartsTheSameMapAnew()
+        {
+            var app = StartedApp.Get();
+            StartedApp.StartMap(app, GalsaNia.BW.Game.Core.Maps.MapClassification.Official);
+            int hash = app.Game.GetStateHash();
+            StartedApp.EndTurn(app);
+            for (int i = 0; i < 3000 && app.Game.Processor.CurrentRound < 2; i++)
+                UnityEngine.Engine.RunFrame(1 / 60f);
+            app.Game.Units.GetUnit(1).Modules.FindFirst<HealthModule>().ApplyDamage(app.Game.Units.GetUnit(3), 30);
+
+            app.StateHandler.RestartGame();
+            StartedApp.WhileLoading(app);
+
+            Assert.Equal(1, app.Game.Processor.CurrentRound);
+            Assert.Equal(hash, app.Game.GetStateHash());
+            app.StateHandler.LeaveGame();
         }
     }
 }

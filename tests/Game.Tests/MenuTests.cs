@@ -175,5 +175,29 @@ namespace GalsaNia.BW.Game.Tests
 
             Assert.Contains("Your turn.", messages);
         }
+
+        [Fact]
+        public void RandomRebuildsDifferAndPutUnitsOnlyWhereTheyMayStand()
+        {
+            var app = StartedApp.Get();
+            StartedApp.StartMap(app, MapClassification.Official);
+            var randomizer = new Randomizer();
+            var maps = new HashSet<string>();
+            int placed = 0;
+            for (int i = 0; i < 20; i++)
+            {
+                foreach (var unit in app.Game.Units.GetUnits().ToList())
+                    app.Game.Units.Remove(unit);
+                randomizer.CompleteRebuild(app);
+                maps.Add(string.Join(" ", app.Game.Map.Hexes.Select(hex => app.Game.Map.Grounds[hex.X, hex.Y])));
+                var units = app.Game.Units.GetUnitsOnMap().ToList();
+                placed += units.Count;
+                Assert.All(units, unit => Assert.True(unit.Modules.FindFirst<MovementModule>().IsLegalHex(unit.Placement.Position, false)));
+            }
+            app.StateHandler.LeaveGame();
+
+            Assert.True(maps.Count > 1);
+            Assert.True(placed > 0);
+        }
     }
 }

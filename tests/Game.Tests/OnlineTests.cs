@@ -5,7 +5,6 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Runtime.CompilerServices;
 using System.Threading;
 using GalsaNia.BW.Game.Core;
 using GalsaNia.BW.Game.Core.Achievements;
@@ -52,9 +51,9 @@ namespace GalsaNia.BW.Game.Tests
         }
 
         /// <summary>
-        /// The online part of the application, joined as GameApplication's constructor joins it.
-        /// One client per host name: the client keeps one cookie set for the whole process, so a
-        /// second user in the same process talks to the server under another host name.
+        /// The application, made and initialized as Starter does, on this server. One client per host name: the
+        /// client keeps one cookie set for the whole process, so a second user in the same
+        /// process talks to the server under another host name.
         /// </summary>
         public GameApplication NewApp(string host = "127.0.0.1")
         {
@@ -62,15 +61,11 @@ namespace GalsaNia.BW.Game.Tests
             {
                 Environment.SetEnvironmentVariable("GAME_SERVER", "http://" + host + ":" + Port);
                 GameApplication.Version = "test-1";
-                var app = (GameApplication)RuntimeHelpers.GetUninitializedObject(typeof(GameApplication));
-                GameApplication.Instance = app;
-                app.Web = new RemoteServices(routine => { });
-                app.Resources = new FileResourceManager(new WWWResourceManager());
-                app.MapRepository = new MapRepository(app.Resources, app.Web.MapService);
-                app.Profiles = new ProfileManager(app.Resources);
-                app.Community = new CommunityManager();
-                app.Multiplayer = new MultiplayerGameManager(app);
-                app.Achievements = new AchievementManager();
+                var app = GameApplication.Initialize(new GameApplication(routine => null));
+                app.StateHandler = new UnityEngine.GameObject("Starter").AddComponent<GameStateHandler>();
+                ((GameStateHandler)app.StateHandler).SetApplication(app);
+                app.Profiles.ProfilesPath = Path.Combine(Path.GetTempPath(), "online-tests-" + Guid.NewGuid());
+                app.Profiles.CurrentProfile = new PlayerProfile();
                 return app;
             }
         }
@@ -145,18 +140,21 @@ namespace GalsaNia.BW.Game.Tests
         }
 
         [Fact]
-        public void SignInByPortalTokenThenLoginByTokenThenProfile()
+        public void SignInByPortalTokenThenProfileAndTheSavedTokenSignsInAtTheNextStart()
         {
-            var web = _server.NewWeb("127.0.0.1");
+            var app = _server.NewApp();
+            app.Multiplayer.Login("carol@example.test", "pw");
+            GameServerFixture.Pump(() => app.Multiplayer.CurrentOnlineProfile != null, app);
+            var next = _server.NewApp();
+            next.Profiles.ProfilesPath = app.Profiles.ProfilesPath;
+            next.Profiles.LoadProfile();
 
-            var token = Await(web.PortalService.getAccessToken, () => web.PortalService.GetAccessToken("carol@example.test", "pw"), web);
-            var user = Await(web.PlayerService.loginByToken, () => web.PlayerService.LoginByToken("carol@example.test", token.access_token, "test-1"), web);
-            var profile = Await(web.PlayerService.getProfile, () => web.PlayerService.GetProfile(user.userId), web);
+            next.Multiplayer.AutoLogin();
+            GameServerFixture.Pump(() => next.Multiplayer.CurrentUser != null, next);
 
-            Assert.True(token.success);
-            Assert.False(token.bwk_owner);
-            Assert.Equal("carol", user.name);
-            Assert.Equal(user.userId, profile.user.userId);
+            Assert.Equal("carol", app.Multiplayer.CurrentUser.name);
+            Assert.Equal(app.Multiplayer.CurrentUser.userId, app.Multiplayer.CurrentOnlineProfile.user.userId);
+            Assert.Equal(app.Multiplayer.CurrentUser.userId, next.Multiplayer.CurrentUser.userId);
         }
 
         [Fact]
@@ -283,22 +281,23 @@ namespace GalsaNia.BW.Game.Tests
         }
 
         [Fact]
-        public void AchievementsAndStatsAreKeptPerUser()
+        public void GameEventsUnlockAchievementsAndRaiseStatsOfTheSignedInUser()
         {
             var app = _server.NewApp();
-            GameServerFixture.SignIn(app, "hank@example.test");
-            var achievements = app.Achievements;
-            var service = app.Web.AchievementService;
+            app.Multiplayer.LoginChanged += (s, e) => { };
+            app.Multiplayer.Login("hank@example.test", "pw");
+            GameServerFixture.Pump(() => app.Multiplayer.CurrentOnlineProfile != null, app);
+            var games = app.Web.GameService;
+            string mapData = ResourceManager.PackBase64(ResourceManager.CreateSerializer("battleworldsmap"));
+            var players = new[] { new OnlineGamePlayer { team = 1 }, new OnlineGamePlayer { team = 2 } };
 
-            Assert.True(Await(service.setAchievement, () => achievements.SetAchievement(15), app).result);
-            Await(service.increaseStat, () => achievements.IncreaseStat(36), app);
-            Await(service.increaseStat, () => achievements.IncreaseStat(36), app);
-            Assert.False(Await(service.setAchievement, () => achievements.SetAchievement(15), app).result);
-            achievements.init(app.Multiplayer.CurrentUser.userId);
-            GameServerFixture.Pump(() => achievements.userAchievements.ContainsKey(15) && achievements.userStats.ContainsKey(36), app);
+            Await(app.Web.AchievementService.increaseStat, () => games.CreateOpenGame("hank's", Guid.NewGuid(), mapData, players, 24, false), app);
+            Await(app.Web.AchievementService.setAchievement, () => app.CampaignManager.OnCutsceneCompleted(this, new CutsceneEventArgs { CutsceneName = "Cutscene04" }), app);
+            app.Achievements.init(app.Multiplayer.CurrentUser.userId);
+            GameServerFixture.Pump(() => app.Achievements.userStats.ContainsKey(36), app);
 
-            Assert.Equal(2, achievements.userStats[36].value);
-            Assert.Single(achievements.userAchievements);
+            Assert.Equal(1, app.Achievements.userStats[36].value);
+            Assert.Equal(new[] { 15 }, app.Achievements.userAchievements.Keys);
         }
     }
 }

@@ -98,7 +98,7 @@ namespace GalsaNia.BW.Game.Tests
         {
             var app = StartedApp.Get();
 
-            Assert.Equal(3, app.Game.Map.Grounds.GroundDefinitions.Keys.Count());
+            Assert.Equal(12, app.Game.Map.Grounds.GroundDefinitions.Keys.Count());
             Assert.Subset(new HashSet<string>(app.Game.Units.UnitTemplates.Keys),
                 new HashSet<string> { "carrier", "infantrybot", "lighttank", "mine", "minelayer", "trainengine", "trainwagon" });
             Assert.True(app.Game.MapObjects.MapObjectTemplates.Contains("wreck"));

@@ -25,6 +25,7 @@ namespace GalsaNia.BW.Game.Tests
 <mapobjects>
  <mapobject name=""wreck"" movecostid=""0"" lifetime=""2""><occupation><blockedhex x=""0"" y=""0""/></occupation></mapobject>
  <mapobject name=""rock"" movecostid=""-1""><occupation><blockedhex x=""0"" y=""0""/></occupation></mapobject>
+ <mapobject name=""crate"" movecostid=""0""><occupation><listenerhex x=""0"" y=""0""/></occupation></mapobject>
 </mapobjects>
 <units>
  <unit name=""lighttank"" category=""vehicle"" wreckType="""">
@@ -39,7 +40,7 @@ namespace GalsaNia.BW.Game.Tests
 
         // A 6x4 map, a tank of each team, two players; the test adds the mission targets, the
         // triggers and the dialogs.
-        static string MapDocument(string mission, string triggers, string dialogs = "")
+        static string MapDocument(string mission, string triggers, string dialogs = "", string mapObjects = "")
         {
             return @"<battleworldsmap width=""6"" height=""4"">
 <grounds>5|0 5|0 5|0 5|0 5|0 400|0 
@@ -47,7 +48,7 @@ namespace GalsaNia.BW.Game.Tests
 5|0 5|0 5|0 5|0 5|0 400|0 
 5|0 5|0 5|0 5|0 5|0 400|0 </grounds>
 <units><unit id=""1"" template=""lighttank"" team=""1"" x=""1"" y=""1"" direction=""North""/><unit id=""2"" template=""lighttank"" team=""2"" x=""4"" y=""2"" direction=""North""/></units>
-<mapobjects/>
+<mapobjects>" + mapObjects + @"</mapobjects>
 <state>
  <mission>" + mission + @"</mission>
  <processor currentTeam=""1"" currentRound=""1"" currentTurn=""1""><players>
@@ -63,13 +64,13 @@ namespace GalsaNia.BW.Game.Tests
 
         // The game as the program builds it: the application's manifest loaders fill the tables,
         // then its game loads the map document and starts.
-        static GameInstance StartedGame(string mission, string triggers, string dialogs = "")
+        static GameInstance StartedGame(string mission, string triggers, string dialogs = "", string mapObjects = "")
         {
             var app = new GameApplication(routine => null);
             app.Resources.LoadManifestXml(Manifest);
             GameApplication.Initialize(app);
             var game = app.Game;
-            game.Load(ResourceManager.CreateSerializer(MapDocument(mission, triggers, dialogs), "battleworldsmap"));
+            game.Load(ResourceManager.CreateSerializer(MapDocument(mission, triggers, dialogs, mapObjects), "battleworldsmap"));
             game.Processor.StartAfterLoad();
             return game;
         }
@@ -146,6 +147,7 @@ namespace GalsaNia.BW.Game.Tests
 
             var tank = game.Units.GetUnit(2);
             tank.Modules.FindFirst<HealthModule>().ApplyDamage(game.Units.GetUnit(1), 1000);
+            game.OrderDispatcher.Dispatch(1f);
 
             var target = game.Mission.MissionTargets.Single();
             Assert.True(target.Fullfilled);
@@ -254,6 +256,41 @@ namespace GalsaNia.BW.Game.Tests
             // Round 2 starts: team 1 holds all the might, the winning target ends the mission.
             Assert.True(targets["might"].Fullfilled);
             Assert.True(ends.Single().MissionEnd.IsTeamVictorious(1));
+        }
+
+        [Fact]
+        public void AMovingUnitFiresLeftProximityAndDiscoveryEvents()
+        {
+            var game = StartedGame("", @"
+<triggeredAction name=""left""><trigger type=""UnitLeft""><filter><id>1</id></filter><hexes><hex x=""1"" y=""1""/></hexes></trigger>
+ <action type=""AddVariable"" variable=""counter"" value=""1""/></triggeredAction>
+<triggeredAction name=""near""><trigger type=""UnitProximity"" distance=""1""><triggeringunitfilter><id>1</id></triggeringunitfilter><targetunitfilter><id>2</id></targetunitfilter></trigger>
+ <action type=""AddVariable"" variable=""reached"" value=""1""/></triggeredAction>
+<triggeredAction name=""seen"" count=""1""><trigger type=""FieldDiscovered"" team=""1""><hexes><hex x=""5"" y=""3""/></hexes></trigger>
+ <action type=""AddVariable"" variable=""reached"" value=""10""/></triggeredAction>");
+            var tank = game.Units.GetUnit(1);
+
+            tank.MoveTo(new Hex(2, 1), SegmentDirection.North);
+            Assert.Equal(1, game.Variables.GetValue<int>("counter"));
+            Assert.Equal(0, game.Variables.GetValue<int>("reached"));
+
+            // Next to the enemy, and the sea corner comes into sight.
+            tank.MoveTo(new Hex(3, 2), SegmentDirection.North);
+            Assert.Equal(1, game.Variables.GetValue<int>("counter"));
+            Assert.Equal(11, game.Variables.GetValue<int>("reached"));
+        }
+
+        [Fact]
+        public void AMapObjectsEnterActionsHealTheUnitAndRemoveTheObject()
+        {
+            var game = StartedGame("", "", "", @"<mapobject id=""1"" template=""crate"" x=""2"" y=""1"" direction=""North""><onenter><action type=""HealUnit""/><action type=""RemoveMapObject""/></onenter></mapobject>");
+            var tank = game.Units.GetUnit(1);
+            var health = tank.Modules.FindFirst<HealthModule>();
+            health.ApplyDamage(game.Units.GetUnit(2), 40);
+
+            tank.MoveTo(new Hex(2, 1), SegmentDirection.North);
+            Assert.Equal(health.MaxHitpoints, health.Hitpoints);
+            Assert.Empty(game.MapObjects.GetMapObjects());
         }
 
         [Fact]

@@ -66,6 +66,10 @@ namespace GalsaNia.BW.Game.Tests
   <resourcetable><resource type=""mines"" value=""1"" cap=""2""/></resourcetable>
   <aspects><aspect type=""minelayer"" mine=""mine""><deployhex x=""0"" y=""1""/></aspect></aspects>
  </unit>
+ <unit name=""fighter"" category=""aircraft"">
+  <stats name=""unit_fighter"" armorclass=""heavy""/><property name=""hitpoints"" value=""80""/><build cost=""120"" time=""1""/><movement cost=""-1""/>
+  <resourcetable><resource type=""fuel"" value=""10"" cap=""60""/></resourcetable><aspects><aspect type=""aircraft""/></aspects>
+ </unit>
  <unit name=""mine"" category=""mine"" wreckType="""">
   <stats name=""unit_mine"" armorclass=""mine""/><property name=""hitpoints"" value=""1""/><property name=""attackpower"" value=""1""/>
   <build cost=""10"" time=""1""/><movement cost=""-1""/>
@@ -352,6 +356,58 @@ namespace GalsaNia.BW.Game.Tests
             Assert.Equal("infantry", game.Units.GetUnit(built.Id).Template.Name);
             Assert.True(built.Locked);
             Assert.Equal(50, carrier.Resources.GetValue("material"));
+        }
+
+        [Fact]
+        public void TransferringResourcesMovesTheAmountAndIsRefusedBeyondWhatTheSourceHolds()
+        {
+            var game = StartedGame(@"<unit id=""3"" template=""carrier"" team=""1"" x=""2"" y=""3"" direction=""North""/><unit id=""8"" template=""carrier"" team=""1"" x=""5"" y=""3"" direction=""North""/>");
+            var shown = ShowOrders(game);
+            Unit source = game.Units.GetUnit(3), target = game.Units.GetUnit(8);
+
+            Assert.True(Run(game, new TransferResourcesOrder(source, target, "material", 30), shown));
+            Assert.Equal(10, source.Resources.GetValue("material"));
+            Assert.Equal(70, target.Resources.GetValue("material"));
+
+            Assert.False(Run(game, new TransferResourcesOrder(source, target, "material", 30), shown));
+            Assert.Equal(10, source.Resources.GetValue("material"));
+        }
+
+        [Fact]
+        public void AnAircraftPaysFuelAtItsTurnEndAndFallsWithoutFuel()
+        {
+            var game = StartedGame(@"<unit id=""9"" template=""fighter"" team=""1"" x=""2"" y=""3"" direction=""North""/>");
+            var shown = ShowOrders(game);
+
+            Assert.True(Run(game, new PlayerOrder(game.Processor, PlayerOrder.ActionType.EndTurn), shown));
+
+            Assert.Null(game.Units.GetUnit(9));
+            Assert.Null(game.Map.Units[new Hex(2, 3)]);
+        }
+
+        [Fact]
+        public void ASleepOrderTogglesSleepUntilTheTurnEnds()
+        {
+            var game = StartedGame(Tank1);
+            var shown = ShowOrders(game);
+            var actions = game.Units.GetUnit(1).Modules.FindFirst<ActionModule>();
+
+            Assert.True(Run(game, new SleepOrder(game.Units.GetUnit(1)), shown));
+            Assert.True(actions.IsSleeping);
+            Assert.True(Run(game, new PlayerOrder(game.Processor, PlayerOrder.ActionType.EndTurn), shown));
+            Assert.False(actions.IsSleeping);
+        }
+
+        [Fact]
+        public void AUnitEffectDestroysTheUnitAndAnUnknownEffectIsRefused()
+        {
+            var game = StartedGame(Tank1);
+            var shown = ShowOrders(game);
+            Unit tank = game.Units.GetUnit(1);
+
+            Assert.False(Run(game, new UnitEffectOrder(tank, "none", null), shown));
+            Assert.True(Run(game, new UnitEffectOrder(tank, "destruction", null), shown));
+            Assert.Null(game.Units.GetUnit(1));
         }
     }
 }

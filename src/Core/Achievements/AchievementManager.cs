@@ -39,16 +39,19 @@ namespace GalsaNia.BW.Game.Core.Achievements
 
         /// <summary>
         /// Kept at once, so the same game does not unlock it twice while the call is on its way.
+        /// Only a signed-in user's (init) achievements and stats go to the service.
         /// </summary>
         public void SetAchievement(int v)
         {
             userAchievements[v] = new UserAchievement { achievement_id = v, user_id = _userId };
-            _service.SetAchievement(v);
+            if (_userId != 0)
+                _service.SetAchievement(v);
         }
 
         public void IncreaseStat(int v)
         {
-            _service.IncreaseStat(v);
+            if (_userId != 0)
+                _service.IncreaseStat(v);
         }
 
         private void getUserAchievements_onComplete(GetUserAchievementsResponse response)

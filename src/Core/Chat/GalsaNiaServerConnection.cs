@@ -78,6 +78,7 @@ namespace GalsaNia.BW.Game.Core.Chat
             {
                 string line = data.Substring(0, end);
                 data = data.Substring(end + GalsaNiaIrcProtocol.IRC_LINE_TERMINATOR.Length);
+                GalsaNia.BW.Game.Core.Utils.Logger.Log("IRC < " + line, GalsaNia.BW.Game.Core.Utils.LogLevel.Trace);
                 if (line.Length > 0 && MessageReceived != null)
                     MessageReceived(line);
             }

@@ -56,7 +56,15 @@ namespace GalsaNia.BW.Game.Core.Gamestate
 				string[] filenames = Directory.GetFiles(path, "*" + _saveGameFileExtension);
 				foreach (string file in filenames)
 				{
-					var descriptor = loadSavegameDescriptor(file);
+					SaveGameDescriptor descriptor = null;
+					try
+					{
+						descriptor = loadSavegameDescriptor(file);
+					}
+					catch (Exception e) when (e is System.Xml.XmlException || e is FormatException)
+					{
+						Logger.Log("Savegame " + file + " can't be read: " + e.Message, LogLevel.Warning);
+					}
 
 					if (descriptor != null)
 						savegames.Add(descriptor);
@@ -175,7 +183,7 @@ namespace GalsaNia.BW.Game.Core.Gamestate
 			var saveGameNode = serializer.GetChildNode("savegame");
 			descriptor.Name = saveGameNode.GetAttribute<string>("name", null);
 			// The date must parse with the invariant culture; a missing or malformed date throws,
-			// and GetSavegames does not catch it.
+			// and GetSavegames leaves the file out.
 			descriptor.Date = DateTime.Parse(saveGameNode.GetAttribute<string>("date", null), CultureInfo.InvariantCulture);
 
 			// Saves without campaign attributes read as -1.

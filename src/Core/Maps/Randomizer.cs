@@ -438,7 +438,7 @@ namespace GalsaNia.BW.Game.Core.Maps
             // Keeps _team in line with the team actually passed in.
             _team = team;
 
-            Hex placeHex = null;
+            Hex placeHex = FindPlaceHex(template, suggestedHex);
 
             if (placeHex != null)
             {
@@ -448,6 +448,21 @@ namespace GalsaNia.BW.Game.Core.Maps
                 return _unitManager.Spawn(_lastUnitId++, template, team, placeHex, diretion);
             }
             return null;
+        }
+
+        /// <summary>
+        /// The free field nearest to the suggested one, at most 2 hexes away, whose ground or
+        /// street the template may enter; null if there is none or the data has no such template.
+        /// </summary>
+        private Hex FindPlaceHex(UnitTemplate template, Hex suggestedHex)
+        {
+            if (template == null)
+                return null;
+            return _map.Hexes.Where(hex => hex.Distance(suggestedHex) <= 2 && _map.Units[hex] == null
+                    && !_map.MapObjectLayer[hex].Any()
+                    && (template.MoveCostProvider.MayEnter(_map.Grounds.GetGroundDefinitionOfField(hex).MovecostID)
+                        || (_map.Streets[hex] > 0 && template.MoveCostProvider.MayEnterAny(_map.Streets.GetMovecostIds(_map.Streets[hex])))))
+                .OrderBy(hex => hex.Distance(suggestedHex)).FirstOrDefault();
         }
     }
 }

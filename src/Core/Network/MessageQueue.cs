@@ -80,6 +80,7 @@ namespace GalsaNia.BW.Game.Core.Network
 				ProtoMessage msg;
 				try { msg = context.ProcessOutgoing(); }
 				catch (ThreadInterruptedException) { return; }
+				if (msg == null) continue;
 				try
 				{
 					var result = WebRequestinJson(msg.url, msg.method, msg.postData);
@@ -172,6 +173,8 @@ namespace GalsaNia.BW.Game.Core.Network
 			// update cannot lose its signal.
 			lock (outgoing)
 			{
+				// Another writer thread may have taken the message this one was woken for.
+				if (outgoing.Count == 0) return null;
 				msg = outgoing.Dequeue();
 
 				// If there are more messages in

@@ -309,7 +309,19 @@ namespace GalsaNia.BW.Game.Core.Units
         public bool ExecuteOrder(Orders.Order o)
         {
             if (OrderReceived != null) OrderReceived(this, new UnitEventArgs.UnitEventArgs(this));
+            Orders.TransferResourcesOrder transfer = o as Orders.TransferResourcesOrder;
+            if (transfer != null) return TransferResources(transfer.TargetUnit, transfer.ResourceType, transfer.Amount);
             return Modules.ExecuteOrder(o);
+        }
+
+        // The unit's own resources go to the target unit, as much of the amount as the target's cap
+        // takes; refused when this unit holds less than the amount or the target keeps no such resource.
+        private bool TransferResources(Unit target, string type, int amount)
+        {
+            if (target == null || amount <= 0 || !Resources.Has(type, amount) || !target.Resources.Has(type)) return false;
+            int moved = target.Resources.ChangeAmount(type, amount);
+            Resources.ChangeAmount(type, -moved);
+            return moved > 0;
         }
 
         public void QueueUnitEffect(string effectName, Unit otherUnit)

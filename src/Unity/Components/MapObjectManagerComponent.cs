@@ -125,8 +125,8 @@ namespace GalsaNia.BW.Game.Unity.Components
             if (instance != null)
             {
                 // Listeners are told before the scene object is destroyed, so they can still reach
-                // it; this throws if nobody has subscribed.
-                OnMapObjectInstanceRemovedInvoker.Invoke(this, new MapObjectInstanceEventArgs(instance));
+                // it.
+                OnMapObjectInstanceRemovedInvoker?.Invoke(this, new MapObjectInstanceEventArgs(instance));
                 Destroy(instance.GameObject);
                 _mapObjectInstances.Remove(instance);
             }
@@ -141,8 +141,8 @@ namespace GalsaNia.BW.Game.Unity.Components
             MapObjectInstance knowledge = new MapObjectInstance { MapObject = e.MapObject, GameObject = go };
             _mapObjectInstances.Add(knowledge);
             // Raised after the instance is in the list, so handlers can already find it through
-            // GetMapObjectInstances; throws if nobody has subscribed.
-            OnMapObjectInstanceAddedInvoker.Invoke(this, new MapObjectInstanceEventArgs(knowledge));
+            // GetMapObjectInstances.
+            OnMapObjectInstanceAddedInvoker?.Invoke(this, new MapObjectInstanceEventArgs(knowledge));
         }
 
         /// <summary>

@@ -11,6 +11,8 @@ namespace GalsaNia.BW.Game.Core.Units.Modules
     /// </summary>
     public class HealthModule : Module, IGameProcessorListener, IGamestateListener
     {
+        private bool _destroyed;
+
         public HealthModule(int maxHitpoints)
         {
             MaxHitpoints = maxHitpoints;
@@ -36,7 +38,10 @@ namespace GalsaNia.BW.Game.Core.Units.Modules
         {
             if (Hitpoints <= 0) return;
             Hitpoints = Math.Max(0, Hitpoints - damage);
-            if (Hitpoints == 0) Container.Unit.Die(attacker);
+            // The unit dies once the hit has been shown: its destruction runs after the order at
+            // hand, which may still need it (a shootback is asked of the target, and its view
+            // plays the hit).
+            if (Hitpoints == 0) Container.Unit.QueueUnitEffect("destruction", attacker);
         }
 
         /// <summary>
@@ -54,7 +59,8 @@ namespace GalsaNia.BW.Game.Core.Units.Modules
 
         public void Destroy(object unit)
         {
-            if (Hitpoints <= 0) return;
+            if (_destroyed) return;
+            _destroyed = true;
             Hitpoints = 0;
             Container.Unit.Die(unit as IDamageSource);
         }
@@ -66,7 +72,7 @@ namespace GalsaNia.BW.Game.Core.Units.Modules
         {
             if (order.Effect == "destruction")
             {
-                Destroy(Container.Unit);
+                Destroy(order.TriggeringUnit ?? Container.Unit);
                 return true;
             }
             if (order.Effect == "remove")
