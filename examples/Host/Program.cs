@@ -243,7 +243,7 @@ public static partial class Program
                 || _app.Game.Units.AnyUnitsBusy)
                 continue;
             Console.WriteLine("Round " + processor.CurrentRound + ", team " + player.Team + " plays");
-            if (played == 0) MoveOutOfReach(_app.Game.Units.GetUnitsOfTeam(player.Team).First(each => each.Placement.IsOnMap));
+            if (played == 0) MoveOutOfReach(_app.Game.Units.GetUnitsOfTeam(player.Team).FirstOrDefault(each => each.Placement.IsOnMap));
             foreach (Unit unit in _app.Game.Units.GetUnitsOfTeam(player.Team).Where(each => each.Placement.IsOnMap).ToList())
                 if (_app.StateHandler.CurrentState == "Game") PlayUnit(unit);
             // A mission that ended during the turn has left the game: no turn to end.

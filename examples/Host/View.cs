@@ -48,7 +48,7 @@ public static partial class Program
         Add<RenderSettingsComponent>("RenderSettings").mainCamera = camera;
         Add<StatsComponent>("Stats");
         Add<CutsceneComponent>("Cutscene");
-        Add<DropSquadComponent>("DropSquads");
+        Add<DropSquadComponent>("DropSquads").DropShipPrefab = new GameObject("DropShip");
         var windows = Add<WindowManagerComponent>("Windows");
         windows.Windows = new ViewModel[] { new GameObject("MessageWindow").AddComponent<MessageWindow>() };
         camera.gameObject.AddComponent<ScreenshotComponent>().camera = camera;
@@ -76,6 +76,7 @@ public static partial class Program
     // The player drags the unit to a field beyond its reach; the game's own check refuses it.
     private static void MoveOutOfReach(Unit unit)
     {
+        if (unit == null) return;
         var movement = unit.Modules.FindFirst<GalsaNia.BW.Game.Core.Units.Modules.MovementModule>();
         var fields = movement.FindReachableFields();
         Hex far = _app.Game.Map.Grounds.Keys.Where(hex => !fields.Contains(hex) && _app.Game.Map.Units[hex] == null)
