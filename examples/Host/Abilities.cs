@@ -80,7 +80,8 @@ public static partial class Program
             + ", fuel now " + fighter2.Resources.GetValue("fuel") + " / " + builder.Resources.GetValue("fuel"));
         Console.WriteLine("Transfer 100 fuel the builder lacks: " + Refused(Run(new TransferResourcesOrder(builder, fighter, "fuel", 100))));
 
-        // Trains: couple the engine to its wagon, drive north along the rails, uncouple.
+        // Trains: couple the engine to its wagon, drive the one-way (forward) reach along the rails, uncouple;
+        // forward runs from the train's first car, the end with the higher id (here the wagon, so south).
         var hitch = engine.Modules.FindFirst<HitchModule>();
         Console.WriteLine("Couple engine to the mine layer: " + Refused(Run(new CoupleUnitOrder(engine, layer))));
         Console.WriteLine("Couple engine to wagon: " + Run(new CoupleUnitOrder(engine, wagon)) + ", back coupled " + (hitch.BackCoupledUnit == wagon));

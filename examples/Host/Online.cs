@@ -79,6 +79,9 @@ public static partial class Program
         if (_args.ContainsKey("leagues")) Leagues();
         if (_args.ContainsKey("chat")) Chat(_args["chat"]);
         if (_args.ContainsKey("achievements")) Achievements();
+        if (_args.ContainsKey("watch")) Watchlist(_args["watch"]);
+        if (_args.ContainsKey("message-to")) SendMessage(_args["message-to"]);
+        if (_args.ContainsKey("messages")) Messages();
     }
 
     // The new-game menu: an open game on the map, the creator on the first team; it starts once
@@ -132,6 +135,8 @@ public static partial class Program
             Console.WriteLine("Entering online game " + gameId + " failed: " + (error ?? "timed out"));
             return;
         }
+        if (_args.ContainsKey("ingame-message"))
+            Call(_app.Web.GameService.setIngameMessage, () => _app.Multiplayer.SetIngameMessage(true, _args["ingame-message"]));
         var online = _app.Multiplayer.CurrentOnlineGame;
         Console.WriteLine("Entered online game " + gameId + " as team " + _app.Multiplayer.CurrentPlayer.team + ": "
             + string.Join(", ", online.GetOnlineGamePlayers().Select(each => each.name + " team " + each.team)));
@@ -159,7 +164,8 @@ public static partial class Program
             return _app.Multiplayer.RunningGames != null && _app.Multiplayer.RunningGames.Any(game => game.gameId == gameId && game.state != "running");
         }, 60);
         var final = _app.Multiplayer.RunningGames.First(game => game.gameId == gameId);
-        Console.WriteLine("Online game " + gameId + " " + final.state + ": " + string.Join(", ", final.players.Select(each => each.name + " " + each.state)));
+        Console.WriteLine("Online game " + gameId + " " + final.state + ": " + string.Join(", ", final.players.Select(each => each.name + " " + each.state
+            + (string.IsNullOrEmpty(each.last_message) ? "" : " says \"" + each.last_message + "\""))));
     }
 
     // The online maps menu: the shipped Demo map goes up twice, once tagged Demo and once Trains;

@@ -271,7 +271,8 @@ public static partial class Program
         Hex from = unit.Placement.Position;
         if (target != null)
         {
-            Console.WriteLine("Unit " + unit.Id + " attacks unit " + target.Id + " at " + target.Placement.Position);
+            Console.WriteLine("Unit " + unit.Id + " attacks unit " + target.Id + " at " + target.Placement.Position + ", hit points "
+                + Health(target));
             Tap(target.Placement.Position);
         }
         else if (enemies.Count > 0)

@@ -61,7 +61,7 @@ public static partial class Program
         PrintState("Before restarting");
         _app.StateHandler.RestartGame();
         WaitForLoading();
-        PrintState("Restarted");
+        PrintState("Restarted " + _app.I18n.Translate(_app.MapRepository.GetMapByGuid(_app.StateHandler.MapGuid).DisplayName));
     }
 
     // Round, player on turn, state hash, each unit's field and health, the human's visibility and

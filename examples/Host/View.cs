@@ -31,6 +31,8 @@ public static partial class Program
         var highlights = Add<HighlightRenderComponent>("Highlights");
         highlights.OverlayMaterial = Mat("BW/Highlight");
         highlights.OutlineMaterial = Mat("BW/Outline");
+        foreach (GalsaNia.BW.Game.Core.Highlights.HighlightType type in Enum.GetValues(typeof(GalsaNia.BW.Game.Core.Highlights.HighlightType)))
+            highlights.HighlightProps.Add(new HighlightRenderComponent.HighlightProperties { Type = type, Speed = 10, MaxDelay = 1 });
         Add<SeamRenderComponent>("Seams");
         var minimap = Add<MinimapRenderComponent>("Minimap");
         minimap.Material = Mat("BW/Minimap");

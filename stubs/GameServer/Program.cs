@@ -107,6 +107,7 @@ namespace GameServer
         public int SenderId;
         public int ReceiverId;
         public string Text;
+        public bool Read;
         public bool Discarded;
     }
 
@@ -307,7 +308,9 @@ namespace GameServer
                 case "userservice.getMessages":
                     return new JsonObject { ["messages"] = new JsonArray(_messages.Where(m => m.ReceiverId == me.Id && !m.Discarded).Select(MessageJson).ToArray()) };
                 case "userservice.getMessage":
-                    return new JsonObject { ["message"] = MessageJson(OwnMessage(me, (int)p[1])) };
+                    Message read = OwnMessage(me, (int)p[1]);
+                    read.Read = true;
+                    return new JsonObject { ["message"] = MessageJson(read) };
                 case "userservice.sendMessage":
                     User receiver = UserByName((string)q["receiverName"]);
                     var message = new Message { Id = _nextId++, SenderId = me.Id, ReceiverId = receiver.Id, Text = (string)q["message"] };
@@ -615,7 +618,11 @@ namespace GameServer
 
         private JsonNode MessageJson(Message m)
         {
-            return new JsonObject { ["id"] = m.Id, ["sender"] = UserById(m.SenderId).Name, ["receiver"] = UserById(m.ReceiverId).Name, ["message"] = m.Text };
+            return new JsonObject
+            {
+                ["message"] = new JsonObject { ["id"] = m.Id, ["sender"] = UserById(m.SenderId).Name, ["receiver"] = UserById(m.ReceiverId).Name, ["message"] = m.Text },
+                ["info"] = new JsonObject { ["id"] = m.Id, ["user_id"] = m.ReceiverId, ["msg_id"] = m.Id, ["read"] = m.Read, ["discarded"] = m.Discarded, ["deleted"] = false }
+            };
         }
 
         private static JsonArray PlayersJson(Game g)

@@ -16,7 +16,8 @@ namespace UnityEngine
     // a GameObject (a prefab).
     //
     // X.prefab, a GameObject: one object a line, indented two spaces a level under its parent:
-    // its name, then "tag=T" and the type names of its components, e.g. "model tag=Unit Animation".
+    // its name, then "tag=T" and the type names of its components, e.g. "model tag=Unit Animation";
+    // "Member=value" after a component sets its field (a list of clips: Resources paths, comma-separated).
     //
     // Both load once and are assets, not scene objects: Instantiate makes the scene copy.
     internal static class AssetFiles
@@ -114,6 +115,7 @@ namespace UnityEngine
             }
             if (type == typeof(Material)) return new Material(Shader.Find(value)) { name = value };
             if (type == typeof(GameObject)) return Resources.Load(value) as GameObject;
+            if (type == typeof(List<AudioClip>)) return new List<AudioClip>(Array.ConvertAll(value.Split(','), path => Resources.Load(path) as AudioClip));
             return Convert.ChangeType(value, type, c);
         }
 
@@ -139,10 +141,13 @@ namespace UnityEngine
                 GameObject go = new GameObject(tokens[0]);
                 if (depth > 0) go.transform.parent = parents[depth - 1].transform;
                 else root = go;
+                Component last = null;
                 for (int i = 1; i < tokens.Length; i++)
                 {
+                    int eq = tokens[i].IndexOf('=');
                     if (tokens[i].StartsWith("tag=")) go.tag = tokens[i].Substring(4);
-                    else go.AddComponentInternal(FindType(tokens[i], typeof(Component)));
+                    else if (eq > 0) SetMember(last, tokens[i].Substring(0, eq), tokens[i].Substring(eq + 1), file);
+                    else last = go.AddComponentInternal(FindType(tokens[i], typeof(Component)));
                 }
                 parents.RemoveRange(depth, parents.Count - depth);
                 parents.Add(go);

@@ -281,6 +281,27 @@ namespace GalsaNia.BW.Game.Tests
         }
 
         [Fact]
+        public void WatchedUserGetsAMessageThatIsReadThenDiscarded()
+        {
+            var ivy = _server.NewApp("127.0.0.1");
+            var jack = _server.NewApp("localhost");
+            GameServerFixture.SignIn(ivy, "ivy@example.test");
+            GameServerFixture.SignIn(jack, "jack@example.test");
+            var hers = ivy.Web.PlayerService;
+            var his = jack.Web.PlayerService;
+            int me = ivy.Multiplayer.CurrentUser.userId, him = jack.Multiplayer.CurrentUser.userId;
+
+            Assert.True(Await(hers.addUserToWatchlist, () => hers.AddUserToWatchlist(me, "jack"), ivy).result);
+            Assert.Equal(new[] { "jack" }, Await(hers.getWatchlist, () => hers.GetWatchlist(me), ivy).watchlist.Select(e => e.friend_name));
+            Await(hers.sendMessage, () => hers.SendMessage(me, "jack", "rematch?", 0), ivy);
+            var inbox = Await(his.getMessages, () => his.GetMessages(him), jack).messages;
+            var read = Await(his.getMessage, () => his.GetMessage(him, inbox.Single().info.msg_id), jack).message;
+            Assert.Equal("ivy: rematch? read", read.message.sender + ": " + read.message.message + (read.info.read ? " read" : ""));
+            Await(his.discardMessage, () => his.DiscardMessage(him, read.info.msg_id), jack);
+            Assert.Empty(Await(his.getMessages, () => his.GetMessages(him), jack).messages);
+        }
+
+        [Fact]
         public void GameEventsUnlockAchievementsAndRaiseStatsOfTheSignedInUser()
         {
             var app = _server.NewApp();

@@ -2,6 +2,8 @@ using System.Collections.Generic;
 using System.Linq;
 using GalsaNia.BW.Game.Core;
 using GalsaNia.BW.Game.Core.Game;
+using GalsaNia.BW.Game.Core.Input;
+using GalsaNia.BW.Game.Core.Missions.Abilities;
 using GalsaNia.BW.Game.Core.Orders;
 using GalsaNia.BW.Game.Core.Resources;
 using GalsaNia.BW.Game.Core.Units;
@@ -20,6 +22,7 @@ namespace GalsaNia.BW.Game.Tests
  <texture name=""grass"" path=""Terrain/grass""/>
  <ground name=""meadow"" mapid=""5"" basetex=""grass"" type=""land"" jamfactor=""1"" movecostid=""1"" minimapColor=""90,140,60,255"" duststrength=""0.5""/>
  <ground name=""sea"" mapid=""400"" basetex=""grass"" type=""water"" jamfactor=""1"" movecostid=""5"" minimapColor=""30,60,160,255"" duststrength=""0""/>
+ <street name=""rails"" streetid=""256"" linkgroupid=""2"" movecostid=""4"" minimapColor=""80,80,80,255""/>
 </hexset>
 <mapobjects>
  <mapobject name=""wreck"" movecostid=""0"" lifetime=""2""><occupation><blockedhex x=""0"" y=""0""/></occupation></mapobject>
@@ -72,19 +75,29 @@ namespace GalsaNia.BW.Game.Tests
  </unit>
  <unit name=""mine"" category=""mine"" wreckType="""">
   <stats name=""unit_mine"" armorclass=""mine""/><property name=""hitpoints"" value=""1""/><property name=""attackpower"" value=""1""/>
-  <build cost=""10"" time=""1""/><movement cost=""-1""/>
+  <build cost=""10"" time=""1""/><movement cost=""-1""><movecost movecostID=""1"" cost=""1""/></movement>
   <aspects><aspect type=""sensor"" mayStepOn=""true""><event sensor=""Radius"" min=""0"" max=""0"" effect=""bombattack"" affectedFaction=""enemy"" pruning=""StopOnMe""/></aspect>
    <aspect type=""interact""><weapon type=""bomb"" effectOnSelf=""destruction""><property name=""minRange"" value=""0""/><property name=""maxRange"" value=""0""/>
     <property name=""dmgheavy"" value=""40""/></weapon></aspect></aspects>
+ </unit>
+ <unit name=""trainengine"" category=""train"">
+  <stats name=""unit_trainengine"" armorclass=""heavy""/><property name=""hitpoints"" value=""150""/><property name=""movementPoints"" value=""6""/>
+  <build cost=""150"" time=""1""/><movement cost=""-1""><movecost movecostID=""4"" cost=""1""/></movement><action type=""move""/>
+  <aspects><aspect type=""trainmovement""/><aspect type=""hitch"" front=""false"" back=""true""/></aspects>
+ </unit>
+ <unit name=""trainwagon"" category=""train"">
+  <stats name=""unit_trainwagon"" armorclass=""heavy""/><property name=""hitpoints"" value=""100""/><property name=""movementPoints"" value=""0""/>
+  <build cost=""60"" time=""1""/><movement cost=""-1""><movecost movecostID=""4"" cost=""1""/></movement><action type=""move""/>
+  <aspects><aspect type=""trainmovement""/><aspect type=""hitch"" front=""true"" back=""true""/></aspects>
  </unit>
 </units>
 <upgrades><upgrade name=""armor25"" icon=""upgrade_armor"" passive=""true""/><upgrade name=""attackpower25"" icon=""upgrade_attack""/></upgrades>
 </battleworldsdata>";
 
-        // An 8x6 meadow with a rock; the test places the units.
-        static string MapDocument(string units)
+        // An 8x6 meadow with a rock, rails along column 6 if asked; the test places the units.
+        static string MapDocument(string units, bool rails = false)
         {
-            string row = string.Join(" ", Enumerable.Repeat("5|0", 8)) + " \n";
+            string row = string.Join(" ", Enumerable.Range(0, 8).Select(x => rails && x == 6 ? "5|256" : "5|0")) + " \n";
             return @"<battleworldsmap width=""8"" height=""6"">
 <grounds>" + string.Concat(Enumerable.Repeat(row, 6)).TrimEnd('\n') + @"</grounds>
 <units>" + units + @"</units>
@@ -101,13 +114,13 @@ namespace GalsaNia.BW.Game.Tests
 
         // The game as the program builds it: the application's loaders read the manifest, its
         // game loads the map document and starts.
-        static GameInstance StartedGame(string units)
+        static GameInstance StartedGame(string units, bool rails = false)
         {
             var app = new GameApplication(routine => null);
             app.Resources.LoadManifestXml(Manifest);
             GameApplication.Initialize(app);
             var game = app.Game;
-            game.Load(ResourceManager.CreateSerializer(MapDocument(units), "battleworldsmap"));
+            game.Load(ResourceManager.CreateSerializer(MapDocument(units, rails), "battleworldsmap"));
             game.Processor.StartAfterLoad();
             return game;
         }
@@ -132,6 +145,13 @@ namespace GalsaNia.BW.Game.Tests
             bool result = false;
             game.OrderDispatcher.OnOrderDispatched += (s, e) => { if (e.Order == order) result = e.Success; };
             game.OrderDispatcher.Queue(order);
+            Dispatch(game, shown);
+            return result;
+        }
+
+        // The frames after a tap or a queued order: dispatch and show until the order is done.
+        static void Dispatch(GameInstance game, List<UnitOrderVisualisationEventArgs> shown)
+        {
             for (int frame = 0; frame < 20; frame++)
             {
                 game.OrderDispatcher.Dispatch(1f);
@@ -140,7 +160,13 @@ namespace GalsaNia.BW.Game.Tests
                 foreach (var each in pending) each.Unit.OnOrderVisualized(each);
             }
             Assert.True(game.OrderDispatcher.IsEmpty);
-            return result;
+        }
+
+        // A tap of the player on a field, through the program's input manager.
+        static void Tap(Hex field)
+        {
+            GameApplication.Instance.Input.injectMouseOverHex(field);
+            GameApplication.Instance.Input.injectMouseUp(InputManager.MouseFunction.SELECT | InputManager.MouseFunction.INTERACT);
         }
 
         const string Tank1 = @"<unit id=""1"" template=""tank"" team=""1"" x=""1"" y=""2"" direction=""North""/>";
@@ -408,6 +434,77 @@ namespace GalsaNia.BW.Game.Tests
             Assert.False(Run(game, new UnitEffectOrder(tank, "none", null), shown));
             Assert.True(Run(game, new UnitEffectOrder(tank, "destruction", null), shown));
             Assert.Null(game.Units.GetUnit(1));
+        }
+
+        [Fact]
+        public void ACoupledEngineDragsItsWagonAlongTheRails()
+        {
+            var game = StartedGame(@"<unit id=""30"" template=""trainengine"" team=""1"" x=""6"" y=""2"" direction=""North""/>
+<unit id=""31"" template=""trainwagon"" team=""1"" x=""6"" y=""3"" direction=""North""/>", true);
+            var shown = ShowOrders(game);
+            Unit engine = game.Units.GetUnit(30), wagon = game.Units.GetUnit(31);
+
+            Assert.True(Run(game, new CoupleUnitOrder(engine, wagon), shown));
+            Assert.Equal(wagon, engine.Modules.FindFirst<HitchModule>().BackCoupledUnit);
+            Assert.Empty(engine.Modules.FindFirst<MovementModule>().FindPath(new Hex(5, 0)));
+
+            var path = engine.Modules.FindFirst<MovementModule>().FindPath(new Hex(6, 0)).ToList();
+            Assert.True(Run(game, new MoveOrder(engine, path), shown));
+            Assert.Equal(new Hex(6, 0), engine.Placement.Position);
+            Assert.Equal(new Hex(6, 1), wagon.Placement.Position);
+        }
+
+        [Fact]
+        public void AnOrbitalDropPlacesTheSquadWithoutActionsLeft()
+        {
+            var game = StartedGame(Tank1);
+            Unit dropped = game.Units.Create("infantry", 1);
+
+            game.Abilities.RequestOrbitalSupport(new List<OrbitalSupportUnit> { new OrbitalSupportUnit(dropped, new Hex(2, 2), SegmentDirection.North) });
+
+            Assert.Equal(dropped, game.Map.Units[new Hex(2, 2)]);
+            Assert.True(dropped.Displayed);
+            Assert.False(dropped.IsActive());
+            Assert.Equal(1, game.Abilities.OrbitalSupportCount);
+        }
+
+        [Fact]
+        public void TheTouchMoveOutModeUnloadsOnTheSecondTapOfAField()
+        {
+            var game = StartedGame(@"<unit id=""3"" template=""carrier"" team=""1"" x=""4"" y=""3"" direction=""North""/>
+<unit id=""4"" template=""infantry"" team=""1"" x=""3"" y=""3"" direction=""North""/>");
+            var shown = ShowOrders(game);
+            Unit carrier = game.Units.GetUnit(3), cargo = game.Units.GetUnit(4);
+            var container = carrier.Modules.FindFirst<ContainerModule>();
+            Assert.True(Run(game, new MoveOrder(cargo, cargo.Modules.FindFirst<MovementModule>().FindPath(carrier.Placement.Position).ToList()), shown));
+            GameApplication.Instance.Input.startInputMode(new GalsaNia.BW.Game.Core.Input.Touch.MoveOutUnitInputMode(cargo, carrier, game.Map));
+            Hex outside = new Hex(4, 4);
+
+            Tap(outside);
+            Dispatch(game, shown);
+            Assert.True(container.HasLoaded(cargo));
+            Tap(outside);
+            Dispatch(game, shown);
+            Assert.False(container.HasLoaded(cargo));
+            Assert.Equal(cargo, game.Map.Units[outside]);
+        }
+
+        [Fact]
+        public void TheLayMineModeLaysOnlyOnADeployField()
+        {
+            var game = StartedGame(@"<unit id=""6"" template=""minelayer"" team=""1"" x=""3"" y=""3"" direction=""North""/>");
+            var shown = ShowOrders(game);
+            Unit layer = game.Units.GetUnit(6);
+            Hex field = layer.Modules.FindFirst<MineLayerModule>().DeployHexes.Single();
+            GameApplication.Instance.Input.startInputMode(new LayMineInputMode(layer, game.Map));
+
+            Tap(new Hex(5, 5));
+            Dispatch(game, shown);
+            Assert.Null(game.Map.Units[new Hex(5, 5)]);
+            Tap(field);
+            Dispatch(game, shown);
+            Assert.Equal("mine", game.Map.Units[field].Template.Name);
+            Assert.Equal(0, layer.Resources.GetValue("mines"));
         }
     }
 }

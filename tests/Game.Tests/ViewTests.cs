@@ -233,6 +233,88 @@ namespace GalsaNia.BW.Game.Tests
         }
 
         [Fact]
+        public void AttackPlaysTheModelsAttackSoundAsCombatSound()
+        {
+            var app = LoadedScene(Map8x4.Replace("</units>", @"<unit id=""2"" template=""infantrybot"" team=""2"" x=""2"" y=""2"" direction=""NorthWest""/></units>"));
+            var unitViews = app.Components.Find<UnitManagerComponent>();
+            Core.Units.Unit tank = app.Game.Units.GetUnitById(1), infantry = app.Game.Units.GetUnitById(2);
+
+            app.Game.OrderDispatcher.Queue(new Core.Orders.UnitInteractOrder(tank, infantry));
+            for (int i = 0; i < 200 && (!app.Game.OrderDispatcher.IsEmpty || app.Game.Units.AnyUnitsBusy); i++)
+            {
+                app.Game.OrderDispatcher.Dispatch(0.05f);
+                Frames(1);
+            }
+
+            // The tank's look is animated: its sound player plays "<model>@attack" at the combat
+            // volume ("50%" times 0.6); the infantry's look is not, so its counterattack is silent.
+            AudioSource tankSound = unitViews.GetUnitControllerByUnit(tank).GetComponentInChildren<AnimationSoundPlayer>().audio;
+            Assert.Equal("model@attack", tankSound.clip.name);
+            Assert.Equal(0.3f, tankSound.volume, 4);
+            Assert.Null(unitViews.GetUnitControllerByUnit(infantry).GetComponentInChildren<AnimationSoundPlayer>().audio.clip);
+        }
+
+        class MessageWindow : Unity.Viewmodels.PopupViewModel
+        {
+            public MessageWindow() : base("message") { }
+        }
+
+        [Fact]
+        public void WindowManagerOpensOneDialogAtATimeAndClosesItWithTheResult()
+        {
+            var app = LoadedScene(Map8x4);
+            var windows = Add<WindowManagerComponent>("Windows");
+            windows.Windows = new Unity.Viewmodels.ViewModel[] { new GameObject("MessageWindow").AddComponent<MessageWindow>() };
+            Frames(2);
+            var results = new List<string>();
+
+            windows.ShowDialog("message", (popup, result) => results.Add("first " + result));
+            windows.ShowDialog("message", (popup, result) => results.Add("second " + result));
+            Assert.True(windows.IsDialogOpen());
+            windows.HideDialog(Unity.Viewmodels.PopupViewModel.DialogResult.OK);
+
+            Assert.False(windows.IsDialogOpen());
+            Assert.Equal(new[] { "first OK" }, results);
+        }
+
+        [Fact]
+        public void SelectingAUnitHighlightsItsFieldsAndDeselectingFadesThemOut()
+        {
+            var app = LoadedScene(Map8x4);
+            var highlights = Add<HighlightRenderComponent>("Highlights");
+            highlights.OverlayMaterial = Mat("BW/Highlight");
+            highlights.OutlineMaterial = Mat("BW/Outline");
+            foreach (Core.Highlights.HighlightType type in Enum.GetValues(typeof(Core.Highlights.HighlightType)))
+                highlights.HighlightProps.Add(new HighlightRenderComponent.HighlightProperties { Type = type, Speed = 10, MaxDelay = 1 });
+            Frames(2);
+            var jobs = (System.Collections.IList)typeof(HighlightRenderComponent).GetField("_dynamicJobs", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(highlights);
+
+            // Starter starts the move mode for the current human's selected unit.
+            app.Game.Units.OnUnitSelected += (sender, e) =>
+            {
+                if (e.Unit == null) app.Input.StopInputMode();
+                else app.Input.startInputMode(new Core.Input.Touch.MoveUnitInputMode(e.Unit, app.Game.Units, app.Game.Map));
+            };
+            var unit = app.Game.Units.GetUnitById(1);
+            var reachable = unit.Modules.FindFirst<Core.Units.Modules.MovementModule>().FindReachableFields();
+            app.Game.Map.SelectHex(unit.Placement.Position);
+            Frames(2);
+
+            // One overlay of the fields the unit can reach, a hex fan each.
+            var job = Assert.Single(jobs.Cast<object>());
+            var set = (Core.Highlights.HighlightSet)job.GetType().GetField("Owner").GetValue(job);
+            var meshes = (IMeshSource)job.GetType().GetField("_meshesSource", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(job);
+            Assert.Equal(Core.Highlights.HighlightType.ACCESSABLE, set.Type);
+            Assert.Equal(reachable.Count * 7, meshes.Sum(mesh => mesh.vertices.Length));
+
+            // Tapping an empty field deselects the unit: the overlay fades out and is dropped.
+            app.Game.Map.SelectHex(new Hex(6, 2));
+            Assert.Single(jobs.Cast<object>());
+            Frames(40);
+            Assert.Empty(jobs);
+        }
+
+        [Fact]
         public void FogFadesOutAtCornersTouchingAVisibleField()
         {
             var processor = new GameInstance(new ManifestData()).Processor;

@@ -2,5 +2,6 @@ namespace GalsaNia.BW.Game.Core.WebServices.DataTransfer
 {
     public class SendMessageResponse
     {
+        public bool result;
     }
 }

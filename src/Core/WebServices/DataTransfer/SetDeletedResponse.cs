@@ -2,5 +2,6 @@ namespace GalsaNia.BW.Game.Core.WebServices.DataTransfer
 {
     public class SetDeletedResponse
     {
+        public bool result;
     }
 }
