@@ -9,7 +9,7 @@ namespace GalsaNia.BW.Game.Core.AI.Behavior.Activities
     /// </summary>
     public class MoveToAttackActivity : UnitActivity
     {
-        private readonly FieldScore _fieldScore;
+        protected readonly FieldScore _fieldScore;
         private readonly Priorities _priority;
         private Hex _target;
         private AttackOption _attackOption;
@@ -36,13 +36,18 @@ namespace GalsaNia.BW.Game.Core.AI.Behavior.Activities
             {
                 AttackOption option;
                 var score = _fieldScore.Evaluate(hex, out option);
-                if (option != null && score > _rating)
+                if (option != null && Accepts(option) && score > _rating)
                 {
                     _rating = score;
                     _target = hex;
                     _attackOption = option;
                 }
             }
+        }
+
+        protected virtual bool Accepts(AttackOption option)
+        {
+            return true;
         }
 
         public override Order Act()
