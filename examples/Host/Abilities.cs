@@ -132,6 +132,15 @@ public static partial class Program
         _app.Input.StopInputMode();
         Console.WriteLine("Orbital drop at " + drop + ": " + (game.Units.GetUnitsOfTeam(1).Count() - before) + " units dropped, "
             + game.Abilities.OrbitalSupportCount + " support calls");
+
+        // The map's trigger extracts unit 2 to orbit when team 2's turn of round 2 starts.
+        Unit extracted = U(2);
+        EndTurn();
+        // The drop ship lands, takes the unit and leaves.
+        for (int i = 0; i < 1200 && extracted.Placement.IsOnMap; i++)
+            Engine.RunFrame(1 / 60f);
+        Console.WriteLine("Orbital extraction of unit 2 at team 2's turn: on map " + extracted.Placement.IsOnMap
+            + ", in the game " + (U(2) != null));
     }
 
     private static Unit U(int id)

@@ -31,8 +31,9 @@ public static partial class Program
         var highlights = Add<HighlightRenderComponent>("Highlights");
         highlights.OverlayMaterial = Mat("BW/Highlight");
         highlights.OutlineMaterial = Mat("BW/Outline");
+        // Tiles for the types that the overlay texture has (the deployment zones have none).
         foreach (GalsaNia.BW.Game.Core.Highlights.HighlightType type in Enum.GetValues(typeof(GalsaNia.BW.Game.Core.Highlights.HighlightType)))
-            highlights.HighlightProps.Add(new HighlightRenderComponent.HighlightProperties { Type = type, Speed = 10, MaxDelay = 1 });
+            if (!type.ToString().StartsWith("DEPLOYMENT")) highlights.HighlightProps.Add(new HighlightRenderComponent.HighlightProperties { Type = type, Speed = 10, MaxDelay = 1 });
         Add<SeamRenderComponent>("Seams");
         var minimap = Add<MinimapRenderComponent>("Minimap");
         minimap.Material = Mat("BW/Minimap");
@@ -50,7 +51,9 @@ public static partial class Program
         Add<RenderSettingsComponent>("RenderSettings").mainCamera = camera;
         Add<StatsComponent>("Stats");
         Add<CutsceneComponent>("Cutscene");
-        Add<DropSquadComponent>("DropSquads").DropShipPrefab = new GameObject("DropShip");
+        var dropShip = new GameObject("DropShip");
+        dropShip.AddComponent<Animation>();
+        Add<DropSquadComponent>("DropSquads").DropShipPrefab = dropShip;
         var windows = Add<WindowManagerComponent>("Windows");
         windows.Windows = new ViewModel[] { new GameObject("MessageWindow").AddComponent<MessageWindow>() };
         camera.gameObject.AddComponent<ScreenshotComponent>().camera = camera;
