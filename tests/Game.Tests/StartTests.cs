@@ -26,6 +26,7 @@ namespace GalsaNia.BW.Game.Tests
     public static class StartedApp
     {
         private static GameApplication _app;
+        public static string Version;
 
         public static GameApplication Get([System.Runtime.CompilerServices.CallerFilePath] string here = "")
         {
@@ -35,10 +36,14 @@ namespace GalsaNia.BW.Game.Tests
                 {
                     Application.dataPath = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(here), "..", "..", "Assets"));
                     Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "start-tests-" + Guid.NewGuid());
+                    // Another test's application may be the current one: wait for the Starter's own.
+                    GameApplication.Instance = null;
                     new GameObject("Starter").AddComponent<Starter>();
                     for (int i = 0; i < 10 && (GameApplication.Instance == null || GameApplication.Instance.StateHandler == null); i++)
                         Engine.RunFrame(1 / 60f);
                     _app = GameApplication.Instance;
+                    // The online tests set their own client version later on.
+                    Version = GameApplication.Version;
                     new GameObject("Scene").AddComponent<TacticalRenderComponent>().Material = new Material(Shader.Find("Tactical"));
                     Engine.RunFrame(1 / 60f);
                 }
@@ -108,7 +113,7 @@ namespace GalsaNia.BW.Game.Tests
             Assert.Equal(3, app.HelpManager.GetTutorialEntries().Count());
             Assert.NotNull(app.Profiles.CurrentProfile);
             Assert.True(File.Exists(Path.Combine(app.Profiles.ProfilesPath, "profile.xml")));
-            Assert.Equal("1.0.0", GameApplication.Version.Trim());
+            Assert.Equal("1.0.0", StartedApp.Version.Trim());
             Assert.Equal("Menu", app.StateHandler.CurrentState);
         }
 
