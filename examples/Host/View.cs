@@ -119,6 +119,9 @@ public static partial class Program
             Console.WriteLine("  Map object " + each.MapObject.Name + " at " + each.MapObject.Position + ": " + each.GameObject.name);
         var sounds = UnityEngine.Object.FindObjectOfType(typeof(AnimationSoundPlayer)) as AnimationSoundPlayer;
         Console.WriteLine("  Sound source of a unit: " + (sounds == null || sounds.audio.clip == null ? "no clip" : sounds.audio.clip.name));
+        // The attacks' projectiles and effects, made by the FX pool and kept there for reuse.
+        var pooled = Enumerable.Range(0, FXPool.Transform.childCount).Select(i => FXPool.Transform.GetChild(i).name);
+        Console.WriteLine("  Attack FX made by the pool: " + string.Join(", ", pooled.GroupBy(name => name).Select(each => each.Key + " x" + each.Count())));
         var music = _app.Components.Find<BackgroundMusicComponent>();
         Console.WriteLine("  Music volume " + music.AudioSource.volume);
         var windows = _app.Components.Find<WindowManagerComponent>();

@@ -140,7 +140,7 @@ namespace UnityEngine
                 if (depth > parents.Count || (root != null && depth == 0)) throw new FormatException(file + ": bad indentation: " + raw);
                 GameObject go = new GameObject(tokens[0]);
                 if (depth > 0) go.transform.parent = parents[depth - 1].transform;
-                else root = go;
+                else { root = go; root.activeSelf = false; }
                 Component last = null;
                 for (int i = 1; i < tokens.Length; i++)
                 {
@@ -153,6 +153,8 @@ namespace UnityEngine
                 parents.Add(go);
             }
             if (root == null) throw new FormatException(file + ": empty prefab");
+            // Built inactive, so no component of the asset wakes: its copies wake as they are made.
+            root.activeSelf = true;
             Engine.Unregister(root);
             return root;
         }

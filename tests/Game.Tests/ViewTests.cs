@@ -254,6 +254,30 @@ namespace GalsaNia.BW.Game.Tests
             Assert.Null(unitViews.GetUnitControllerByUnit(infantry).GetComponentInChildren<AnimationSoundPlayer>().audio.clip);
         }
 
+        [Fact]
+        public void AttackLaunchesTheModelsShellWhichExplodesAtTheTarget()
+        {
+            var app = LoadedScene(Map8x4.Replace("</units>", @"<unit id=""2"" template=""infantrybot"" team=""2"" x=""2"" y=""2"" direction=""NorthWest""/></units>"));
+            Core.Units.Unit tank = app.Game.Units.GetUnitById(1), infantry = app.Game.Units.GetUnitById(2);
+
+            app.Game.OrderDispatcher.Queue(new Core.Orders.UnitInteractOrder(tank, infantry));
+            for (int i = 0; i < 200 && (!app.Game.OrderDispatcher.IsEmpty || app.Game.Units.AnyUnitsBusy); i++)
+            {
+                app.Game.OrderDispatcher.Dispatch(0.05f);
+                Frames(1);
+            }
+
+            // The tank's launcher fired the shell from the FX pool; the shell went back to the pool
+            // when the launcher finished, and its explosion was spawned at the infantry's field.
+            var launcher = app.Components.Find<UnitManagerComponent>().GetUnitControllerByUnit(tank).GetComponentsInChildren<ProjectileLauncher>(true).Single();
+            Assert.True(launcher.Done);
+            var pool = (Transform)typeof(ProjectileLauncher).Assembly.GetType("GalsaNia.BW.Game.Unity.Components.FXPool").GetProperty("Transform").GetValue(null);
+            var pooled = Enumerable.Range(0, pool.childCount).Select(pool.GetChild).ToList();
+            Assert.Contains(pooled, each => each.name == "shell" && !each.gameObject.activeInHierarchy);
+            Vector3 target = app.Components.Find<UnitManagerComponent>().GetScenePositionOfField(infantry.Placement.Position);
+            Assert.Contains(pooled, each => each.name == "explosion" && (each.position - target).magnitude <= GameComponent.HexEdge);
+        }
+
         class MessageWindow : Unity.Viewmodels.PopupViewModel
         {
             public MessageWindow() : base("message") { }
