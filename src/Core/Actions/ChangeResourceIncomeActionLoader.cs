@@ -31,20 +31,12 @@ namespace GalsaNia.BW.Game.Core.Actions
 
         public override void Execute(IEventContext e)
         {
-            foreach (Unit unit in Targets(_units, UnitFilter, e))
+            foreach (Unit unit in ChangeTeam.Targets(_units, UnitFilter, e))
             {
                 Units.Resources.Resource resource = unit.Resources == null ? null : unit.Resources.GetResource(ResourceType);
                 if (resource != null)
                     resource.Change += Amount;
             }
-        }
-
-        private static System.Collections.Generic.List<Unit> Targets(UnitManager units, IUnitFilter filter, IEventContext e)
-        {
-            // Without a filter the event's unit, with one every matching unit.
-            return filter == null
-                ? new System.Collections.Generic.List<Unit> { e.GetValue<Unit>("unit") }
-                : units.GetUnits().Where(filter.Match).ToList();
         }
 
         public override string ToString()

@@ -33,7 +33,8 @@ namespace GalsaNia.BW.Game.Core.Actions
                 _units.ChangeTeam(unit, Team, true);
         }
 
-        private static System.Collections.Generic.List<Unit> Targets(UnitManager units, IUnitFilter filter, IEventContext e)
+        // Also the targets of the other unit actions (ChangeSquad, UnitAura, ChangeResourceIncome).
+        internal static System.Collections.Generic.List<Unit> Targets(UnitManager units, IUnitFilter filter, IEventContext e)
         {
             // Without a filter the event's unit, with one every matching unit.
             return filter == null
