@@ -12,6 +12,7 @@ using GalsaNia.BW.Game.Core.Missions.Abilities;
 using GalsaNia.BW.Game.Core.Orders;
 using GalsaNia.BW.Game.Core.Units;
 using GalsaNia.BW.Game.Core.Units.Modules;
+using GalsaNia.BW.Game.Core.Units.Weapons;
 using UnityEngine;
 
 public static partial class Program
@@ -58,6 +59,13 @@ public static partial class Program
 
         // Repair, then a refused second repair of the undamaged tank.
         Console.WriteLine("Repair tank: hit points " + Health(tank) + " -> " + (Run(new UnitInteractOrder(builder, tank)) ? Health(tank) : "refused"));
+        // Demine: the builder's demine tool clears the enemy mine next to it; on the tank, no mine, the tool refuses.
+        Unit enemyMine = U(42);
+        Hex mined = enemyMine.Placement.Position;
+        Console.WriteLine("Demine the team " + enemyMine.Team + " mine at " + mined + ": " + Run(new UnitInteractOrder(builder, enemyMine))
+            + ", on its field now " + Name(game.Map.Units[mined]) + ", mine in the game " + (U(42) != null));
+        var demine = builder.Modules.FindFirst<InteractModule>().Tools.GetActiveToolOfType<DemineAndRemoveTool>().First().CanBeUsedOn(builder, tank, builder.Resources, true);
+        Console.WriteLine("Demine tool on the tank: " + Refused(demine.Possible) + ", " + demine.Reason);
         // Mode: the second builder deploys; its aura sets the movement points.
         var modes = builder2.Modules.FindFirst<ModeModule>();
         Console.WriteLine("Mode " + modes.CurrentModeName + " -> " + Run(new UnitInteractOrder(builder2, builder2)) + " " + modes.CurrentModeName

@@ -27,6 +27,7 @@ namespace GalsaNia.BW.Game.Core.Units.Weapons
 			ATTACK = 1,
 			HEAL = 2,
 			CONQUER = 4,
+			DEMINE = 8,
 			/// <summary>
 			/// ANY sets all eight low bits, so it also matches flags not yet listed.
 			/// </summary>
