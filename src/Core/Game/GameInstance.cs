@@ -93,6 +93,8 @@ namespace GalsaNia.BW.Game.Core.Game
             EventLoaders.AddLoader(new CountEventTriggerEventLoader());
             EventLoaders.AddLoader(new AllTriggeredTriggerEventLoader());
             EventLoaders.AddLoader(new OneTriggeredEventLoader());
+            EventLoaders.AddLoader(new UnitChangedTeamEventLoader());
+            EventLoaders.AddLoader(new HasUnitEventLoader());
         }
 
         /// <summary>
