@@ -7,7 +7,6 @@ using System.Linq;
 using System.Threading;
 using GalsaNia.BW.Game.Core;
 using GalsaNia.BW.Game.Core.Chat;
-using GalsaNia.BW.Game.Core.League;
 using GalsaNia.BW.Game.Core.Maps;
 using GalsaNia.BW.Game.Core.Model;
 using GalsaNia.BW.Game.Core.Network;
@@ -206,11 +205,11 @@ public static partial class Program
         Console.WriteLine("Online maps left after deleting: " + Call(service.getMapDescriptors, () => service.GetMapDescriptors()).descriptors.Count());
     }
 
-    // The league menu, through the game's LeagueManager: create, list, leave, join with the
+    // The league menu, through the application's LeagueManager: create, list, leave, join with the
     // password, the details, leave.
     private static void Leagues()
     {
-        var leagues = new LeagueManager(_app);
+        var leagues = _app.LeagueManager;
         var service = _app.Web.LeagueService;
         int me = _app.Multiplayer.CurrentUser.userId;
         string name = "League of " + _app.Multiplayer.CurrentUser.name;

@@ -52,6 +52,7 @@ namespace GalsaNia.BW.Game.Core
             Chat = new GalsaNia.BW.Game.Core.Chat.ChatConnection(this);
             Achievements = new GalsaNia.BW.Game.Core.Achievements.AchievementManager();
             Notification = new GalsaNia.BW.Game.Core.Notifications.NotificationManager(this);
+            LeagueManager = new GalsaNia.BW.Game.Core.League.LeagueManager(this);
         }
 
         public static GameApplication Instance { get; set; }
@@ -83,6 +84,7 @@ namespace GalsaNia.BW.Game.Core
         public GalsaNia.BW.Game.Core.Maps.HighScoreManager HighScoreManager { get; set; }
         public GalsaNia.BW.Game.Core.Achievements.AchievementManager Achievements { get; set; }
         public GalsaNia.BW.Game.Core.Notifications.NotificationManager Notification { get; set; }
+        public GalsaNia.BW.Game.Core.League.LeagueManager LeagueManager { get; set; }
 
         // The loaded manifests are in place: the application becomes the running one.
         public static GameApplication Initialize(GameApplication app)
