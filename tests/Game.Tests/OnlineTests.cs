@@ -260,7 +260,7 @@ namespace GalsaNia.BW.Game.Tests
         }
 
         [Fact]
-        public void LeagueCreateJoinDetailsLeave()
+        public void LeagueCreateJoinDetailsLeaveThroughTheApplicationsLeagueManager()
         {
             var frank = _server.NewApp("127.0.0.1");
             var gina = _server.NewApp("localhost");
@@ -269,15 +269,15 @@ namespace GalsaNia.BW.Game.Tests
             var leagues = frank.Web.LeagueService;
             var hers = gina.Web.LeagueService;
 
-            int id = Await(leagues.createLeague, () => leagues.CreateLeague("Weekend", "flag", "pw"), frank).league_id;
-            Assert.False(Await(hers.joinLeague, () => hers.JoinLeague(gina.Multiplayer.CurrentUser.userId, id, "wrong"), gina).result);
-            Assert.True(Await(hers.joinLeague, () => hers.JoinLeague(gina.Multiplayer.CurrentUser.userId, id, "pw"), gina).result);
-            var details = Await(leagues.getLeagueDetails, () => leagues.GetLeagueDetails(id), frank);
+            int id = Await(leagues.createLeague, () => frank.LeagueManager.CreateLeague("Weekend", "flag", "pw"), frank).league_id;
+            Assert.False(Await(hers.joinLeague, () => gina.LeagueManager.JoinLeague(gina.Multiplayer.CurrentUser.userId, id, "wrong"), gina).result);
+            Assert.True(Await(hers.joinLeague, () => gina.LeagueManager.JoinLeague(gina.Multiplayer.CurrentUser.userId, id, "pw"), gina).result);
+            var details = Await(leagues.getLeagueDetails, () => frank.LeagueManager.GetLeagueDetails(id), frank);
             Assert.Equal(new[] { "frank", "gina" }, details.member.Select(m => m.user.name));
-            Await(hers.leaveLeague, () => hers.LeaveLeague(gina.Multiplayer.CurrentUser.userId, id), gina);
-            var mine = Await(hers.getMyLeagues, () => hers.GetMyLeagues(gina.Multiplayer.CurrentUser.userId), gina);
+            Await(hers.leaveLeague, () => gina.LeagueManager.LeaveLeague(gina.Multiplayer.CurrentUser.userId, id), gina);
+            var mine = Await(hers.getMyLeagues, () => gina.LeagueManager.GetMyLeagues(gina.Multiplayer.CurrentUser.userId), gina);
             Assert.Empty(mine.myLeagues);
-            Assert.Equal(1, Await(leagues.getLeagues, () => leagues.GetLeagues(), frank).leagues.Single(l => l.id == id).playerCount);
+            Assert.Equal(1, Await(leagues.getLeagues, () => frank.LeagueManager.GetLeagues(), frank).leagues.Single(l => l.id == id).playerCount);
         }
 
         [Fact]

@@ -259,6 +259,25 @@ namespace GalsaNia.BW.Game.Tests
         }
 
         [Fact]
+        public void AConquestAndAMatchingUnitOnTheMapFireTheirTriggers()
+        {
+            var game = StartedGame("", @"
+<triggeredAction name=""conquered""><trigger type=""UnitChangedTeam""><filter><id>2</id></filter></trigger>
+ <action type=""AddVariable"" variable=""counter"" value=""1""/></triggeredAction>
+<triggeredAction name=""arrived"" count=""1""><trigger type=""HasUnit""><filter><id>3</id></filter></trigger>
+ <action type=""AddVariable"" variable=""reached"" value=""1""/></triggeredAction>");
+
+            // The team changes as a conquest makes them; only the filter's unit counts.
+            game.Units.ChangeTeam(game.Units.GetUnit(1), 2, false);
+            game.Units.ChangeTeam(game.Units.GetUnit(2), 1, false);
+            Assert.Equal(1, game.Variables.GetValue<int>("counter"));
+            Assert.Equal(0, game.Variables.GetValue<int>("reached"));
+
+            game.Units.Spawn(3, "lighttank", 1, new Hex(2, 2), SegmentDirection.North);
+            Assert.Equal(1, game.Variables.GetValue<int>("reached"));
+        }
+
+        [Fact]
         public void AMovingUnitFiresLeftProximityAndDiscoveryEvents()
         {
             var game = StartedGame("", @"

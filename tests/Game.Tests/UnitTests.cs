@@ -54,7 +54,8 @@ namespace GalsaNia.BW.Game.Tests
   <aspects><aspect type=""container"" capacity=""1""><include_for tag=""infantry""/></aspect>
    <aspect type=""interact""><tool type=""repair_tool"" affectedFaction=""friend"" actioncost=""joker""><property name=""minRange"" value=""1""/><property name=""maxRange"" value=""1""/>
     <property name=""healingPower"" value=""0.25""/></tool>
-    <tool type=""hacker_weapon"" affectedFaction=""notfriend""><property name=""minRange"" value=""1""/><property name=""maxRange"" value=""1""/></tool></aspect>
+    <tool type=""hacker_weapon"" affectedFaction=""notfriend""><property name=""minRange"" value=""1""/><property name=""maxRange"" value=""1""/></tool>
+    <tool type=""demine_and_pickup_tool"" actioncost=""joker""><property name=""minRange"" value=""1""/><property name=""maxRange"" value=""1""/></tool></aspect>
    <aspect type=""mode"" start=""undeployed""><mode name=""undeployed"" aura=""undeployed""><transition event=""interact"" mode=""deployed""/></mode>
     <mode name=""deployed"" aura=""deployed""><transition event=""interact"" mode=""undeployed""/></mode></aspect></aspects>
  </unit>
@@ -74,7 +75,7 @@ namespace GalsaNia.BW.Game.Tests
   <resourcetable><resource type=""fuel"" value=""10"" cap=""60""/></resourcetable><aspects><aspect type=""aircraft""/></aspects>
  </unit>
  <unit name=""mine"" category=""mine"" wreckType="""">
-  <stats name=""unit_mine"" armorclass=""mine""/><property name=""hitpoints"" value=""1""/><property name=""attackpower"" value=""1""/>
+  <stats name=""unit_mine"" armorclass=""mine""/><tag>mine</tag><property name=""hitpoints"" value=""1""/><property name=""attackpower"" value=""1""/>
   <build cost=""10"" time=""1""/><movement cost=""-1""><movecost movecostID=""1"" cost=""1""/></movement>
   <aspects><aspect type=""sensor"" mayStepOn=""true""><event sensor=""Radius"" min=""0"" max=""0"" effect=""bombattack"" affectedFaction=""enemy"" pruning=""StopOnMe""/></aspect>
    <aspect type=""interact""><weapon type=""bomb"" effectOnSelf=""destruction""><property name=""minRange"" value=""0""/><property name=""maxRange"" value=""0""/>
@@ -287,6 +288,20 @@ namespace GalsaNia.BW.Game.Tests
             Assert.Equal(field, tank.Placement.Position);
             Assert.InRange(tank.Modules.FindFirst<HealthModule>().Hitpoints, 100 - 42, 100 - 38);
             Assert.Null(game.Units.GetUnit(mine.Id));
+        }
+
+        [Fact]
+        public void TheDemineToolClearsAMineOffTheMapAndRefusesAUnitThatIsNoMine()
+        {
+            var game = StartedGame(@"<unit id=""3"" template=""carrier"" team=""1"" x=""2"" y=""3"" direction=""North""/>
+<unit id=""1"" template=""tank"" team=""2"" x=""1"" y=""3"" direction=""North""/><unit id=""9"" template=""mine"" team=""2"" x=""3"" y=""3"" direction=""North""/>");
+            var shown = ShowOrders(game);
+            Unit carrier = game.Units.GetUnit(3);
+
+            Assert.False(Run(game, new UnitInteractOrder(carrier, game.Units.GetUnit(1)), shown));
+            Assert.True(Run(game, new UnitInteractOrder(carrier, game.Units.GetUnit(9)), shown));
+            Assert.Null(game.Units.GetUnit(9));
+            Assert.Null(game.Map.Units[new Hex(3, 3)]);
         }
 
         [Fact]
