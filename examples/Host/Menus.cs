@@ -1,16 +1,46 @@
-// The menus around a game: a random map, a map's data by guid, help, high scores, notifications
-// and texts, each through the game's own managers.
+// The menus around a game: the options, a random map, a map's data by guid, help, high scores,
+// notifications and texts, each through the game's own managers.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using GalsaNia.BW.Game.Core;
+using GalsaNia.BW.Game.Core.Game;
 using GalsaNia.BW.Game.Core.Help;
 using GalsaNia.BW.Game.Core.Maps;
 using GalsaNia.BW.Game.Core.Notifications;
 using GalsaNia.BW.Game.Core.Units.Modules;
+using GalsaNia.BW.Game.Unity.Components;
 using UnityEngine;
 
 public static partial class Program
 {
+    // "--setting Name=Value,Name=Value": the options screen's picks, each set through the game's
+    // settings, whose listening components react; an unknown name or a value the setting does not
+    // offer goes as the setting's own code takes it.
+    private static void ChangeSettings(string picks)
+    {
+        foreach (string pick in picks.Split(','))
+        {
+            string[] parts = pick.Split(new[] { '=' }, 2);
+            string value = parts.Length > 1 ? parts[1] : "";
+            try
+            {
+                ISetting setting = _app.Settings.Get(parts[0]);
+                string old = setting.Selection;
+                setting.Selection = value;
+                Console.WriteLine("Setting " + parts[0] + ": " + old + " -> " + setting.Selection
+                    + (string.Equals(setting.Selection, value, StringComparison.OrdinalIgnoreCase) ? "" : " (" + value + " is not one of " + string.Join(", ", setting.Values) + ")"));
+            }
+            catch (Exception e) when (e is KeyNotFoundException || e is FormatException)
+            {
+                Console.WriteLine("Setting " + pick + " refused: " + e.Message);
+            }
+        }
+        Frames(2);
+        Console.WriteLine("  Music volume " + _app.Components.Find<BackgroundMusicComponent>().AudioSource.volume + ", screen " + Screen.width
+            + "x" + Screen.height + ", anti-aliasing " + QualitySettings.antiAliasing + ", v-sync " + QualitySettings.vSyncCount);
+    }
+
     // "--random [map]": starts the map, rebuilds it at random twice (its units make way for the
     // rebuild's, whose ids count from 0) and plays on the second one.
     private static void RandomMap(MapDescriptor map)

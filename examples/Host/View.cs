@@ -24,7 +24,7 @@ public static partial class Program
         public MessageWindow() : base("message") { }
     }
 
-    // The game scene's other objects: highlights, seams, minimap with its camera, sound, music,
+    // The game scene's other objects: highlights, seams, minimap with its camera, listener, sound, music,
     // activity focus, scrolling messages, windows, render settings, screenshot camera, clouds.
     private static void BuildSceneView(Camera camera)
     {
@@ -41,6 +41,7 @@ public static partial class Program
         minimap.Camera = Add<Camera>("Minimap Camera");
         // Even the small Demo map gets the one-pixel-per-field texture.
         minimap.FastGroundThreshold = 1;
+        Add<AudioListener>("AudioListener");
         var sound = Add<SoundManagerComponent>("Sound");
         sound.IsIngame = true;
         sound.Music = new List<AudioClip>();
@@ -92,6 +93,45 @@ public static partial class Program
             Engine.RunFrame(1 / 60f);
     }
 
+    // "--keys F3,F1,F2,PageUp:10": on the human's next turn the player presses the keys one after
+    // the other, each for a frame or held for the frames given after the colon, and the view
+    // settles for a second after each. A mouse button (Mouse0 to Mouse2) is held while the mouse
+    // moves right; Escape answers the message window that the game shows.
+    private static void PressKeys(string keys)
+    {
+        Until(() => _app.StateHandler.CurrentState != "Game" || (_app.Game.Processor.CurrentPlayer.PlayerType == PlayerType.LocalHuman
+            && _app.Game.OrderDispatcher.IsEmpty && !_app.Game.Units.AnyUnitsBusy), 60);
+        var camera = Camera.main;
+        var tactical = _app.Components.Find<TacticalRenderComponent>();
+        string folder = Directory.GetParent(Application.dataPath).FullName;
+        foreach (string each in keys.Split(','))
+        {
+            string[] press = each.Split(':');
+            int frames = press.Length > 1 ? int.Parse(press[1]) : 1;
+            bool mouse = press[0].StartsWith("Mouse");
+            KeyCode key = 0;
+            if (!mouse && !Enum.TryParse(press[0], true, out key))
+            {
+                Console.WriteLine("No key named " + press[0]);
+                continue;
+            }
+            if (key == KeyCode.Escape)
+                _app.Components.Find<WindowManagerComponent>().ShowDialog("message", (popup, result) => Console.WriteLine("  Message window closed with " + result));
+            var shots = Directory.GetFiles(folder, "screenshot_*.png");
+            for (int i = 0; i <= frames; i++)
+            {
+                if (mouse) Input.SetMouseButton(int.Parse(press[0].Substring(5)), i < frames);
+                else Input.SetKey(key, i < frames);
+                Input.SetAxis("Mouse X", mouse && i < frames ? 1 : 0);
+                Input.SetMousePosition(new Vector3(Screen.width / 2 + (mouse ? 10 * i : 0), Screen.height / 2));
+                Engine.RunFrame(1 / 60f);
+            }
+            Frames(70);
+            Console.WriteLine("Key " + each + ": camera at " + camera.transform.position + ", orthographic size " + camera.orthographicSize
+                + ", tactical alpha " + tactical.Material.color.a + string.Concat(Directory.GetFiles(folder, "screenshot_*.png").Except(shots).Select(shot => ", screenshot " + shot)));
+        }
+    }
+
     // "--dump-view": what each view component has built from the running game.
     private static void DumpView()
     {
@@ -102,6 +142,23 @@ public static partial class Program
             Console.WriteLine("  " + render.GetType().Name + ": " + meshes.Count + " meshes, " + meshes.Sum(mesh => mesh.vertices.Length)
                 + " vertices, " + meshes.Sum(mesh => mesh.triangles.Length / 3) + " triangles");
         }
+        var camera = Camera.main;
+        Console.WriteLine("  Camera at " + camera.transform.position + ", orthographic size " + camera.orthographicSize
+            + ", tactical alpha " + _app.Components.Find<TacticalRenderComponent>().Material.color.a);
+        var fog = _app.Components.Find<VisibilityRenderComponent>();
+        foreach (var material in new[] { fog.InvisibleMaterial, fog.UndiscoveredMaterial })
+            Console.WriteLine("  Fog " + (material == fog.InvisibleMaterial ? "hidden" : "undiscovered") + " fields: " + string.Join(" ",
+                Jobs(fog).Where(job => (Material)Field(job, "_material") == material).SelectMany(job => (IMeshSource)Field(job, "_meshSource"))
+                .SelectMany(mesh => Enumerable.Range(0, mesh.vertices.Length / 7).Select(i => HexGrid.WorldToHex(mesh.vertices[i * 7], GameComponent.HexEdge)))));
+        var highlights = _app.Components.Find<HighlightRenderComponent>();
+        foreach (object job in (System.Collections.IEnumerable)Field(highlights, "_dynamicJobs"))
+        {
+            var meshes = ((IMeshSource)Field(job, "_meshesSource")).ToList();
+            Console.WriteLine("  Highlight " + ((GalsaNia.BW.Game.Core.Highlights.HighlightSet)Field(job, "Owner")).Type + ": " + meshes.Count
+                + " meshes, " + meshes.Sum(mesh => mesh.vertices.Length) + " vertices");
+        }
+        var icons = ((List<RenderJob>)Field(highlights, "_iconRenderJobs")).SelectMany(job => (IMeshSource)Field(job, "_meshSource")).ToList();
+        Console.WriteLine("  Highlight icons: " + icons.Count + " meshes, " + icons.Sum(mesh => mesh.vertices.Length) + " vertices");
         var minimap = _app.Components.Find<MinimapRenderComponent>();
         var texture = minimap == null ? null : minimap._groundTex;
         if (texture != null)
@@ -111,8 +168,12 @@ public static partial class Program
         foreach (Unit unit in _app.Game.Units.GetUnitsOnMap())
         {
             var view = units.GetUnitControllerByUnit(unit);
+            var hud = view == null || view.HUD == null ? null : view.HUD.IngameUI;
+            var smoke = view == null ? null : view.GetComponentInChildren<DamageSmoke>();
             Console.WriteLine("  Unit view " + unit.Id + " at field " + unit.Placement.Position + ": "
-                + (view == null ? "none" : "position " + view.transform.position + ", field's position " + units.GetScenePositionOfField(unit.Placement.Position)));
+                + (view == null ? "none" : "position " + view.transform.position + ", field's position " + units.GetScenePositionOfField(unit.Placement.Position)
+                + ", HUD " + (hud == null ? "none" : hud.name + " in " + hud.transform.parent.name)
+                + ", smoke " + (smoke == null ? "none" : smoke.Smoke.Count(each => each.enableEmission) + " of " + smoke.Smoke.Length + " emitters")));
         }
         var mapObjects = _app.Components.Find<MapObjectManagerComponent>();
         foreach (var each in mapObjects.GetMapObjectInstances())
@@ -122,8 +183,10 @@ public static partial class Program
         // The attacks' projectiles and effects, made by the FX pool and kept there for reuse.
         var pooled = Enumerable.Range(0, FXPool.Transform.childCount).Select(i => FXPool.Transform.GetChild(i).name);
         Console.WriteLine("  Attack FX made by the pool: " + string.Join(", ", pooled.GroupBy(name => name).Select(each => each.Key + " x" + each.Count())));
+        Console.WriteLine("  Trail components in the pool: " + FXPool.Transform.GetComponentsInChildren<TrailComponent>(true).Length);
         var music = _app.Components.Find<BackgroundMusicComponent>();
-        Console.WriteLine("  Music volume " + music.AudioSource.volume);
+        Console.WriteLine("  Music clip " + (music.AudioSource.clip == null ? "none" : music.AudioSource.clip.name) + ", playing "
+            + music.AudioSource.isPlaying + ", volume " + music.AudioSource.volume);
         var windows = _app.Components.Find<WindowManagerComponent>();
         bool closed = false;
         windows.ShowDialog("message", (popup, result) => closed = result == PopupViewModel.DialogResult.OK);
@@ -134,11 +197,18 @@ public static partial class Program
 
     private static IEnumerable<Mesh> Meshes(RenderComponent component)
     {
+        return Jobs(component).SelectMany(job => (IMeshSource)Field(job, "_meshSource"));
+    }
+
+    private static IEnumerable<RenderJob> Jobs(RenderComponent component)
+    {
         var jobs = typeof(RenderComponent).GetField("_renderJobs", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(component);
-        if (jobs == null)
-            return new Mesh[0];
-        var entries = (IEnumerable<RenderJob>)jobs.GetType().GetProperty("AllEntries").GetValue(jobs);
-        var source = typeof(RenderJob).GetField("_meshSource", BindingFlags.Instance | BindingFlags.NonPublic);
-        return entries.SelectMany(job => (IMeshSource)source.GetValue(job));
+        return jobs == null ? new RenderJob[0] : (IEnumerable<RenderJob>)jobs.GetType().GetProperty("AllEntries").GetValue(jobs);
+    }
+
+    // A field the component keeps to itself, read as the view holds it.
+    private static object Field(object owner, string name)
+    {
+        return owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(owner);
     }
 }

@@ -7,7 +7,7 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-    // The host's one call into the stand-in: RunFrame runs a frame as the engine's player loop does.
+    // The host's call into the stand-in: RunFrame runs a frame as the engine's player loop does.
     public static class Engine
     {
         private static readonly List<GameObject> GameObjects = new List<GameObject>();
@@ -26,7 +26,8 @@ namespace UnityEngine
             public long Sequence;
         }
 
-        // Advances Time, then Start (once), Update, due Invokes, coroutines and LateUpdate.
+        // Advances Time, then Start (once), Update, due Invokes, coroutines and LateUpdate; closes the
+        // frame's input.
         public static void RunFrame(float deltaTime)
         {
             Time.Advance(deltaTime);
@@ -52,6 +53,7 @@ namespace UnityEngine
 
             foreach (MonoBehaviour b in frame)
                 if (b.started && IsActiveAndEnabled(b)) CallMessage(b, "LateUpdate");
+            Input.EndFrame();
         }
 
         private static bool IsActiveAndEnabled(MonoBehaviour b)

@@ -232,6 +232,49 @@ namespace GalsaNia.BW.Game.Tests
             Assert.Equal(new[] { true, false }, toggled);
         }
 
+        static void Press(KeyCode key)
+        {
+            Input.SetKey(key, true);
+            Frames(1);
+            Input.SetKey(key, false);
+            Frames(25);
+        }
+
+        [Fact]
+        public void FunctionKeysZoomToTheirPresetsAndF2SavesAScreenshotBesideTheData()
+        {
+            var app = LoadedScene(Map8x4);
+            var camera = app.Components.Find<ManualCamMovement>();
+            camera.gameObject.AddComponent<ScreenshotComponent>().camera = camera.camera;
+            string folder = Directory.GetParent(Application.dataPath).FullName;
+            var before = Directory.GetFiles(folder, "screenshot_*.png");
+
+            // F3 zooms out to the curve's end, 80 away, a fifth of it the orthographic size, and
+            // brings in the tactical map.
+            Press(KeyCode.F3);
+            Assert.Equal(16f, Camera.main.orthographicSize, 3);
+            Assert.True(app.Components.Find<TacticalRenderComponent>().IsOpaque);
+
+            Press(KeyCode.F2);
+            File.Delete(Assert.Single(Directory.GetFiles(folder, "screenshot_*.png").Except(before)));
+        }
+
+        [Fact]
+        public void MusicSettingReachesTheMusicAndAVolumeNotOfferedSelectsTheFirst()
+        {
+            var app = LoadedScene(Map8x4);
+            var music = Add<BackgroundMusicComponent>("Music");
+            Frames(2);
+            var setting = app.Settings.Get("Music");
+
+            setting.Selection = "80%";
+            Frames(1);
+            Assert.Equal(0.8f, music.AudioSource.volume, 4);
+
+            setting.Selection = "85%";
+            Assert.Equal("0%", setting.Selection);
+        }
+
         [Fact]
         public void AttackPlaysTheModelsAttackSoundAsCombatSound()
         {

@@ -13,6 +13,9 @@ namespace GalsaNia.BW.Game.Core.Game
 
         public ListSetting GetList(string v) { return (ListSetting)_settings[v]; }
 
+        // Any registered setting by its name, as the options screen offers it.
+        public ISetting Get(string name) { return _settings[name]; }
+
         // An Init of a name already known hands back the existing setting with its current value.
         public BooleanSetting InitBool(string v1, string v2, bool v3)
         {

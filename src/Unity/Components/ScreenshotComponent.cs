@@ -132,7 +132,7 @@ namespace GalsaNia.BW.Game.Unity.Components
         {
             string tag = System.DateTime.Now.Ticks.ToString();
             // Saved to the parent directory of the data path, with a timestamp so screenshots don't overwrite each other.
-            return System.IO.Directory.GetParent(Application.dataPath).FullName + "\\" + "screenshot_" + tag + ".png";
+            return Path.Combine(System.IO.Directory.GetParent(Application.dataPath).FullName, "screenshot_" + tag + ".png");
         }
 
 
