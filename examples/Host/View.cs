@@ -1,6 +1,6 @@
 // The host's part of a played game that is not the menus: the rest of the game scene's view
-// components, the orders the players give as they run, and "--dump-view", what each view
-// component has built.
+// components, the orders the players give as they run, the keys they press ("--keys"), and
+// "--dump-view", what each view component has built.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -24,8 +24,9 @@ public static partial class Program
         public MessageWindow() : base("message") { }
     }
 
-    // The game scene's other objects: highlights, seams, minimap with its camera, listener, sound, music,
-    // activity focus, scrolling messages, windows, render settings, screenshot camera, clouds.
+    // The game scene's other objects: highlights, seams, minimap with its camera, audio listener,
+    // sound, music, activity focus, scrolling messages, windows, render settings, screenshot
+    // camera, clouds.
     private static void BuildSceneView(Camera camera)
     {
         var highlights = Add<HighlightRenderComponent>("Highlights");
