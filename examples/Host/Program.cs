@@ -46,6 +46,7 @@ public static partial class Program
         if (_args.ContainsKey("notifications")) Notifications();
         if (_args.ContainsKey("log-triggers")) LogTriggers();
         if (_args.ContainsKey("map")) PlayMap(FindMap(_args["map"]), 0, 0);
+        if (_args.ContainsKey("popup")) Popup(_args["popup"]);
         if (_args.ContainsKey("dump-view")) DumpView();
         if (_args.ContainsKey("saves")) ListSaves();
         if (_args.ContainsKey("load")) LoadGame(_args["load"]);

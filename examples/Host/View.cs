@@ -25,7 +25,7 @@ public static partial class Program
     }
 
     // The game scene's other objects: highlights, seams, minimap with its camera, sound, music,
-    // activity focus, scrolling messages, windows, render settings, screenshot camera, clouds.
+    // activity focus, scrolling messages, popup menu, windows, render settings, screenshot camera, clouds.
     private static void BuildSceneView(Camera camera)
     {
         var highlights = Add<HighlightRenderComponent>("Highlights");
@@ -50,7 +50,7 @@ public static partial class Program
         Add<UnitMouseOverComponent>("UnitMouseOver");
         Add<RenderSettingsComponent>("RenderSettings").mainCamera = camera;
         Add<StatsComponent>("Stats");
-        Add<CutsceneComponent>("Cutscene");
+        Add<PopupMenuComponent>("PopupMenu");
         var dropShip = new GameObject("DropShip");
         dropShip.AddComponent<Animation>();
         Add<DropSquadComponent>("DropSquads").DropShipPrefab = dropShip;
@@ -90,6 +90,34 @@ public static partial class Program
         _app.Input.InjectOrder(new MoveOrder(unit, new List<Hex> { unit.Placement.Position, far }));
         for (int i = 0; i < 60 && !_app.Game.OrderDispatcher.IsEmpty; i++)
             Engine.RunFrame(1 / 60f);
+    }
+
+    // "--popup <element>": at the human's turn the player taps an empty field, where the touch input
+    // mode opens the popup menu, and picks the element shown with that text (e.g. "End Turn").
+    private static void Popup(string pick)
+    {
+        var processor = _app.Game.Processor;
+        for (int i = 0; i < 3000 && _app.StateHandler.CurrentState == "Game" && (processor.CurrentPlayer.PlayerType != PlayerType.LocalHuman
+            || !_app.Game.OrderDispatcher.IsEmpty || _app.Game.Units.AnyUnitsBusy); i++)
+            Engine.RunFrame(1 / 60f);
+        if (_app.StateHandler.CurrentState != "Game")
+            return;
+        Hex empty = _app.Game.Map.Grounds.Keys.First(hex => _app.Game.Map.Units[hex] == null
+            && (_app.Game.Map.MapObjectLayer == null || !_app.Game.Map.MapObjectLayer[hex].Any()));
+        var menu = _app.Components.Find<PopupMenuComponent>();
+        Tap(empty);
+        Console.WriteLine("Round " + processor.CurrentRound + ", team " + processor.CurrentPlayer.Team + " taps the empty field " + empty
+            + " (" + _app.Input.GetInputMode().GetType().FullName + "): popup menu open " + _app.Input.PopupMenuOpen + ", elements "
+            + (menu.Elements == null ? "none" : string.Join(", ", menu.Elements.Select(each => _app.I18n.Translate(each.Tooltip)))));
+        var element = menu.Elements == null ? null : menu.Elements.FirstOrDefault(each => _app.I18n.Translate(each.Tooltip) == pick);
+        if (element == null)
+            return;
+        Player player = processor.CurrentPlayer;
+        menu.Pick(element);
+        Console.WriteLine("Picked " + pick + " (" + element.Command + " " + element.Parameter + "): popup menu open " + _app.Input.PopupMenuOpen);
+        for (int i = 0; i < 60 && processor.CurrentPlayer == player; i++)
+            Engine.RunFrame(1 / 60f);
+        Console.WriteLine("Round " + processor.CurrentRound + ", team " + processor.CurrentPlayer.Team + " (" + processor.CurrentPlayer.PlayerType + ") plays");
     }
 
     // "--dump-view": what each view component has built from the running game.
