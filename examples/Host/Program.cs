@@ -42,9 +42,9 @@ public static partial class Program
         if (_args.ContainsKey("language")) _app.I18n.Init(_args["language"]);
         if (_args.ContainsKey("profile")) Profile(_args["profile"]);
         if (_args.ContainsKey("list-maps")) ListMaps();
-        if (_args.ContainsKey("campaign")) Campaign();
         if (_args.ContainsKey("notifications")) Notifications();
         if (_args.ContainsKey("log-triggers")) LogTriggers();
+        if (_args.ContainsKey("campaign")) Campaign();
         if (_args.ContainsKey("map")) PlayMap(FindMap(_args["map"]), 0, 0);
         if (_args.ContainsKey("popup")) Popup(_args["popup"]);
         if (_args.ContainsKey("dump-view")) DumpView();
@@ -156,8 +156,47 @@ public static partial class Program
         var first = _app.CampaignManager.Campaigns.FirstOrDefault();
         if (first == null || _args.ContainsKey("map"))
             return;
-        var node = first.Nodes.OrderBy(each => each.Key).First(each => each.Value is CampaignMap);
-        PlayMap(_app.MapRepository.GetMapByGuid(((CampaignMap)node.Value).MapGuid), first.CampaignId, node.Key);
+        // The player plays the unlocked nodes in order: a map for --turns turns, a video or cutscene in its scene.
+        foreach (var node in first.Nodes.OrderBy(each => each.Key).TakeWhile(each => _app.CampaignManager.IsUnlocked(first.CampaignId, each.Key)))
+        {
+            if (node.Value is CampaignMap)
+                PlayMap(_app.MapRepository.GetMapByGuid(((CampaignMap)node.Value).MapGuid), first.CampaignId, node.Key);
+            else if (node.Value is CampaignIntermission)
+                PlayIntermission(first.CampaignId, node.Key, node.Value is CampaignVideo ? ((CampaignVideo)node.Value).VideoId : ((CampaignCutscene)node.Value).CutsceneId);
+            Console.WriteLine("Campaign node " + node.Key + " played, state " + _app.StateHandler.CurrentState + ", unlocked nodes " + Unlocked(first));
+        }
+        _app.Profiles.LoadProfile();
+        Console.WriteLine("Profile read back from " + _app.Profiles.ProfilesPath + ": campaign " + first.CampaignId + ", unlocked nodes " + Unlocked(first));
+    }
+
+    private static string Unlocked(CampaignDescriptor campaign)
+    {
+        return string.Join(", ", campaign.Nodes.Keys.Where(id => _app.CampaignManager.IsUnlocked(campaign.CampaignId, id)));
+    }
+
+    // A video or cutscene node: the campaign menu loads its scene, which holds the cutscene camera
+    // and the CutsceneComponent that plays it; frames run until the scene is left, then it unloads.
+    private static void PlayIntermission(int campaignId, int campaignNodeId, string scene)
+    {
+        EventHandler<CutsceneEventArgs> completed = (sender, e) => Console.WriteLine("Cutscene " + e.CutsceneName + " completed");
+        _app.CampaignManager.OnCutsceneCompleted += completed;
+        _app.StateHandler.CampaignId = campaignId;
+        _app.StateHandler.CampaignNodeId = campaignNodeId;
+        _app.StateHandler.LoadCustomScene(scene);
+        var camera = new GameObject("Cutscene Camera");
+        var glide = camera.AddComponent<CutSceneCamera>();
+        glide.Target = new GameObject("Cutscene Target").transform;
+        glide.Target.position = new Vector3(0, 10, 20);
+        glide.Speed = 10;
+        var cutscene = Add<CutsceneComponent>("Cutscene");
+        int frames = 0;
+        for (; frames < 600 && _app.StateHandler.CurrentState == scene; frames++)
+            Engine.RunFrame(1 / 60f);
+        _app.CampaignManager.OnCutsceneCompleted -= completed;
+        Console.WriteLine("Scene " + scene + " (campaign node " + campaignNodeId + ") played " + frames + " frames, PlayCutscenes "
+            + _app.Settings.GetBool("PlayCutscenes").Value + "; state " + _app.StateHandler.CurrentState);
+        UnityEngine.Object.Destroy(camera);
+        UnityEngine.Object.Destroy(cutscene.gameObject);
     }
 
     private static void PlayMap(MapDescriptor map, int campaignId, int campaignNodeId)

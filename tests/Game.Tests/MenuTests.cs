@@ -43,7 +43,7 @@ namespace GalsaNia.BW.Game.Tests
             var campaign = app.CampaignManager.Campaigns.First();
             Assert.False(app.CampaignManager.IsUnlocked(1, 2));
             var first = (CampaignMap)campaign.Nodes[1];
-            Assert.Equal(StartedApp.Map(app, MapClassification.Official).Uid, first.MapGuid);
+            Assert.Equal("map_outpost_name", app.MapRepository.GetMapByGuid(first.MapGuid).DisplayName);
 
             StartedApp.StartMap(app, MapClassification.Official, 1, 1);
             KillTarget(app);
@@ -53,6 +53,44 @@ namespace GalsaNia.BW.Game.Tests
 
             Assert.True(app.CampaignManager.IsUnlocked(1, 2));
             Assert.False(app.CampaignManager.IsUnlocked(1, 3));
+        }
+
+        // The campaign menu plays the unlocked cutscene node in its scene: with PlayCutscenes on it
+        // plays until the scene's camera is done, with it off it is skipped; either way the cutscene
+        // completes and the next node unlocks.
+        [Fact]
+        public void PlayingACutsceneNodeCompletesItAndUnlocksTheNextNode()
+        {
+            var app = StartedApp.Get();
+            var completed = new List<string>();
+            EventHandler<CutsceneEventArgs> record = (sender, e) => completed.Add(e.CutsceneName);
+            app.CampaignManager.OnCutsceneCompleted += record;
+            app.CampaignManager.CompleteNode(1, 1);
+            var scene = new GameObject("Cutscene").AddComponent<Unity.Components.CutsceneComponent>();
+            foreach (bool play in new[] { true, false })
+            {
+                app.Settings.GetBool("PlayCutscenes").Value = play;
+                var camera = new GameObject("Cutscene Camera").AddComponent<Unity.Components.CutSceneCamera>();
+                camera.Target = new GameObject("Target").transform;
+                camera.Speed = 10;
+                app.StateHandler.CampaignId = 1;
+                app.StateHandler.CampaignNodeId = 2;
+                app.StateHandler.LoadCustomScene("first_outro");
+                for (int i = 0; i < 3; i++)
+                    Engine.RunFrame(1 / 60f);
+                Assert.Equal(play ? "first_outro" : "Menu", app.StateHandler.CurrentState);
+                for (int i = 0; i < 120 && app.StateHandler.CurrentState != "Menu"; i++)
+                    Engine.RunFrame(1 / 60f);
+                Assert.Equal(play, camera.IsDone());
+                UnityEngine.Object.Destroy(camera.gameObject);
+            }
+            app.CampaignManager.OnCutsceneCompleted -= record;
+            UnityEngine.Object.Destroy(scene.gameObject);
+
+            Assert.Equal(new[] { "first_outro", "first_outro" }, completed);
+            Assert.True(app.CampaignManager.IsUnlocked(1, 3));
+            app.CampaignManager.Load(ResourceManagerNode("<campaigns/>"));
+            app.Settings.GetBool("PlayCutscenes").Value = true;
         }
 
         static GalsaNia.BW.Game.Core.Resources.IGraphSerializer ResourceManagerNode(string xml)

@@ -2,7 +2,7 @@ using UnityEngine;
 
 namespace GalsaNia.BW.Game.Unity.Components
 {
-    class CutSceneCamera : MonoBehaviour
+    public class CutSceneCamera : MonoBehaviour
     {
         Vector3 _startPosition;
         Vector3 _startDirection;
