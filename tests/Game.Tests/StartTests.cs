@@ -156,6 +156,27 @@ namespace GalsaNia.BW.Game.Tests
         }
 
         [Fact]
+        public void ATapOnAnEmptyFieldOpensThePopupMenuAndEndTurnEndsTheHumansTurn()
+        {
+            var app = StartedApp.Get();
+            var menu = app.Components.Find<PopupMenuComponent>() ?? new GameObject("PopupMenu").AddComponent<PopupMenuComponent>();
+            StartedApp.StartMap(app, MapClassification.Official);
+
+            app.Input.injectMouseOverHex(new Hex(0, 0));
+            app.Input.injectMouseUp(InputManager.MouseFunction.SELECT);
+            Assert.True(app.Input.PopupMenuOpen);
+            Assert.Equal(new[] { "EndTurn", "help_screen", "mission_end", "ingame_menu" },
+                menu.Elements.Select(each => each.Command == "OpenWindow" ? each.Parameter : each.Command));
+            menu.Pick(menu.Elements[0]);
+            for (int i = 0; i < 60 && app.Game.Processor.CurrentPlayer.PlayerType == PlayerType.LocalHuman; i++)
+                Engine.RunFrame(1 / 60f);
+
+            Assert.False(app.Input.PopupMenuOpen);
+            Assert.Equal(PlayerType.LocalAI, app.Game.Processor.CurrentPlayer.PlayerType);
+            app.StateHandler.LeaveGame();
+        }
+
+        [Fact]
         public void AMoveOutOfReachIsRefusedAndTheUnitStays()
         {
             var app = StartedApp.Get();
