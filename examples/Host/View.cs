@@ -24,6 +24,11 @@ public static partial class Program
         public MessageWindow() : base("message") { }
     }
 
+    // The windows that the popup menu opens by name, blank: help, mission and the ingame menu.
+    private class HelpWindow : ViewModel { public HelpWindow() : base("help_screen") { } }
+    private class MissionWindow : ViewModel { public MissionWindow() : base("mission_end") { } }
+    private class MenuWindow : ViewModel { public MenuWindow() : base("ingame_menu") { } }
+
     // The game scene's other objects: highlights, seams, minimap with its camera, sound, music,
     // activity focus, scrolling messages, popup menu, windows, render settings, screenshot camera, clouds.
     private static void BuildSceneView(Camera camera)
@@ -55,7 +60,8 @@ public static partial class Program
         dropShip.AddComponent<Animation>();
         Add<DropSquadComponent>("DropSquads").DropShipPrefab = dropShip;
         var windows = Add<WindowManagerComponent>("Windows");
-        windows.Windows = new ViewModel[] { new GameObject("MessageWindow").AddComponent<MessageWindow>() };
+        windows.Windows = new ViewModel[] { new GameObject("MessageWindow").AddComponent<MessageWindow>(), Add<HelpWindow>("HelpWindow"),
+            Add<MissionWindow>("MissionWindow"), Add<MenuWindow>("MenuWindow") };
         camera.gameObject.AddComponent<ScreenshotComponent>().camera = camera;
         var clouds = new GameObject("Clouds");
         clouds.AddComponent<Projector>().material = Mat("BW/Clouds");
@@ -114,7 +120,8 @@ public static partial class Program
             return;
         Player player = processor.CurrentPlayer;
         menu.Pick(element);
-        Console.WriteLine("Picked " + pick + " (" + element.Command + " " + element.Parameter + "): popup menu open " + _app.Input.PopupMenuOpen);
+        Console.WriteLine("Picked " + pick + " (" + element.Command + " " + element.Parameter + "): popup menu open " + _app.Input.PopupMenuOpen
+            + (element.Command == "OpenWindow" ? ", window visible " + _app.Components.Find<WindowManagerComponent>().GetViewModel<ViewModel>(element.Parameter).IsVisible : ""));
         for (int i = 0; i < 60 && processor.CurrentPlayer == player; i++)
             Engine.RunFrame(1 / 60f);
         Console.WriteLine("Round " + processor.CurrentRound + ", team " + processor.CurrentPlayer.Team + " (" + processor.CurrentPlayer.PlayerType + ") plays");
