@@ -4,9 +4,9 @@ using GalsaNia.BW.Game.Core.Maps;
 namespace GalsaNia.BW.Game.Unity.Components
 {
     /// <summary>
-    /// Plays the campaign video or cutscene whose scene the state handler has loaded (the node's
-    /// id is the scene's name): the scene's CutSceneCamera glides to its target, if it has one.
-    /// Then the cutscene counts as completed, its node is done and the scene is left.
+    /// Plays the campaign video or cutscene whose scene the state handler has loaded (the scene is
+    /// named by the node's video or cutscene id): the scene's CutSceneCamera glides to its target,
+    /// if it has one. Then the cutscene counts as completed, its node is done and the scene is left.
     /// </summary>
     public class CutsceneComponent : GameComponent
     {
