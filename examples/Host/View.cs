@@ -24,9 +24,14 @@ public static partial class Program
         public MessageWindow() : base("message") { }
     }
 
+    // The windows that the popup menu opens by name, blank: help, mission and the ingame menu.
+    private class HelpWindow : ViewModel { public HelpWindow() : base("help_screen") { } }
+    private class MissionWindow : ViewModel { public MissionWindow() : base("mission_end") { } }
+    private class MenuWindow : ViewModel { public MenuWindow() : base("ingame_menu") { } }
+
     // The game scene's other objects: highlights, seams, minimap with its camera, audio listener,
-    // sound, music, activity focus, scrolling messages, windows, render settings, screenshot
-    // camera, clouds.
+    // sound, music, activity focus, scrolling messages, popup menu, windows, render settings,
+    // screenshot camera, clouds.
     private static void BuildSceneView(Camera camera)
     {
         var highlights = Add<HighlightRenderComponent>("Highlights");
@@ -52,12 +57,13 @@ public static partial class Program
         Add<UnitMouseOverComponent>("UnitMouseOver");
         Add<RenderSettingsComponent>("RenderSettings").mainCamera = camera;
         Add<StatsComponent>("Stats");
-        Add<CutsceneComponent>("Cutscene");
+        Add<PopupMenuComponent>("PopupMenu");
         var dropShip = new GameObject("DropShip");
         dropShip.AddComponent<Animation>();
         Add<DropSquadComponent>("DropSquads").DropShipPrefab = dropShip;
         var windows = Add<WindowManagerComponent>("Windows");
-        windows.Windows = new ViewModel[] { new GameObject("MessageWindow").AddComponent<MessageWindow>() };
+        windows.Windows = new ViewModel[] { new GameObject("MessageWindow").AddComponent<MessageWindow>(), Add<HelpWindow>("HelpWindow"),
+            Add<MissionWindow>("MissionWindow"), Add<MenuWindow>("MenuWindow") };
         camera.gameObject.AddComponent<ScreenshotComponent>().camera = camera;
         var clouds = new GameObject("Clouds");
         clouds.AddComponent<Projector>().material = Mat("BW/Clouds");
@@ -131,6 +137,35 @@ public static partial class Program
             Console.WriteLine("Key " + each + ": camera at " + camera.transform.position + ", orthographic size " + camera.orthographicSize
                 + ", tactical alpha " + tactical.Material.color.a + string.Concat(Directory.GetFiles(folder, "screenshot_*.png").Except(shots).Select(shot => ", screenshot " + shot)));
         }
+    }
+
+    // "--popup <element>": at the human's turn the player taps an empty field, where the touch input
+    // mode opens the popup menu, and picks the element shown with that text (e.g. "End Turn").
+    private static void Popup(string pick)
+    {
+        var processor = _app.Game.Processor;
+        for (int i = 0; i < 3000 && _app.StateHandler.CurrentState == "Game" && (processor.CurrentPlayer.PlayerType != PlayerType.LocalHuman
+            || !_app.Game.OrderDispatcher.IsEmpty || _app.Game.Units.AnyUnitsBusy); i++)
+            Engine.RunFrame(1 / 60f);
+        if (_app.StateHandler.CurrentState != "Game")
+            return;
+        Hex empty = _app.Game.Map.Grounds.Keys.First(hex => _app.Game.Map.Units[hex] == null
+            && (_app.Game.Map.MapObjectLayer == null || !_app.Game.Map.MapObjectLayer[hex].Any()));
+        var menu = _app.Components.Find<PopupMenuComponent>();
+        Tap(empty);
+        Console.WriteLine("Round " + processor.CurrentRound + ", team " + processor.CurrentPlayer.Team + " taps the empty field " + empty
+            + " (" + _app.Input.GetInputMode().GetType().FullName + "): popup menu open " + _app.Input.PopupMenuOpen + ", elements "
+            + (menu.Elements == null ? "none" : string.Join(", ", menu.Elements.Select(each => _app.I18n.Translate(each.Tooltip)))));
+        var element = menu.Elements == null ? null : menu.Elements.FirstOrDefault(each => _app.I18n.Translate(each.Tooltip) == pick);
+        if (element == null)
+            return;
+        Player player = processor.CurrentPlayer;
+        menu.Pick(element);
+        Console.WriteLine("Picked " + pick + " (" + element.Command + " " + element.Parameter + "): popup menu open " + _app.Input.PopupMenuOpen
+            + (element.Command == "OpenWindow" ? ", window visible " + _app.Components.Find<WindowManagerComponent>().GetViewModel<ViewModel>(element.Parameter).IsVisible : ""));
+        for (int i = 0; i < 60 && processor.CurrentPlayer == player; i++)
+            Engine.RunFrame(1 / 60f);
+        Console.WriteLine("Round " + processor.CurrentRound + ", team " + processor.CurrentPlayer.Team + " (" + processor.CurrentPlayer.PlayerType + ") plays");
     }
 
     // "--dump-view": what each view component has built from the running game.
