@@ -11,7 +11,6 @@ namespace GalsaNia.BW.Game.Unity.Components
     /// it holds the open menu's elements, reports its state back, and runs a picked element's
     /// command.
     /// </summary>
-    [AddComponentMenu("GalsaNia/Battleworlds/Game Components/Popup Menu")]
     public class PopupMenuComponent : GameComponent
     {
         // The open menu's elements; null while the menu is closed.
