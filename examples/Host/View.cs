@@ -25,7 +25,8 @@ public static partial class Program
     }
 
     // The game scene's other objects: highlights, seams, minimap with its camera, sound, music,
-    // activity focus, scrolling messages, windows, render settings, screenshot camera, clouds.
+    // activity focus, scrolling messages, windows, render settings, screenshot camera, clouds, the
+    // water plane.
     private static void BuildSceneView(Camera camera)
     {
         var highlights = Add<HighlightRenderComponent>("Highlights");
@@ -43,8 +44,8 @@ public static partial class Program
         minimap.FastGroundThreshold = 1;
         var sound = Add<SoundManagerComponent>("Sound");
         sound.IsIngame = true;
-        sound.Music = new List<AudioClip>();
-        Add<BackgroundMusicComponent>("Music");
+        sound.Music = new List<AudioClip> { UnityEngine.Resources.Load<AudioClip>("sounds/music1"), UnityEngine.Resources.Load<AudioClip>("sounds/music2") };
+        Add<BackgroundMusicComponent>("Music").MusicClip = UnityEngine.Resources.Load<AudioClip>("sounds/music1");
         Add<ActivityFocusComponent>("ActivityFocus").DoFocusCurrentSelected = true;
         Add<ScrollingMessageComponent>("ScrollingMessages");
         Add<UnitMouseOverComponent>("UnitMouseOver");
@@ -60,6 +61,10 @@ public static partial class Program
         var clouds = new GameObject("Clouds");
         clouds.AddComponent<Projector>().material = Mat("BW/Clouds");
         clouds.AddComponent<CookieClouds>();
+        var water = new GameObject("Water");
+        water.AddComponent<Renderer>().sharedMaterial = Mat("BW/Water");
+        water.AddComponent<Water>();
+        camera.GetComponent<ManualCamMovement>().waterNode = water;
         _app.Game.OrderDispatcher.OnOrderDispatched += LogOrder;
     }
 
@@ -130,15 +135,33 @@ public static partial class Program
         Console.WriteLine("  Window " + windows.GetViewModel<ViewModel>("message").Name() + " open: " + windows.IsDialogOpen());
         windows.HideDialog(PopupViewModel.DialogResult.OK);
         Console.WriteLine("  Window closed with OK: " + closed + ", open: " + windows.IsDialogOpen());
+        // Bridges, music, smoke and trails.
+        FieldInfo x = typeof(Matrix4x4).GetField("m03", BindingFlags.Instance | BindingFlags.NonPublic), z = typeof(Matrix4x4).GetField("m23", BindingFlags.Instance | BindingFlags.NonPublic);
+        Console.WriteLine("  Bridge pieces on fields: " + string.Join(" ", Jobs(_app.Components.Find<BridgeRenderComponent>()).OfType<PositionedRenderJob>()
+            .Select(job => HexGrid.WorldToHex(new Vector3((float)x.GetValue(job.Matrix), 0, (float)z.GetValue(job.Matrix))))));
+        var musicSource = (AudioSource)typeof(SoundManagerComponent).GetField("mMusicSource", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(_app.Components.Find<SoundManagerComponent>());
+        Console.WriteLine("  Music clip " + music.AudioSource.clip.name + " at volume " + music.AudioSource.volume + ", sound manager's " + (musicSource.clip == null ? "none" : musicSource.clip.name) + " at volume " + musicSource.volume);
+        foreach (Unit unit in _app.Game.Units.GetUnitsOnMap())
+        {
+            var smoke = units.GetUnitControllerByUnit(unit).GetComponentInChildren<DamageSmoke>();
+            Console.WriteLine("  Smoke of unit " + unit.Id + ": " + (smoke == null ? "none" : smoke.Smoke.Count(each => each.enableEmission) + " of " + smoke.Smoke.Length + " emitters"));
+        }
+        var trails = FXPool.Transform.GetComponentsInChildren<TrailComponent>(true);
+        Console.WriteLine("  Trails: " + trails.Length + ", points " + string.Join(" ", trails.Select(each => ((Mesh)TrailMesh.GetValue(TrailJob.GetValue(each))).vertices.Length)));
+    }
+
+    private static readonly FieldInfo TrailJob = typeof(TrailComponent).GetField("_renderJob", BindingFlags.Instance | BindingFlags.NonPublic);
+    private static readonly FieldInfo TrailMesh = TrailJob.FieldType.GetField("Mesh");
+
+    private static IEnumerable<RenderJob> Jobs(RenderComponent component)
+    {
+        var jobs = typeof(RenderComponent).GetField("_renderJobs", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(component);
+        return jobs == null ? new RenderJob[0] : (IEnumerable<RenderJob>)jobs.GetType().GetProperty("AllEntries").GetValue(jobs);
     }
 
     private static IEnumerable<Mesh> Meshes(RenderComponent component)
     {
-        var jobs = typeof(RenderComponent).GetField("_renderJobs", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(component);
-        if (jobs == null)
-            return new Mesh[0];
-        var entries = (IEnumerable<RenderJob>)jobs.GetType().GetProperty("AllEntries").GetValue(jobs);
         var source = typeof(RenderJob).GetField("_meshSource", BindingFlags.Instance | BindingFlags.NonPublic);
-        return entries.SelectMany(job => (IMeshSource)source.GetValue(job));
+        return Jobs(component).SelectMany(job => (IMeshSource)source.GetValue(job));
     }
 }

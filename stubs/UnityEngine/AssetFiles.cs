@@ -13,11 +13,13 @@ namespace UnityEngine
     // X.asset, a ScriptableObject: a line "type: Full.Type.Name", then "Member: value" lines for its
     // public fields and properties. Values: numbers, true/false, text, enum names, "r,g,b,a" (0..1)
     // for a Color, "x,y" / "x,y,z" for vectors, a shader name for a Material, a Resources path for
-    // a GameObject (a prefab).
+    // a GameObject (a prefab); comma-separated values for an array.
     //
     // X.prefab, a GameObject: one object a line, indented two spaces a level under its parent:
     // its name, then "tag=T" and the type names of its components, e.g. "model tag=Unit Animation";
-    // "Member=value" after a component sets its field (a list of clips: Resources paths, comma-separated).
+    // "Member=value" after a component sets its field (a list of clips: Resources paths, comma-separated;
+    // "Transform" picks the object's own transform; a GameObject or component of the prefab itself:
+    // its path under the root, e.g. "damage/light"; a Mesh: a blank mesh of that name).
     //
     // Both load once and are assets, not scene objects: Instantiate makes the scene copy.
     internal static class AssetFiles
@@ -78,22 +80,22 @@ namespace UnityEngine
             return asset;
         }
 
-        private static void SetMember(object target, string name, string value, string file)
+        private static void SetMember(object target, string name, string value, string file, GameObject root = null)
         {
             Type type = target.GetType();
             const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
             FieldInfo field = type.GetField(name, flags);
             if (field != null)
             {
-                field.SetValue(target, Parse(field.FieldType, value));
+                field.SetValue(target, Parse(field.FieldType, value, root));
                 return;
             }
             PropertyInfo property = type.GetProperty(name, flags);
             if (property == null || !property.CanWrite) throw new FormatException(file + ": " + type.Name + " has no member " + name);
-            property.SetValue(target, Parse(property.PropertyType, value));
+            property.SetValue(target, Parse(property.PropertyType, value, root));
         }
 
-        private static object Parse(Type type, string value)
+        private static object Parse(Type type, string value, GameObject root)
         {
             CultureInfo c = CultureInfo.InvariantCulture;
             if (type == typeof(string)) return value;
@@ -114,8 +116,19 @@ namespace UnityEngine
                 return new Vector3(v[0], v[1], v[2]);
             }
             if (type == typeof(Material)) return new Material(Shader.Find(value)) { name = value };
+            if (type == typeof(Mesh)) return new Mesh { name = value };
+            Transform part = root == null ? null : root.transform.Find(value);
+            if (part != null && type == typeof(GameObject)) return part.gameObject;
+            if (part != null && typeof(Component).IsAssignableFrom(type)) return part.gameObject.GetComponent(type);
             if (type == typeof(GameObject)) return Resources.Load(value) as GameObject;
             if (type == typeof(List<AudioClip>)) return new List<AudioClip>(Array.ConvertAll(value.Split(','), path => Resources.Load(path) as AudioClip));
+            if (type.IsArray)
+            {
+                string[] parts = value.Split(',');
+                Array array = Array.CreateInstance(type.GetElementType(), parts.Length);
+                for (int i = 0; i < parts.Length; i++) array.SetValue(Parse(type.GetElementType(), parts[i].Trim(), root), i);
+                return array;
+            }
             return Convert.ChangeType(value, type, c);
         }
 
@@ -132,6 +145,7 @@ namespace UnityEngine
         {
             var parents = new List<GameObject>();
             GameObject root = null;
+            var members = new List<Action>();
             foreach (string raw in File.ReadAllLines(file))
             {
                 if (raw.Trim().Length == 0 || raw.Trim().StartsWith("#")) continue;
@@ -146,13 +160,20 @@ namespace UnityEngine
                 {
                     int eq = tokens[i].IndexOf('=');
                     if (tokens[i].StartsWith("tag=")) go.tag = tokens[i].Substring(4);
-                    else if (eq > 0) SetMember(last, tokens[i].Substring(0, eq), tokens[i].Substring(eq + 1), file);
-                    else last = go.AddComponentInternal(FindType(tokens[i], typeof(Component)));
+                    else if (eq > 0)
+                    {
+                        Component target = last;
+                        string name = tokens[i].Substring(0, eq), value = tokens[i].Substring(eq + 1);
+                        members.Add(() => SetMember(target, name, value, file, root));
+                    }
+                    else last = tokens[i] == "Transform" ? go.transform : go.AddComponentInternal(FindType(tokens[i], typeof(Component)));
                 }
                 parents.RemoveRange(depth, parents.Count - depth);
                 parents.Add(go);
             }
             if (root == null) throw new FormatException(file + ": empty prefab");
+            // Members are set once the whole tree stands, so they may name its objects.
+            foreach (Action set in members) set();
             // Built inactive, so no component of the asset wakes: its copies wake as they are made.
             root.activeSelf = true;
             Engine.Unregister(root);

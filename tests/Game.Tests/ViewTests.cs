@@ -135,12 +135,16 @@ namespace GalsaNia.BW.Game.Tests
             return app;
         }
 
-        static IEnumerable<Mesh> Meshes(RenderComponent component)
+        static IEnumerable<RenderJob> Jobs(RenderComponent component)
         {
             var jobs = typeof(RenderComponent).GetField("_renderJobs", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(component);
-            var entries = (IEnumerable<RenderJob>)jobs.GetType().GetProperty("AllEntries").GetValue(jobs);
+            return (IEnumerable<RenderJob>)jobs.GetType().GetProperty("AllEntries").GetValue(jobs);
+        }
+
+        static IEnumerable<Mesh> Meshes(RenderComponent component)
+        {
             var source = typeof(RenderJob).GetField("_meshSource", BindingFlags.Instance | BindingFlags.NonPublic);
-            return entries.SelectMany(job => (IMeshSource)source.GetValue(job));
+            return Jobs(component).SelectMany(job => (IMeshSource)source.GetValue(job));
         }
 
         [Fact]
@@ -232,19 +236,25 @@ namespace GalsaNia.BW.Game.Tests
             Assert.Equal(new[] { true, false }, toggled);
         }
 
-        [Fact]
-        public void AttackPlaysTheModelsAttackSoundAsCombatSound()
+        // The tank (unit 1) attacks an infantry unit (unit 2) next to it, and the view plays it out.
+        static GameApplication AfterTheTanksAttack()
         {
             var app = LoadedScene(Map8x4.Replace("</units>", @"<unit id=""2"" template=""infantrybot"" team=""2"" x=""2"" y=""2"" direction=""NorthWest""/></units>"));
-            var unitViews = app.Components.Find<UnitManagerComponent>();
-            Core.Units.Unit tank = app.Game.Units.GetUnitById(1), infantry = app.Game.Units.GetUnitById(2);
-
-            app.Game.OrderDispatcher.Queue(new Core.Orders.UnitInteractOrder(tank, infantry));
+            app.Game.OrderDispatcher.Queue(new Core.Orders.UnitInteractOrder(app.Game.Units.GetUnitById(1), app.Game.Units.GetUnitById(2)));
             for (int i = 0; i < 200 && (!app.Game.OrderDispatcher.IsEmpty || app.Game.Units.AnyUnitsBusy); i++)
             {
                 app.Game.OrderDispatcher.Dispatch(0.05f);
                 Frames(1);
             }
+            return app;
+        }
+
+        [Fact]
+        public void AttackPlaysTheModelsAttackSoundAsCombatSound()
+        {
+            var app = AfterTheTanksAttack();
+            var unitViews = app.Components.Find<UnitManagerComponent>();
+            Core.Units.Unit tank = app.Game.Units.GetUnitById(1), infantry = app.Game.Units.GetUnitById(2);
 
             // The tank's look is animated: its sound player plays "<model>@attack" at the combat
             // volume ("50%" times 0.6); the infantry's look is not, so its counterattack is silent.
@@ -257,15 +267,8 @@ namespace GalsaNia.BW.Game.Tests
         [Fact]
         public void AttackLaunchesTheModelsShellWhichExplodesAtTheTarget()
         {
-            var app = LoadedScene(Map8x4.Replace("</units>", @"<unit id=""2"" template=""infantrybot"" team=""2"" x=""2"" y=""2"" direction=""NorthWest""/></units>"));
+            var app = AfterTheTanksAttack();
             Core.Units.Unit tank = app.Game.Units.GetUnitById(1), infantry = app.Game.Units.GetUnitById(2);
-
-            app.Game.OrderDispatcher.Queue(new Core.Orders.UnitInteractOrder(tank, infantry));
-            for (int i = 0; i < 200 && (!app.Game.OrderDispatcher.IsEmpty || app.Game.Units.AnyUnitsBusy); i++)
-            {
-                app.Game.OrderDispatcher.Dispatch(0.05f);
-                Frames(1);
-            }
 
             // The tank's launcher fired the shell from the FX pool; the shell went back to the pool
             // when the launcher finished, and its explosion was spawned at the infantry's field.
@@ -276,6 +279,45 @@ namespace GalsaNia.BW.Game.Tests
             Assert.Contains(pooled, each => each.name == "shell" && !each.gameObject.activeInHierarchy);
             Vector3 target = app.Components.Find<UnitManagerComponent>().GetScenePositionOfField(infantry.Placement.Position);
             Assert.Contains(pooled, each => each.name == "explosion" && (each.position - target).magnitude <= GameComponent.HexEdge);
+        }
+
+        [Fact]
+        public void TheHitUnitSmokesByTheHealthItLost()
+        {
+            var app = AfterTheTanksAttack();
+            var unitViews = app.Components.Find<UnitManagerComponent>();
+
+            // The infantry is down to a sixth of its health: light and heavy smoke; the tank that
+            // took its counterattack kept nine tenths: none.
+            Assert.All(unitViews.GetUnitControllerByUnit(app.Game.Units.GetUnitById(2)).GetComponentInChildren<DamageSmoke>().Smoke, each => Assert.True(each.enableEmission));
+            Assert.All(unitViews.GetUnitControllerByUnit(app.Game.Units.GetUnitById(1)).GetComponentInChildren<DamageSmoke>().Smoke, each => Assert.False(each.enableEmission));
+        }
+
+        [Fact]
+        public void BridgePiecesStandOnTheStreetsWaterFieldsAndTheShoresItLeaves()
+        {
+            // The street runs from (2,3) over (2,2) and (2,1) and across the water at (3,1) and
+            // (4,1) to (5,1).
+            var app = LoadedScene(Map8x4.Replace("5|1 5|0 400|0 5|0", "5|1 400|1 400|1 5|1").Replace("6|0 6|0 5|0", "6|0 6|0 5|1"));
+            FieldInfo x = typeof(Matrix4x4).GetField("m03", BindingFlags.Instance | BindingFlags.NonPublic), z = typeof(Matrix4x4).GetField("m23", BindingFlags.Instance | BindingFlags.NonPublic);
+
+            var fields = Jobs(app.Components.Find<BridgeRenderComponent>()).Cast<PositionedRenderJob>().Select(job => HexGrid.WorldToHex(new Vector3((float)x.GetValue(job.Matrix), 0, (float)z.GetValue(job.Matrix))));
+
+            // The water fields, and the land fields whose street leads into the water; not (2,3).
+            Assert.Equal(new[] { new Hex(2, 1), new Hex(2, 2), new Hex(3, 1), new Hex(4, 1), new Hex(5, 1) }, fields.OrderBy(hex => hex.X).ThenBy(hex => hex.Y));
+        }
+
+        [Fact]
+        public void BackgroundMusicPlaysItsClipAtTheMusicSettingsVolume()
+        {
+            var app = LoadedScene(Map8x4);
+            app.Settings.GetList("Music").Value = "80%";
+            var music = Add<BackgroundMusicComponent>("Music");
+            music.MusicClip = UnityEngine.Resources.Load<AudioClip>("sounds/music1");
+            Frames(2);
+
+            Assert.Equal("music1", music.AudioSource.clip.name);
+            Assert.Equal(0.8f, music.AudioSource.volume, 4);
         }
 
         class MessageWindow : Unity.Viewmodels.PopupViewModel
