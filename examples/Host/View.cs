@@ -31,7 +31,7 @@ public static partial class Program
 
     // The game scene's other objects: highlights, seams, minimap with its camera, audio listener,
     // sound, music, activity focus, scrolling messages, popup menu, windows, render settings,
-    // screenshot camera, clouds.
+    // screenshot camera, clouds, the water plane.
     private static void BuildSceneView(Camera camera)
     {
         var highlights = Add<HighlightRenderComponent>("Highlights");
@@ -50,8 +50,8 @@ public static partial class Program
         Add<AudioListener>("AudioListener");
         var sound = Add<SoundManagerComponent>("Sound");
         sound.IsIngame = true;
-        sound.Music = new List<AudioClip>();
-        Add<BackgroundMusicComponent>("Music");
+        sound.Music = new List<AudioClip> { UnityEngine.Resources.Load<AudioClip>("sounds/music1"), UnityEngine.Resources.Load<AudioClip>("sounds/music2") };
+        Add<BackgroundMusicComponent>("Music").MusicClip = UnityEngine.Resources.Load<AudioClip>("sounds/music1");
         Add<ActivityFocusComponent>("ActivityFocus").DoFocusCurrentSelected = true;
         Add<ScrollingMessageComponent>("ScrollingMessages");
         Add<UnitMouseOverComponent>("UnitMouseOver");
@@ -68,6 +68,10 @@ public static partial class Program
         var clouds = new GameObject("Clouds");
         clouds.AddComponent<Projector>().material = Mat("BW/Clouds");
         clouds.AddComponent<CookieClouds>();
+        var water = new GameObject("Water");
+        water.AddComponent<Renderer>().sharedMaterial = Mat("BW/Water");
+        water.AddComponent<Water>();
+        camera.GetComponent<ManualCamMovement>().waterNode = water;
         _app.Game.OrderDispatcher.OnOrderDispatched += LogOrder;
     }
 
@@ -219,27 +223,36 @@ public static partial class Program
         // The attacks' projectiles and effects, made by the FX pool and kept there for reuse.
         var pooled = Enumerable.Range(0, FXPool.Transform.childCount).Select(i => FXPool.Transform.GetChild(i).name);
         Console.WriteLine("  Attack FX made by the pool: " + string.Join(", ", pooled.GroupBy(name => name).Select(each => each.Key + " x" + each.Count())));
-        Console.WriteLine("  Trail components in the pool: " + FXPool.Transform.GetComponentsInChildren<TrailComponent>(true).Length);
-        var music = _app.Components.Find<BackgroundMusicComponent>();
-        Console.WriteLine("  Music clip " + (music.AudioSource.clip == null ? "none" : music.AudioSource.clip.name) + ", playing "
-            + music.AudioSource.isPlaying + ", volume " + music.AudioSource.volume);
         var windows = _app.Components.Find<WindowManagerComponent>();
         bool closed = false;
         windows.ShowDialog("message", (popup, result) => closed = result == PopupViewModel.DialogResult.OK);
         Console.WriteLine("  Window " + windows.GetViewModel<ViewModel>("message").Name() + " open: " + windows.IsDialogOpen());
         windows.HideDialog(PopupViewModel.DialogResult.OK);
         Console.WriteLine("  Window closed with OK: " + closed + ", open: " + windows.IsDialogOpen());
+        // Bridges, music and trails.
+        FieldInfo x = typeof(Matrix4x4).GetField("m03", BindingFlags.Instance | BindingFlags.NonPublic), z = typeof(Matrix4x4).GetField("m23", BindingFlags.Instance | BindingFlags.NonPublic);
+        Console.WriteLine("  Bridge pieces on fields: " + string.Join(" ", Jobs(_app.Components.Find<BridgeRenderComponent>()).OfType<PositionedRenderJob>()
+            .Select(job => HexGrid.WorldToHex(new Vector3((float)x.GetValue(job.Matrix), 0, (float)z.GetValue(job.Matrix))))));
+        var musicSource = (AudioSource)typeof(SoundManagerComponent).GetField("mMusicSource", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(_app.Components.Find<SoundManagerComponent>());
+        var music = _app.Components.Find<BackgroundMusicComponent>();
+        Console.WriteLine("  Music clip " + music.AudioSource.clip.name + " at volume " + music.AudioSource.volume + ", sound manager's " + (musicSource.clip == null ? "none" : musicSource.clip.name) + " at volume " + musicSource.volume);
+        var trails = FXPool.Transform.GetComponentsInChildren<TrailComponent>(true);
+        Console.WriteLine("  Trails: " + trails.Length + ", points " + string.Join(" ", trails.Select(each => ((Mesh)TrailMesh.GetValue(TrailJob.GetValue(each))).vertices.Length)));
     }
 
-    private static IEnumerable<Mesh> Meshes(RenderComponent component)
-    {
-        return Jobs(component).SelectMany(job => (IMeshSource)Field(job, "_meshSource"));
-    }
+    private static readonly FieldInfo TrailJob = typeof(TrailComponent).GetField("_renderJob", BindingFlags.Instance | BindingFlags.NonPublic);
+    private static readonly FieldInfo TrailMesh = TrailJob.FieldType.GetField("Mesh");
 
     private static IEnumerable<RenderJob> Jobs(RenderComponent component)
     {
         var jobs = typeof(RenderComponent).GetField("_renderJobs", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(component);
         return jobs == null ? new RenderJob[0] : (IEnumerable<RenderJob>)jobs.GetType().GetProperty("AllEntries").GetValue(jobs);
+    }
+
+    private static IEnumerable<Mesh> Meshes(RenderComponent component)
+    {
+        var source = typeof(RenderJob).GetField("_meshSource", BindingFlags.Instance | BindingFlags.NonPublic);
+        return Jobs(component).SelectMany(job => (IMeshSource)source.GetValue(job));
     }
 
     // A field the component keeps to itself, read as the view holds it.
