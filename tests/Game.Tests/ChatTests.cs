@@ -9,7 +9,7 @@ using Xunit;
 namespace GalsaNia.BW.Game.Tests
 {
     /// <summary>
-    /// Against the chat server that .ci/run starts: ngircd -n -f stubs/ngircd.conf (127.0.0.1:6667).
+    /// Against the chat server that .ci/run starts: ngircd -n -f stubs/ngircd.conf (127.0.0.1:16667).
     /// </summary>
     [Collection("online")]
     public class ChatTests : IClassFixture<GameServerFixture>
@@ -20,7 +20,7 @@ namespace GalsaNia.BW.Game.Tests
         {
             _server = server;
             if (Environment.GetEnvironmentVariable("GAME_CHAT") == null)
-                Environment.SetEnvironmentVariable("GAME_CHAT", "127.0.0.1:6667");
+                Environment.SetEnvironmentVariable("GAME_CHAT", "127.0.0.1:16667");
         }
 
         private static void WaitFor(Func<bool> done)
