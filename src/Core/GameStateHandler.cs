@@ -104,7 +104,7 @@ namespace GalsaNia.BW.Game.Core
             StartGame(_startedState, players, CampaignId, CampaignNodeId, MapGuid);
         }
 
-        // gameState is the map document (root "battleworldsmap").
+        // gameState is the map document's root element.
         public void StartGame(IGraphSerializer gameState, IEnumerable<Player> players, int campaignId, int campaignNodeId, Guid mapGuid)
         {
             Enter(gameState, players.ToList(), campaignId, campaignNodeId, mapGuid);

@@ -96,7 +96,7 @@ namespace GalsaNia.BW.Game.Core.Game
         }
 
         /// <summary>
-        /// Loads a map document (root battleworldsmap) or the map node of a save game; a missing
+        /// Loads the map document's root element or the map node of a save game; a missing
         /// section leaves that part as it is.
         /// </summary>
         public void Load(IGraphSerializer map)

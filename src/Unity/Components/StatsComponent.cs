@@ -6,7 +6,6 @@ namespace GalsaNia.BW.Game.Unity.Components
     /// <summary>
     /// Logs the frame rate once a second while the "ShowStats" setting is on.
     /// </summary>
-    [AddComponentMenu("GalsaNia/Battleworlds/Stats")]
     public class StatsComponent : GameComponent
     {
         private const string SHOW_STATS = "ShowStats";

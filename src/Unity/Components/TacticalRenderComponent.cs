@@ -11,7 +11,6 @@ namespace GalsaNia.BW.Game.Unity.Components
     /// The tactical map: every field as a flat hex in its ground's minimap colour, faded in over
     /// the terrain as the camera zooms out. Active while its alpha is above 0, opaque at 1.
     /// </summary>
-    [AddComponentMenu("GalsaNia/Battleworlds/Rendering/Tactical")]
     public class TacticalRenderComponent : GameComponent
     {
         public Material Material;
