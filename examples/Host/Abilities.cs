@@ -35,7 +35,7 @@ public static partial class Program
             + Refused(Run(new ProduceUnitOrder(builder, "infantrybot"))));
 
         // Load: the infantry moves onto the carrier; the full carrier's field is no end of a path.
-        Console.WriteLine("Load unit 2 into the builder: moved " + Run(MoveTo(inf2, builder.Placement.Position)) + ", loaded " + container.HasLoaded(inf2));
+        Console.WriteLine("Load unit 2 into the builder: moved " + MoveTo(inf2, builder.Placement.Position) + ", loaded " + container.HasLoaded(inf2));
         Console.WriteLine("Load unit 3 into the full builder: " + Refused(Run(new MoveOrder(inf3, new List<Hex> { builder.Placement.Position }))) + ", unit 3 stays at " + inf3.Placement.Position);
 
         // Move out: the unload button starts MoveOutUnitInputMode; a tap on a blocked field queues nothing.
@@ -48,7 +48,7 @@ public static partial class Program
         Tap(outside);
         Wait();
         Console.WriteLine("Move out (MoveOutUnitInputMode) to " + outside + ": unit 2 at " + inf2.Placement.Position + ", loaded " + container.HasLoaded(inf2));
-        Console.WriteLine("Load unit 3: moved " + Run(MoveTo(inf3, builder.Placement.Position)) + ", loaded " + container.HasLoaded(inf3));
+        Console.WriteLine("Load unit 3: moved " + MoveTo(inf3, builder.Placement.Position) + ", loaded " + container.HasLoaded(inf3));
         _app.Input.startInputMode(new GalsaNia.BW.Game.Core.Input.Touch.MoveOutUnitInputMode(inf3, builder, game.Map));
         outside = Free(builder.Placement.Position, inf3);
         Tap(outside);
@@ -119,7 +119,7 @@ public static partial class Program
             + (mine != null && mine.IsHiddenFor(1)));
         EndTurn();
 
-        Console.WriteLine("Tank moves onto " + trap + ": " + Run(MoveTo(tank, trap)) + ", tank at " + tank.Placement.Position + ", hit points "
+        Console.WriteLine("Tank moves onto " + trap + ": " + MoveTo(tank, trap) + ", tank at " + tank.Placement.Position + ", hit points "
             + Health(tank) + ", mine left " + (mine != null && game.Units.GetUnit(mine.Id) != null));
 
         // Orbital support: the ability's mode; two taps on a field a land unit reaches drop the squad.
@@ -177,9 +177,13 @@ public static partial class Program
         return result;
     }
 
-    private static MoveOrder MoveTo(Unit unit, Hex field)
+    // The move as the input mode gives it: none when the game finds no path to the field.
+    private static bool MoveTo(Unit unit, Hex field)
     {
-        return new MoveOrder(unit, unit.Modules.FindFirst<MovementModule>().FindPath(field).ToList());
+        var path = unit.Modules.FindFirst<MovementModule>().FindPath(field).ToList();
+        if (path.Count == 0)
+            Console.WriteLine("No path for unit " + unit.Id + " to " + field);
+        return path.Count > 0 && Run(new MoveOrder(unit, path));
     }
 
     // The unit is tapped, then the field: the default input mode moves it there.
@@ -197,6 +201,8 @@ public static partial class Program
         Engine.RunFrame(1 / 60f);
         for (int i = 0; i < 600 && (!_app.Game.OrderDispatcher.IsEmpty || _app.Game.Units.AnyUnitsBusy); i++)
             Engine.RunFrame(1 / 60f);
+        if (!_app.Game.OrderDispatcher.IsEmpty || _app.Game.Units.AnyUnitsBusy)
+            Console.WriteLine("An order is still pending after 600 frames");
     }
 
     private static void EndTurn()

@@ -11,7 +11,9 @@ public static partial class Program
         int me = _app.Multiplayer.CurrentUser.userId;
         Console.WriteLine("Watch " + friend + ": " + Call(service.addUserToWatchlist, () => service.AddUserToWatchlist(me, friend)).result);
         Console.WriteLine("Watchlist: " + string.Join(", ", Call(service.getWatchlist, () => service.GetWatchlist(me)).watchlist.Select(each => each.friend_name)));
-        Console.WriteLine("Profile of " + friend + " on the watchlist: " + Call(service.getProfileByName, () => service.GetProfileByName(friend)).on_watchlist);
+        var profile = Call(service.getProfileByName, () => service.GetProfileByName(friend));
+        if (profile != null)
+            Console.WriteLine("Profile of " + friend + " on the watchlist: " + profile.on_watchlist);
         Call(service.removeUserFromWatchlist, () => service.RemoveUserFromWatchlist(me, friend));
         Console.WriteLine("Watchlist after removing: " + Call(service.getWatchlist, () => service.GetWatchlist(me)).watchlist.Length + " entries");
     }

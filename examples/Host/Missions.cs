@@ -42,15 +42,28 @@ public static partial class Program
         game.Mission.MissionEnded += (sender, e) => LogMissionEnd(game, e.MissionEnd);
     }
 
+    // The trigger has decided before this handler runs: a run takes one off a positive count, an
+    // unlimited trigger runs when its condition holds; a used-up trigger is not logged.
     private static void LogTrigger(GameInstance game, Trigger trigger)
     {
+        if (trigger.TriggerEvent == null)
+        {
+            Console.WriteLine("Trigger \"" + trigger.Name + "\" has no event the game loaded; it never fires");
+            return;
+        }
+        int count = trigger.TriggerCount;
         trigger.TriggerEvent.Triggered += (sender, e) =>
         {
+            bool ran = count > 0 ? trigger.TriggerCount < count : count < 0 && (trigger.Condition == null || trigger.Condition.Evaluate(e.Value));
+            bool usedUp = count == 0;
+            count = trigger.TriggerCount;
+            if (usedUp)
+                return;
             var unit = e.Value.GetValue<Unit>("unit");
             var health = unit == null ? null : unit.Modules.FindFirst<HealthModule>();
-            Console.WriteLine("Trigger \"" + trigger.Name + "\" fired (" + trigger.TriggerEvent + ")"
+            Console.WriteLine("Trigger \"" + trigger.Name + "\" " + (ran ? "ran" : "not run, condition " + trigger.Condition + " false")
+                + " (" + trigger.TriggerEvent + ")"
                 + (unit == null ? "" : " by unit " + unit.Id + (health == null ? "" : ", hit points " + health.Hitpoints))
-                + (trigger.Condition == null ? "" : ", condition " + trigger.Condition + " " + trigger.Condition.Evaluate(e.Value))
                 + ", runs left " + trigger.TriggerCount);
         };
     }
@@ -74,11 +87,9 @@ public static partial class Program
         foreach (MissionTarget target in game.Mission.MissionTargets)
             Console.WriteLine("  target " + target.Name + " (" + target.GetType().Name + ", team " + target.Team
                 + (target.IsPrimary ? ", primary" : "") + "): " + (target.Fullfilled ? "success" : "failed"));
+        // Which badges the game grants its achievement manager decides (and logs) on the mission end.
         var badges = game.Mission.Badges;
-        int lost = game.GameLog.Rounds.Sum(r => r.TeamStates[1].UnitsLost);
-        Console.WriteLine("  badges: rounds " + game.Processor.CurrentRound + " of at most " + badges.MaxRounds + " "
-            + (game.Processor.CurrentRound <= badges.MaxRounds ? "earned" : "missed") + ", units lost " + lost + " of at most "
-            + badges.MaxUnitsLost + " " + (lost <= badges.MaxUnitsLost ? "earned" : "missed")
+        Console.WriteLine("  badges: at most " + badges.MaxRounds + " rounds, at most " + badges.MaxUnitsLost + " units lost"
             + "; challenge score " + game.Variables.GetValue<int>("challenge_score"));
     }
 }

@@ -125,14 +125,19 @@ public static partial class Program
         bool polled = false;
         AsyncCall<GetOrdersResponse>.AsyncCallComplete poll = reply => polled = true;
         _app.Web.GameService.getOrders.onComplete += poll;
+        // After the game's own reply handler: a game it refused to start (trains) leaves the state handler in the menu.
+        bool refused = false;
+        AsyncCall<EnterGameResponse>.AsyncCallComplete reply = response => refused = _app.StateHandler.CurrentState == "Menu";
+        _app.Web.GameService.enterGame.onComplete += reply;
         BuildScene();
         _app.Multiplayer.EnterGame(gameId);
-        bool entered = Until(() => error != null || polled);
+        bool entered = Until(() => error != null || refused || polled);
         _app.Web.GameService.getOrders.onComplete -= poll;
+        _app.Web.GameService.enterGame.onComplete -= reply;
         Logger.LoggingMessage -= log;
-        if (!entered || error != null)
+        if (!entered || error != null || refused)
         {
-            Console.WriteLine("Entering online game " + gameId + " failed: " + (error ?? "timed out"));
+            Console.WriteLine("Entering online game " + gameId + " failed: " + (error ?? (refused ? "the game refused to start it" : "timed out")));
             return;
         }
         if (_args.ContainsKey("ingame-message"))
@@ -145,8 +150,8 @@ public static partial class Program
         for (int played = 0; played < turns && _app.StateHandler.CurrentState == "Game"; played++)
         {
             // The other player's turn arrives through the game's polling.
-            if (!Until(() => processor.CurrentPlayer.PlayerType == GalsaNia.BW.Game.Core.Game.PlayerType.LocalHuman
-                && _app.Game.OrderDispatcher.IsEmpty && !_app.Game.Units.AnyUnitsBusy, 120))
+            if (!Until(() => _app.StateHandler.CurrentState != "Game" || processor.CurrentPlayer.PlayerType == GalsaNia.BW.Game.Core.Game.PlayerType.LocalHuman
+                && _app.Game.OrderDispatcher.IsEmpty && !_app.Game.Units.AnyUnitsBusy, 120) || _app.StateHandler.CurrentState != "Game")
                 break;
             Console.WriteLine("Online round " + processor.CurrentRound + ", turn " + processor.CurrentTurn + ": state hash " + _app.Game.GetStateHash());
             PlayTurns(1);
@@ -215,6 +220,8 @@ public static partial class Program
         int me = _app.Multiplayer.CurrentUser.userId;
         string name = "League of " + _app.Multiplayer.CurrentUser.name;
         var created = Call(service.createLeague, () => leagues.CreateLeague(name, "flag", "pw"));
+        if (created == null)
+            return;
         Console.WriteLine("Created league " + created.league_id + " " + name);
         Console.WriteLine("Leagues: " + string.Join(", ", Call(service.getLeagues, () => leagues.GetLeagues()).leagues.Select(each => each.name + " (" + each.playerCount + ")")));
         Call(service.leaveLeague, () => leagues.LeaveLeague(me, created.league_id));

@@ -177,6 +177,7 @@ public static partial class Program
         _app.StateHandler.StartGame(data.Data, players, campaignId, campaignNodeId, map.Uid);
         BuildScene();
         WaitForLoading();
+        EndUnlessRunning(true, "Starting " + _app.I18n.Translate(map.DisplayName));
         Console.WriteLine("Started " + _app.I18n.Translate(map.DisplayName) + ": " + _app.Game.Units.GetUnits().Count() + " units");
     }
 
@@ -220,6 +221,15 @@ public static partial class Program
             Console.WriteLine("Scene component not ready: " + component.GetType().Name);
     }
 
+    // The state handler took the start and runs the game; else the start failed, and the host ends there.
+    private static void EndUnlessRunning(bool taken, string start)
+    {
+        if (taken && _app.StateHandler.CurrentState == "Game" && !_app.StateHandler.Loading)
+            return;
+        Console.WriteLine(start + " failed: the game is not running (state " + _app.StateHandler.CurrentState + ")");
+        Environment.Exit(1);
+    }
+
     private static T Add<T>(string name) where T : Component
     {
         return new GameObject(name).AddComponent<T>();
@@ -235,19 +245,23 @@ public static partial class Program
     {
         var processor = _app.Game.Processor;
         int played = 0;
+        // The state handler leaves an ended mission's game only in its next frame.
+        bool ended = false;
+        EventHandler<GalsaNia.BW.Game.Core.Missions.MissionEndEventArgs> end = (sender, e) => ended = true;
+        _app.Game.Mission.MissionEnded += end;
         for (int frame = 0; frame < 20000 && played < turns && _app.StateHandler.CurrentState == "Game"; frame++)
         {
             Engine.RunFrame(1 / 60f);
             Player player = processor.CurrentPlayer;
-            if (player == null || player.PlayerType != PlayerType.LocalHuman || !_app.Game.OrderDispatcher.IsEmpty
+            if (ended || player == null || player.PlayerType != PlayerType.LocalHuman || !_app.Game.OrderDispatcher.IsEmpty
                 || _app.Game.Units.AnyUnitsBusy)
                 continue;
             Console.WriteLine("Round " + processor.CurrentRound + ", team " + player.Team + " plays");
             if (played == 0) MoveOutOfReach(_app.Game.Units.GetUnitsOfTeam(player.Team).FirstOrDefault(each => each.Placement.IsOnMap));
             foreach (Unit unit in _app.Game.Units.GetUnitsOfTeam(player.Team).Where(each => each.Placement.IsOnMap).ToList())
-                if (_app.StateHandler.CurrentState == "Game") PlayUnit(unit);
-            // A mission that ended during the turn has left the game: no turn to end.
-            if (_app.StateHandler.CurrentState != "Game") break;
+                if (!ended) PlayUnit(unit);
+            // A mission that ended during the turn has no turn to end.
+            if (ended) break;
             played++;
             if (played == turns && _args.ContainsKey("save"))
                 Save(Arg("save", "host"));
@@ -256,6 +270,7 @@ public static partial class Program
             _app.Input.InjectOrder(new PlayerOrder(processor, PlayerOrder.ActionType.BeginTurn));
             Console.WriteLine("Team " + player.Team + " ends its turn");
         }
+        _app.Game.Mission.MissionEnded -= end;
     }
 
     // The player taps the unit, then an enemy it can attack, or else the reachable field nearest to

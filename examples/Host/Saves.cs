@@ -46,6 +46,7 @@ public static partial class Program
         _app.StateHandler.LoadGame(save.GameState, save.CampaignId, save.CampaignNodeId, save.MapGuid);
         BuildScene();
         WaitForLoading();
+        EndUnlessRunning(true, "Loading " + name);
         Console.WriteLine("Loaded " + name);
         PrintState("After loading");
         PlayTurns(int.Parse(Arg("turns", "1")));
@@ -60,7 +61,9 @@ public static partial class Program
             Engine.RunFrame(1 / 60f);
         PrintState("Before restarting");
         _app.StateHandler.RestartGame();
+        bool taken = _app.StateHandler.Loading;
         WaitForLoading();
+        EndUnlessRunning(taken, "Restarting");
         PrintState("Restarted " + _app.I18n.Translate(_app.MapRepository.GetMapByGuid(_app.StateHandler.MapGuid).DisplayName));
     }
 

@@ -86,8 +86,12 @@ public static partial class Program
         var fields = movement.FindReachableFields();
         Hex far = _app.Game.Map.Grounds.Keys.Where(hex => !fields.Contains(hex) && _app.Game.Map.Units[hex] == null)
             .OrderByDescending(hex => hex.Distance(unit.Placement.Position)).First();
+        // The path in the input mode's form: the fields after the unit's own, up to the target.
+        var path = new List<Hex>();
+        for (Hex step = unit.Placement.Position; step != far; path.Add(step))
+            step = step.Neighbours.OrderBy(hex => hex.Distance(far)).First();
         Console.WriteLine("Unit " + unit.Id + " tries " + unit.Placement.Position + " -> " + far + " (out of reach)");
-        _app.Input.InjectOrder(new MoveOrder(unit, new List<Hex> { unit.Placement.Position, far }));
+        _app.Input.InjectOrder(new MoveOrder(unit, path));
         for (int i = 0; i < 60 && !_app.Game.OrderDispatcher.IsEmpty; i++)
             Engine.RunFrame(1 / 60f);
     }
