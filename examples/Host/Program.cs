@@ -226,7 +226,7 @@ public static partial class Program
     {
         if (taken && _app.StateHandler.CurrentState == "Game" && !_app.StateHandler.Loading)
             return;
-        Console.WriteLine(start + " failed: the game is not running (state " + _app.StateHandler.CurrentState + ")");
+        Console.WriteLine(start + " failed: " + (taken ? "the game is not running (state " + _app.StateHandler.CurrentState + ")" : "the game refused it"));
         Environment.Exit(1);
     }
 
