@@ -88,20 +88,24 @@ namespace GalsaNia.BW.Game.Core
             LoadGame(gameState, 0, 0, Guid.Empty);
         }
 
+        // A game loaded from a save restarts from its map's data, which comes with a later frame.
         public void RestartGame()
         {
-            if (_startedPlayers == null)
+            if (_startedPlayers == null && MapGuid == Guid.Empty)
             {
-                Logger.Log("Only a started game can be restarted", LogLevel.Warning);
+                Logger.Log("Only a started game or a map's save can be restarted", LogLevel.Warning);
                 return;
             }
-            var players = _startedPlayers.Select(player => new Player(player.Team, player.PlayerType)
+            var players = (_startedPlayers ?? _app.Game.Processor.GetPlayers()).Select(player => new Player(player.Team, player.PlayerType)
             {
                 Name = player.Name,
                 Color = player.Color,
                 AlliedTeams = player.AlliedTeams
             }).ToList();
-            StartGame(_startedState, players, CampaignId, CampaignNodeId, MapGuid);
+            if (_startedPlayers != null)
+                StartGame(_startedState, players, CampaignId, CampaignNodeId, MapGuid);
+            else
+                _app.MapRepository.GetMapDataByGuid(MapGuid, data => StartGame(data.Data, players, CampaignId, CampaignNodeId, MapGuid));
         }
 
         // gameState is the map document (root "battleworldsmap").

@@ -176,6 +176,30 @@ namespace GalsaNia.BW.Game.Tests
             Assert.Equal(20, loaded.GameLog.Rounds[1].OverallMight);
         }
 
+        // The beacon an attack leaves lasts until the last turn of the round, a mid-round save
+        // keeps it and the round's tallies, and the round still ends once after the load.
+        [Fact]
+        public void MidRoundSaveKeepsTheAttackBeaconAndTheRoundsTallies()
+        {
+            var game = LoadedGame();
+            game.Processor.StartAfterLoad();
+            game.Map.Visibility.GetLayer(2).AddTemporalBeaconOneRound(new Hex(0, 3));
+            game.Units.GetUnit(1).Modules.FindFirst<HealthModule>().ApplyDamage(game.Units.GetUnit(2), 100);
+            EndTurn(game);
+
+            var save = ResourceManager.CreateSerializer("savegame");
+            game.SaveMapState(save);
+            var loaded = NewGame();
+            loaded.Load(save);
+            loaded.Processor.StartAfterLoad();
+            Assert.True(loaded.Map.Visibility.GetLayer(2)[0, 3].Visible);
+            EndTurn(loaded);
+
+            Assert.False(loaded.Map.Visibility.GetLayer(2)[0, 3].Visible);
+            Assert.Equal(1, loaded.GameLog.Rounds.Single().TeamStates[1].UnitsLost);
+            Assert.Equal(1, loaded.GameLog.Rounds.Single().TeamStates[2].UnitsDestroyed);
+        }
+
         [Fact]
         public void DamagedSaveIsLeftOutOfTheSaveList()
         {
@@ -192,6 +216,7 @@ namespace GalsaNia.BW.Game.Tests
                 File.WriteAllText(Path.Combine(folder, "savegame1.bwg"), doc.GetAsString());
                 File.WriteAllText(Path.Combine(folder, "savegame2.bwg"), "");
                 File.WriteAllText(Path.Combine(folder, "savegame3.bwg"), doc.GetAsString().Substring(0, 60));
+                File.WriteAllText(Path.Combine(folder, "savegame4.bwg"), doc.GetAsString().Replace(" date=\"2024-05-01T10:00:00\"", ""));
 
                 var saves = new SaveGameManager(new FileResourceManager(), game) { SaveGamePath = folder };
                 var list = saves.GetSavegames();
@@ -215,10 +240,22 @@ namespace GalsaNia.BW.Game.Tests
             for (int i = 0; i < 3000 && app.Game.Processor.CurrentRound < 2; i++)
                 UnityEngine.Engine.RunFrame(1 / 60f);
             app.Game.Units.GetUnit(1).Modules.FindFirst<HealthModule>().ApplyDamage(app.Game.Units.GetUnit(3), 30);
+            var save = ResourceManager.CreateSerializer("battleworldsdata").CreateChildNode("savegame");
+            app.Game.SaveGamestate(save);
+            var mapGuid = app.StateHandler.MapGuid;
 
             app.StateHandler.RestartGame();
             StartedApp.WhileLoading(app);
+            Assert.Equal(1, app.Game.Processor.CurrentRound);
+            Assert.Equal(hash, app.Game.GetStateHash());
 
+            // A game loaded from a save of the map restarts from the map's data.
+            app.StateHandler.LoadGame(save, 0, 0, mapGuid);
+            StartedApp.WhileLoading(app);
+            Assert.Equal(2, app.Game.Processor.CurrentRound);
+            app.StateHandler.RestartGame();
+            UnityEngine.Engine.RunFrame(1 / 60f);
+            StartedApp.WhileLoading(app);
             Assert.Equal(1, app.Game.Processor.CurrentRound);
             Assert.Equal(hash, app.Game.GetStateHash());
             app.StateHandler.LeaveGame();

@@ -28,7 +28,7 @@ namespace GalsaNia.BW.Game.Core.Actions
             if (Remove)
                 layer.RemoveBeacon(ID);
             else
-                layer.AddBeacon(new VisionBeacon(VisionPoints) { Position = Position, ID = ID, UntilTurn = int.MaxValue });
+                layer.AddBeacon(new VisionBeacon(int.MaxValue) { Position = Position, ID = ID, VisionPoints = VisionPoints });
             _map.BroadcastChanges();
         }
 

@@ -27,9 +27,15 @@ namespace GalsaNia.BW.Game.Core.Game
             game.Units.OnUnitChangedTeam += OnUnitChangedTeam;
         }
 
+        /// <summary>
+        /// The round in progress, saved with the finished ones; it has no number until it ends.
+        /// </summary>
+        public RoundLog Current { get { return _current; } }
+
         public void Load(List<RoundLog> rounds)
         {
-            Rounds = rounds;
+            Rounds = rounds.Where(round => round.Round != 0).ToList();
+            _current = rounds.FirstOrDefault(round => round.Round == 0) ?? new RoundLog();
         }
 
         public void Reset()

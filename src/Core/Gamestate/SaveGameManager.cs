@@ -61,7 +61,7 @@ namespace GalsaNia.BW.Game.Core.Gamestate
 					{
 						descriptor = loadSavegameDescriptor(file);
 					}
-					catch (Exception e) when (e is System.Xml.XmlException || e is FormatException)
+					catch (Exception e) when (e is System.Xml.XmlException || e is FormatException || e is ArgumentNullException)
 					{
 						Logger.Log("Savegame " + file + " can't be read: " + e.Message, LogLevel.Warning);
 					}

@@ -9,9 +9,9 @@ namespace GalsaNia.BW.Game.Core.Layers
         {
         }
 
-        public VisionBeacon(int visionPoints)
+        public VisionBeacon(int untilTurn)
         {
-            VisionPoints = visionPoints;
+            UntilTurn = untilTurn;
         }
 
         public Hex Position { get; set; }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using GalsaNia.BW.Game.Core.Game;
 using GalsaNia.BW.Game.Core.Resources;
 
@@ -50,7 +51,7 @@ namespace GalsaNia.BW.Game.Core.Resources
 
         public void SaveMap(IGraphSerializer element)
         {
-            foreach (var roundLog in _log.Rounds)
+            foreach (var roundLog in _log.Rounds.Concat(new[] { _log.Current }))
             {
                 var roundNode = element.CreateChildNode("round");
                 roundNode.SetAttribute("round", roundLog.Round);
