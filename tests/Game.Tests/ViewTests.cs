@@ -278,6 +278,28 @@ namespace GalsaNia.BW.Game.Tests
             Assert.Contains(pooled, each => each.name == "explosion" && (each.position - target).magnitude <= GameComponent.HexEdge);
         }
 
+        // The mine is hidden once it is laid, so its view is built out of the spawn batch: it still
+        // runs, the mine's attack ends and so does the turn.
+        [Fact]
+        public void AUnitSteppingOnAHiddenMineIsDamagedAndTheTurnEnds()
+        {
+            var app = LoadedScene(Map8x4.Replace("</units>", @"<unit id=""2"" template=""minelayer"" team=""2"" x=""5"" y=""1"" direction=""North""/></units>"));
+            Core.Units.Unit tank = app.Game.Units.GetUnitById(1), layer = app.Game.Units.GetUnitById(2);
+            Core.Hex field = layer.Modules.FindFirst<Core.Units.Modules.MineLayerModule>().DeployHexes.First();
+            app.Game.OrderDispatcher.Queue(new Core.Orders.LayMineOrder(layer, field));
+            Frames(5);
+            Assert.True(app.Game.Map.Units[field].IsHiddenFor(1));
+
+            app.Game.OrderDispatcher.Queue(new Core.Orders.MoveOrder(tank, tank.Modules.FindFirst<Core.Units.Modules.MovementModule>().FindPath(field).ToList()));
+            app.Game.OrderDispatcher.Queue(new Core.Orders.PlayerOrder(app.Game.Processor, Core.Orders.PlayerOrder.ActionType.EndTurn));
+            app.Game.OrderDispatcher.Queue(new Core.Orders.PlayerOrder(app.Game.Processor, Core.Orders.PlayerOrder.ActionType.BeginTurn));
+            for (int i = 0; i < 400 && app.Game.Processor.CurrentTurn == 1; i++)
+                Frames(1);
+
+            Assert.True(tank.Modules.FindFirst<Core.Units.Modules.HealthModule>().Hitpoints < 100);
+            Assert.Equal(2, app.Game.Processor.CurrentTurn);
+        }
+
         class MessageWindow : Unity.Viewmodels.PopupViewModel
         {
             public MessageWindow() : base("message") { }

@@ -717,9 +717,9 @@ namespace GalsaNia.BW.Game.Unity.Components
                     if (!createVisualsOnly) addControllers(unitGo, unit);
                 }
 
-                // The controller array is rebuilt only after a batch is spawned. UpdateControllers
-                // and the visibility updates work from this array, so new units join them from
-                // here on.
+                // The controller array is rebuilt after a batch is spawned (and after a unit is
+                // built out of the queue). UpdateControllers and the visibility updates work from
+                // this array, so new units join them from here on.
                 controllers = GetComponentsInChildren<UnitController>();
             }
 
@@ -1104,7 +1104,9 @@ namespace GalsaNia.BW.Game.Unity.Components
             if (_unitsToAdd.Contains(unit))
             {
                 removeFromUnitsToAdd(unit);
-                return CreateUnitGameObjectAndControllers(unit);
+                UnitController controller = CreateUnitGameObjectAndControllers(unit);
+                controllers = GetComponentsInChildren<UnitController>();
+                return controller;
             }
             Logger.Log("Could not find unit controller of unit " + unit,LogLevel.Log);
             return null;
