@@ -116,6 +116,25 @@ namespace GalsaNia.BW.Game.Tests
             Assert.Equal(2, game.Processor.CurrentRound);
         }
 
+        // A map trigger takes one of the squad's units to orbit at the computer's first turn: the
+        // squad plays on with the one left on the map.
+        [Fact]
+        public void TheComputerPlaysOnAfterATriggerExtractsOneOfItsUnits()
+        {
+            var app = LoadedGame(MapDocument.Replace("</units>", @"<unit id=""3"" template=""lighttank"" team=""2"" x=""7"" y=""3"" direction=""North""/></units>")
+                .Replace(@"<unit id=""2""/></squad>", @"<unit id=""2""/><unit id=""3""/></squad>")
+                .Replace("<ai>", @"<triggers><triggeredAction name=""extract"" count=""1""><trigger type=""TurnStarted"" team=""2"" round=""1""/>
+<action type=""OrbitalExtractUnits""><filter><id>3</id></filter></action></triggeredAction></triggers><ai>"));
+            GalsaNia.BW.Game.Core.Missions.Abilities.OrbitalSupport.Visualization = null;
+
+            PlayRound(app);
+            PlayRound(app);
+
+            Assert.False(app.Game.Units.GetUnit(3).Placement.IsOnMap);
+            Assert.Equal(1, app.Game.Processor.CurrentPlayer.Team);
+            Assert.Equal(3, app.Game.Processor.CurrentRound);
+        }
+
         [Fact]
         public void ASleepingSquadWakesWhenOneOfItsUnitsIsAttacked()
         {

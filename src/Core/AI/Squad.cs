@@ -67,11 +67,11 @@ namespace GalsaNia.BW.Game.Core.AI
         }
 
         /// <summary>
-        /// Members by the priority, then the rating, of their planned behaviour.
+        /// Members on the map by the priority, then the rating, of their planned behaviour.
         /// </summary>
         public IEnumerable<UnitAgent> PriorityOrderedMembers
         {
-            get { return _members.OrderByDescending(m => m.Behavior.Priority).ThenByDescending(m => m.Behavior.Rating).ToList(); }
+            get { return _members.Where(m => m.Unit.Placement.IsOnMap).OrderByDescending(m => m.Behavior.Priority).ThenByDescending(m => m.Behavior.Rating).ToList(); }
         }
 
         /// <summary>
@@ -129,12 +129,14 @@ namespace GalsaNia.BW.Game.Core.AI
                 return false;
             }
 
-            foreach (var member in _members) member.Prepare();
-            foreach (var member in _members) member.Plan();
+            // A squad acts only with its members on the map.
+            var members = _members.Where(m => m.Unit.Placement.IsOnMap).ToList();
+            foreach (var member in members) member.Prepare();
+            foreach (var member in members) member.Plan();
 
             // the intents of all members, so the next plan knows which targets need support
             var forecast = new Forecast();
-            foreach (var member in _members) member.Simulate(forecast);
+            foreach (var member in members) member.Simulate(forecast);
 
             Order order = null;
             foreach (var member in PriorityOrderedMembers)
