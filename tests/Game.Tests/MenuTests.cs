@@ -174,6 +174,7 @@ namespace GalsaNia.BW.Game.Tests
             app.StateHandler.LeaveGame();
 
             Assert.Contains("Your turn.", messages);
+            Assert.Contains(messages, message => message.StartsWith("New goal primary goal: "));
         }
 
         [Fact]

@@ -20,8 +20,8 @@ namespace GalsaNia.BW.Game.Core.Missions
         }
 
         public enum MissionState {
-            Started,
-            Success
+            Success,
+            Started
         }
 
         /// <summary>
