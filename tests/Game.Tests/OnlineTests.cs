@@ -229,6 +229,33 @@ namespace GalsaNia.BW.Game.Tests
             Assert.Equal("ended", games.myGames.Single().state);
         }
 
+        // Entering a game in which turns were played loads the player's own save; one on train
+        // streets is refused, as its map is.
+        [Fact]
+        public void EnteringAPlayedGameLoadsTheSaveUnlessItHasTrains()
+        {
+            var app = _server.NewApp("127.0.0.1");
+            var bob = _server.NewWeb("localhost");
+            GameServerFixture.SignIn(app, "kate.game@example.test");
+            Await(bob.PlayerService.login, () => bob.PlayerService.Login("leo.game@example.test", "pw", "test-1"), bob);
+            var games = app.Web.GameService;
+            var players = new[] { new OnlineGamePlayer { team = 1, color = "#ff0000" }, new OnlineGamePlayer { team = 2, color = "#0000ff" } };
+            foreach (string grounds in new[] { "5|256", "5|0" })
+            {
+                string map = ResourceManager.PackBase64(ResourceManager.CreateSerializer("<battleworldsmap><grounds>" + grounds + "</grounds></battleworldsmap>", "battleworldsmap"));
+                string save = ResourceManager.PackBase64(ResourceManager.CreateSerializer("<battleworldsdata><savegame><map><grounds>" + grounds
+                    + "</grounds></map></savegame></battleworldsdata>", "battleworldsdata"));
+                int gameId = Await(games.createOpenGame, () => games.CreateOpenGame("resume", Guid.NewGuid(), map, players, 24, false), app).id;
+                Await(bob.GameService.joinGame, () => bob.GameService.JoinGame(gameId, 2), bob);
+                Await(games.enterGame, () => games.EnterGame(gameId), app);
+                Await(games.updateCurrentSavegame, () => games.UpdateCurrentSavegame(save), app);
+
+                app.Multiplayer.EnterGame(gameId);
+                GameServerFixture.Pump(() => app.Multiplayer.CurrentOnlineGame != null && app.Multiplayer.CurrentOnlineGame.getGameId() == gameId, app);
+                Assert.Equal(grounds == "5|0", app.StateHandler.Loading);
+            }
+        }
+
         [Fact]
         public void MapUploadListRateDownloadDelete()
         {

@@ -346,7 +346,7 @@ namespace GalsaNia.BW.Game.Core.Multiplayer
         private bool LoadSaveGame(OnlineGameSavegame savegame)
         {
             IGraphSerializer savegameData = ResourceManager.UnpackBase64(savegame.data, "battleworldsdata");
-            if (!GameApplication.TrainContentActive && savegameData.GetChildNode("grounds", 0).Text.Contains("|256"))
+            if (!GameApplication.TrainContentActive && savegameData.GetChildNode("savegame/map/grounds", 0).Text.Contains("|256"))
             {
                 UnityEngine.Debug.LogError("Cannot start map because it contains trains.");
                 return false;
