@@ -258,22 +258,30 @@ public static partial class Program
         }
     }
 
-    // The player taps the unit, then an enemy it can attack, or else the reachable field nearest to
-    // an enemy.
+    // The player taps the unit, then an enemy it can attack, or else a mine layer's lay-mine button
+    // and its first free deploy field, or else the reachable field nearest to an enemy; the player
+    // sees no hidden enemy.
     private static void PlayUnit(Unit unit)
     {
         if (!unit.Placement.IsOnMap) return;
         _app.Game.Map.SelectHex(unit.Placement.Position);
         Console.WriteLine("Unit " + unit.Id + " (" + unit.Template.Name + ") selected: " + _app.Input.GetInputMode().GetType().Name);
-        var enemies = _app.Game.Units.GetUnitsOnMap().Where(each => each.Team != unit.Team).ToList();
+        var enemies = _app.Game.Units.GetUnitsOnMap().Where(each => each.Team != unit.Team && !each.IsHiddenFor(unit.Team)).ToList();
         var interact = unit.Modules.FindFirst<InteractModule>();
         Unit target = enemies.FirstOrDefault(each => interact != null && interact.CanInteractWith(each).Possible);
         Hex from = unit.Placement.Position;
+        var mines = unit.Modules.FindFirst<MineLayerModule>();
+        Hex deploy = mines == null || unit.Resources.GetValue("mines") == 0 ? null : mines.DeployHexes.FirstOrDefault(hex => _app.Game.Map.Units[hex] == null);
         if (target != null)
         {
             Console.WriteLine("Unit " + unit.Id + " attacks unit " + target.Id + " at " + target.Placement.Position + ", hit points "
                 + Health(target));
             Tap(target.Placement.Position);
+        }
+        else if (deploy != null)
+        {
+            _app.Input.startInputMode(new LayMineInputMode(unit, _app.Game.Map));
+            Tap(deploy);
         }
         else if (enemies.Count > 0)
         {
@@ -290,8 +298,11 @@ public static partial class Program
             Engine.RunFrame(1 / 60f);
         if (target != null)
             Console.WriteLine("Unit " + target.Id + " hit points now " + Health(target));
+        else if (deploy != null)
+            Console.WriteLine("Unit " + unit.Id + " lays a mine at " + deploy + ": " + (_app.Game.Map.Units[deploy] == null ? "none"
+                : "unit " + _app.Game.Map.Units[deploy].Id + " " + _app.Game.Map.Units[deploy].Template.Name + ", hidden " + _app.Game.Map.Units[deploy].IsHidden));
         else
-            Console.WriteLine("Unit " + unit.Id + " now at " + unit.Placement.Position);
+            Console.WriteLine("Unit " + unit.Id + " now at " + unit.Placement.Position + ", hit points " + Health(unit));
     }
 
     private static string Health(Unit unit)

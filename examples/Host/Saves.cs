@@ -51,8 +51,8 @@ public static partial class Program
         PlayTurns(int.Parse(Arg("turns", "1")));
     }
 
-    // The Restart button, pressed on the human's next turn: the same map starts anew with the same
-    // players.
+    // The Restart button, pressed on the human's next turn: the same map (a loaded game's by its
+    // guid) starts anew with the same players.
     private static void Restart()
     {
         for (int i = 0; i < 20000 && _app.StateHandler.CurrentState == "Game" && (!_app.Game.OrderDispatcher.IsEmpty
@@ -60,6 +60,8 @@ public static partial class Program
             Engine.RunFrame(1 / 60f);
         PrintState("Before restarting");
         _app.StateHandler.RestartGame();
+        // A loaded game's map data comes with the next frame.
+        Engine.RunFrame(1 / 60f);
         WaitForLoading();
         PrintState("Restarted " + _app.I18n.Translate(_app.MapRepository.GetMapByGuid(_app.StateHandler.MapGuid).DisplayName));
     }
