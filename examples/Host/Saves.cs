@@ -60,10 +60,15 @@ public static partial class Program
             || _app.Game.Processor.CurrentPlayer.PlayerType != PlayerType.LocalHuman); i++)
             Engine.RunFrame(1 / 60f);
         PrintState("Before restarting");
+        bool taken = false;
+        EventHandler<GameProcessorEventArgs> started = (sender, e) => taken = true;
+        _app.Game.Processor.GameStarted += started;
         _app.StateHandler.RestartGame();
-        // A loaded game's map data comes with the next frame.
-        Engine.RunFrame(1 / 60f);
-        bool taken = _app.StateHandler.Loading;
+        // A loaded game's map data comes with a later frame.
+        for (int i = 0; i < 60 && !taken && !_app.StateHandler.Loading; i++)
+            Engine.RunFrame(1 / 60f);
+        taken |= _app.StateHandler.Loading;
+        _app.Game.Processor.GameStarted -= started;
         WaitForLoading();
         EndUnlessRunning(taken, "Restarting");
         PrintState("Restarted " + _app.I18n.Translate(_app.MapRepository.GetMapByGuid(_app.StateHandler.MapGuid).DisplayName));
