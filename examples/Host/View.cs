@@ -255,8 +255,7 @@ public static partial class Program
 
     private static IEnumerable<Mesh> Meshes(RenderComponent component)
     {
-        var source = typeof(RenderJob).GetField("_meshSource", BindingFlags.Instance | BindingFlags.NonPublic);
-        return Jobs(component).SelectMany(job => (IMeshSource)source.GetValue(job));
+        return Jobs(component).SelectMany(job => (IMeshSource)Field(job, "_meshSource"));
     }
 
     // A field the component keeps to itself, read as the view holds it.
