@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using GalsaNia.BW.Game.Core;
+using GalsaNia.BW.Game.Core.Actions;
 using GalsaNia.BW.Game.Core.Game;
 using GalsaNia.BW.Game.Core.Gamestate;
 using GalsaNia.BW.Game.Core.Grounds;
@@ -179,11 +180,18 @@ namespace GalsaNia.BW.Game.Tests
         // The beacon an attack leaves lasts until the last turn of the round, a mid-round save
         // keeps it and the round's tallies, and the round still ends once after the load.
         [Fact]
-        public void MidRoundSaveKeepsTheAttackBeaconAndTheRoundsTallies()
+        public void MidRoundSaveKeepsTheBeaconsAndTheRoundsTallies()
         {
             var game = LoadedGame();
             game.Processor.StartAfterLoad();
             game.Map.Visibility.GetLayer(2).AddTemporalBeaconOneRound(new Hex(0, 3));
+            foreach (var placed in new[] { new PlaceBeacon { Position = new Hex(0, 3), ID = "flare" }, new PlaceBeacon { Position = new Hex(5, 0), ID = "watch" } })
+            {
+                placed.Team = 1;
+                placed.VisionPoints = 1;
+                placed.RegisterWithGame(game);
+                placed.Execute(null);
+            }
             game.Units.GetUnit(1).Modules.FindFirst<HealthModule>().ApplyDamage(game.Units.GetUnit(2), 100);
             EndTurn(game);
 
@@ -196,6 +204,12 @@ namespace GalsaNia.BW.Game.Tests
             EndTurn(loaded);
 
             Assert.False(loaded.Map.Visibility.GetLayer(2)[0, 3].Visible);
+            var remove = new PlaceBeacon { Team = 1, ID = "flare", Remove = true };
+            remove.RegisterWithGame(loaded);
+            Assert.True(loaded.Map.Visibility.GetLayer(1)[0, 3].Visible && loaded.Map.Visibility.GetLayer(1)[5, 0].Visible);
+            remove.Execute(null);
+            Assert.False(loaded.Map.Visibility.GetLayer(1)[0, 3].Visible);
+            Assert.True(loaded.Map.Visibility.GetLayer(1)[5, 0].Visible);
             Assert.Equal(1, loaded.GameLog.Rounds.Single().TeamStates[1].UnitsLost);
             Assert.Equal(1, loaded.GameLog.Rounds.Single().TeamStates[2].UnitsDestroyed);
         }

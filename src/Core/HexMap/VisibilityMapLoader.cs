@@ -61,6 +61,7 @@ namespace GalsaNia.BW.Game.Core.HexMap
                     beacon.VisionPoints = beaconChild.GetAttribute<int>("vision", 0);
                     // A missing until attribute keeps the beacon active through every turn.
                     beacon.UntilTurn = beaconChild.GetAttribute<int>("until", int.MaxValue);
+                    beacon.ID = beaconChild.GetAttribute("id", null);
                     layer.AddBeacon(beacon);
                 }
             }
@@ -85,6 +86,7 @@ namespace GalsaNia.BW.Game.Core.HexMap
                     beaconData.SetAttribute("y", b.Position.Y);
                     beaconData.SetAttribute("vision", b.VisionPoints);
                     beaconData.SetAttribute("until", b.UntilTurn);
+                    if (b.ID != null) beaconData.SetAttribute("id", b.ID);
                 }
 
                 // Each team gets its beacons node before its discovered node; loading finds both
