@@ -14,9 +14,10 @@ using UnityEngine;
 
 public static partial class Program
 {
-    // "--setting Name=Value,Name=Value": the options screen's picks, each set through the game's
-    // settings, whose listening components react; an unknown name or a value the setting does not
-    // offer goes as the setting's own code takes it.
+    // "--setting Name=Value,Name=Value": the options screen's picks in the main menu, each set
+    // through the game's settings before a campaign or map starts; the scene's components read them
+    // as they start ("--dump-view" shows it). An unknown name or a value the setting does not offer
+    // goes as the setting's own code takes it.
     private static void ChangeSettings(string picks)
     {
         foreach (string pick in picks.Split(','))
@@ -36,9 +37,6 @@ public static partial class Program
                 Console.WriteLine("Setting " + pick + " refused: " + e.Message);
             }
         }
-        Frames(2);
-        Console.WriteLine("  Music volume " + _app.Components.Find<BackgroundMusicComponent>().AudioSource.volume + ", screen " + Screen.width
-            + "x" + Screen.height + ", anti-aliasing " + QualitySettings.antiAliasing + ", v-sync " + QualitySettings.vSyncCount);
     }
 
     // "--random [map]": starts the map, rebuilds it at random twice (its units make way for the

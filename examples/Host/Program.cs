@@ -41,13 +41,13 @@ public static partial class Program
 
         if (_args.ContainsKey("language")) _app.I18n.Init(_args["language"]);
         if (_args.ContainsKey("profile")) Profile(_args["profile"]);
+        if (_args.ContainsKey("setting")) ChangeSettings(_args["setting"]);
         if (_args.ContainsKey("list-maps")) ListMaps();
         if (_args.ContainsKey("notifications")) Notifications();
         if (_args.ContainsKey("log-triggers")) LogTriggers();
         if (_args.ContainsKey("campaign")) Campaign();
         if (_args.ContainsKey("map")) PlayMap(FindMap(_args["map"]), 0, 0);
         if (_args.ContainsKey("keys")) PressKeys(_args["keys"]);
-        if (_args.ContainsKey("setting")) ChangeSettings(_args["setting"]);
         if (_args.ContainsKey("popup")) Popup(_args["popup"]);
         if (_args.ContainsKey("dump-view")) DumpView();
         if (_args.ContainsKey("saves")) ListSaves();

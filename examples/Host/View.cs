@@ -239,7 +239,8 @@ public static partial class Program
             .Select(job => HexGrid.WorldToHex(new Vector3((float)x.GetValue(job.Matrix), 0, (float)z.GetValue(job.Matrix))))));
         var musicSource = (AudioSource)typeof(SoundManagerComponent).GetField("mMusicSource", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(_app.Components.Find<SoundManagerComponent>());
         var music = _app.Components.Find<BackgroundMusicComponent>();
-        Console.WriteLine("  Music clip " + music.AudioSource.clip.name + " at volume " + music.AudioSource.volume + ", sound manager's " + (musicSource.clip == null ? "none" : musicSource.clip.name) + " at volume " + musicSource.volume);
+        Console.WriteLine("  Music clip " + music.AudioSource.clip.name + " at volume " + music.AudioSource.volume + ", sound manager's " + (musicSource.clip == null ? "none" : musicSource.clip.name) + " at volume " + musicSource.volume
+            + ", screen " + Screen.width + "x" + Screen.height + ", anti-aliasing " + QualitySettings.antiAliasing + ", v-sync " + QualitySettings.vSyncCount);
         var trails = FXPool.Transform.GetComponentsInChildren<TrailComponent>(true);
         Console.WriteLine("  Trails: " + trails.Length + ", points " + string.Join(" ", trails.Select(each => ((Mesh)TrailMesh.GetValue(TrailJob.GetValue(each))).vertices.Length)));
     }
