@@ -122,12 +122,17 @@ public static partial class Program
         foreach (string each in keys.Split(','))
         {
             string[] press = each.Split(':');
-            int frames = press.Length > 1 ? int.Parse(press[1]) : 1;
+            int frames = 1, button = 0;
             bool mouse = press[0].StartsWith("Mouse");
             KeyCode key = 0;
-            if (!mouse && !Enum.TryParse(press[0], true, out key))
+            if (mouse ? !int.TryParse(press[0].Substring(5), out button) || button < 0 || button > 2 : !Enum.TryParse(press[0], true, out key))
             {
                 Console.WriteLine("No key named " + press[0]);
+                continue;
+            }
+            if (press.Length > 1 && !int.TryParse(press[1], out frames))
+            {
+                Console.WriteLine("Key " + each + ": " + press[1] + " is not a number of frames");
                 continue;
             }
             if (key == KeyCode.Escape)
@@ -135,10 +140,13 @@ public static partial class Program
             var shots = Directory.GetFiles(folder, "screenshot_*.png");
             for (int i = 0; i <= frames; i++)
             {
-                if (mouse) Input.SetMouseButton(int.Parse(press[0].Substring(5)), i < frames);
+                if (mouse) Input.SetMouseButton(button, i < frames);
                 else Input.SetKey(key, i < frames);
                 Input.SetAxis("Mouse X", mouse && i < frames ? 1 : 0);
-                Input.SetMousePosition(new Vector3(Screen.width / 2 + (mouse ? 10 * i : 0), Screen.height / 2));
+                var position = new Vector2(Screen.width / 2 + (mouse ? 10 * i : 0), Screen.height / 2);
+                Input.SetMousePosition(position);
+                // The map's input layer: a drag with the left button pans the game camera.
+                if (mouse && button == 0) camera.GetComponent<ManualCamMovement>().SetPanning(i < frames, position);
                 Engine.RunFrame(1 / 60f);
             }
             Frames(70);

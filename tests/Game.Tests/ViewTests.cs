@@ -245,13 +245,23 @@ namespace GalsaNia.BW.Game.Tests
         }
 
         [Fact]
-        public void FunctionKeysZoomToTheirPresetsAndF2SavesAScreenshotBesideTheData()
+        public void ADragPansTheCameraFunctionKeysZoomToTheirPresetsAndF2SavesAScreenshotBesideTheData()
         {
             var app = LoadedScene(Map8x4);
             var camera = app.Components.Find<ManualCamMovement>();
             camera.gameObject.AddComponent<ScreenshotComponent>().camera = camera.camera;
             string folder = Directory.GetParent(Application.dataPath).FullName;
             var before = Directory.GetFiles(folder, "screenshot_*.png");
+
+            // A drag to the right takes the map along: the camera goes left.
+            float x = camera.transform.position.x;
+            for (int i = 0; i <= 10; i++)
+            {
+                Input.SetMousePosition(new Vector3(100 + 10 * i, 100));
+                camera.SetPanning(i < 10, new Vector2(100 + 10 * i, 100));
+                Frames(1);
+            }
+            Assert.True(camera.transform.position.x < x - 1, x + " -> " + camera.transform.position.x);
 
             // F3 zooms out to the curve's end, 80 away, a fifth of it the orthographic size, and
             // brings in the tactical map.
