@@ -62,10 +62,10 @@ public static partial class Program
             Console.WriteLine("Signing in with the saved token of " + _app.Profiles.CurrentProfile.LastEmail);
             multiplayer.AutoLogin();
         }
-        Until(() => failed != 0 || multiplayer.CurrentOnlineProfile != null);
+        bool answered = Until(() => failed != 0 || multiplayer.CurrentOnlineProfile != null);
         if (failed != 0 || multiplayer.CurrentUser == null)
         {
-            Console.WriteLine("Sign-in failed: error " + failed + ", saved token " + (_app.Profiles.CurrentProfile.LastLoginToken ?? "none"));
+            Console.WriteLine("Sign-in failed: " + (answered ? "error " + failed : "timed out") + ", saved token " + (_app.Profiles.CurrentProfile.LastLoginToken ?? "none"));
             return;
         }
         var profile = multiplayer.CurrentOnlineProfile;
@@ -153,9 +153,20 @@ public static partial class Program
                 && _app.Game.OrderDispatcher.IsEmpty && !_app.Game.Units.AnyUnitsBusy, 120) || _app.StateHandler.CurrentState != "Game")
                 break;
             Console.WriteLine("Online round " + processor.CurrentRound + ", turn " + processor.CurrentTurn + ": state hash " + _app.Game.GetStateHash());
+            // A mission that ends during the turn has the game send the game's end, not the turn's close.
+            int turn = processor.CurrentTurn;
+            bool ended = false, endSent = false;
+            var mission = _app.Game.Mission;
+            EventHandler<GalsaNia.BW.Game.Core.Missions.MissionEndEventArgs> end = (s, e) => ended = true;
+            AsyncCall<EndGameResponse>.AsyncCallComplete sent = response => endSent = true;
+            mission.MissionEnded += end;
+            _app.Web.GameService.endGame.onComplete += sent;
             PlayTurns(1);
-            Until(() => !_app.Multiplayer.IsSending() && _app.Game.OrderDispatcher.IsEmpty);
-            Console.WriteLine("Sent turn " + (processor.CurrentTurn - 1) + ": state hash " + _app.Game.GetStateHash());
+            Until(() => !_app.Multiplayer.IsSending() && _app.Game.OrderDispatcher.IsEmpty && (!ended || endSent));
+            mission.MissionEnded -= end;
+            _app.Web.GameService.endGame.onComplete -= sent;
+            Console.WriteLine(ended ? "Turn " + turn + " ended the mission: sent the game's end" + (endSent ? "" : ", no reply")
+                : "Sent turn " + turn + ": state hash " + _app.Game.GetStateHash());
         }
         if (_args.ContainsKey("abort"))
         {

@@ -365,7 +365,10 @@ public static partial class Program
     private static string Health(Unit unit)
     {
         var health = unit.Modules.FindFirst<HealthModule>();
-        return unit.Placement.IsOnMap && health != null ? health.Hitpoints.ToString() : "none (destroyed)";
+        // A unit off the map that kept its hit points was taken away (e.g. into orbit), not destroyed.
+        if (health == null || (!unit.Placement.IsOnMap && health.Hitpoints == 0))
+            return "none (destroyed)";
+        return health.Hitpoints + (unit.Placement.IsOnMap ? "" : " (off the map)");
     }
 
     private static void Tap(Hex hex)

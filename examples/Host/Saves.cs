@@ -70,6 +70,12 @@ public static partial class Program
         taken |= _app.StateHandler.Loading;
         _app.Game.Processor.GameStarted -= started;
         WaitForLoading();
+        // A loaded game's map guid that no map holds: the game goes on asking for the map's data.
+        if (!taken && _app.StateHandler.MapGuid != Guid.Empty && _app.MapRepository.GetMapByGuid(_app.StateHandler.MapGuid) == null)
+        {
+            Console.WriteLine("Restarting failed: the game is still looking for the data of map " + _app.StateHandler.MapGuid + ", which no map holds");
+            Environment.Exit(1);
+        }
         EndUnlessRunning(taken, "Restarting");
         PrintState("Restarted " + _app.I18n.Translate(_app.MapRepository.GetMapByGuid(_app.StateHandler.MapGuid).DisplayName));
     }

@@ -174,7 +174,10 @@ public static partial class Program
             + (menu.Elements == null ? "none" : string.Join(", ", menu.Elements.Select(each => _app.I18n.Translate(each.Tooltip)))));
         var element = menu.Elements == null ? null : menu.Elements.FirstOrDefault(each => _app.I18n.Translate(each.Tooltip) == pick);
         if (element == null)
+        {
+            Console.WriteLine("The popup menu has no element " + pick);
             return;
+        }
         Player player = processor.CurrentPlayer;
         menu.Pick(element);
         Console.WriteLine("Picked " + pick + " (" + element.Command + " " + element.Parameter + "): popup menu open " + _app.Input.PopupMenuOpen
