@@ -155,15 +155,11 @@ public static partial class Program
             Console.WriteLine("Online round " + processor.CurrentRound + ", turn " + processor.CurrentTurn + ": state hash " + _app.Game.GetStateHash());
             // A mission that ends during the turn has the game send the game's end, not the turn's close.
             int turn = processor.CurrentTurn;
-            bool ended = false, endSent = false;
-            var mission = _app.Game.Mission;
-            EventHandler<GalsaNia.BW.Game.Core.Missions.MissionEndEventArgs> end = (s, e) => ended = true;
+            bool endSent = false;
             AsyncCall<EndGameResponse>.AsyncCallComplete sent = response => endSent = true;
-            mission.MissionEnded += end;
             _app.Web.GameService.endGame.onComplete += sent;
-            PlayTurns(1);
+            bool ended = PlayTurns(1);
             Until(() => !_app.Multiplayer.IsSending() && _app.Game.OrderDispatcher.IsEmpty && (!ended || endSent));
-            mission.MissionEnded -= end;
             _app.Web.GameService.endGame.onComplete -= sent;
             Console.WriteLine(ended ? "Turn " + turn + " ended the mission: sent the game's end" + (endSent ? "" : ", no reply")
                 : "Sent turn " + turn + ": state hash " + _app.Game.GetStateHash());

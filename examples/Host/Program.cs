@@ -282,8 +282,9 @@ public static partial class Program
         return new Material(Shader.Find(shader));
     }
 
-    // Plays until the human player has ended the given number of turns or the game ends.
-    private static void PlayTurns(int turns)
+    // Plays until the human player has ended the given number of turns or the game ends; true when
+    // the mission ended.
+    private static bool PlayTurns(int turns)
     {
         var processor = _app.Game.Processor;
         int played = 0;
@@ -313,6 +314,7 @@ public static partial class Program
             Console.WriteLine("Team " + player.Team + " ends its turn");
         }
         _app.Game.Mission.MissionEnded -= end;
+        return ended;
     }
 
     // The player taps the unit, then an enemy it can attack, or else a mine layer's lay-mine button
