@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using GalsaNia.BW.Game.Core.AI;
 using GalsaNia.BW.Game.Core.Resources;
@@ -96,7 +97,7 @@ namespace GalsaNia.BW.Game.Core.AI {
 				// holds remains. Each child node's name is the key, and its text is the value.
 				squad.Properties.Clear();
 				foreach (IGraphSerializer propertyNode in propertiesNode.GetChildNodes("*"))
-					squad.Properties.Add(propertyNode.Name, float.Parse(propertyNode.Text));
+					squad.Properties.Add(propertyNode.Name, float.Parse(propertyNode.Text, CultureInfo.InvariantCulture));
 			}
 
 			foreach (IGraphSerializer unitNode in squadNode.GetChildNodes(UNIT_NODE)) {
@@ -154,7 +155,7 @@ namespace GalsaNia.BW.Game.Core.AI {
 			if (squad.Properties.Count > 0) {
 				IGraphSerializer propertiesNode = squadNode.CreateChildNode(PROPERTIES_NODE);
 				foreach (KeyValuePair<string, float> keyValuePair in squad.Properties)
-					propertiesNode.CreateChildNode(keyValuePair.Key).Text = keyValuePair.Value.ToString();
+					propertiesNode.CreateChildNode(keyValuePair.Key).Text = keyValuePair.Value.ToString(CultureInfo.InvariantCulture);
 			}
 
 			// A null reference point writes no node, so a later load leaves the area unset.
