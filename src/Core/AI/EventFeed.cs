@@ -24,6 +24,7 @@ namespace GalsaNia.BW.Game.Core.AI
         {
             listener.StopListening(); // Make sure a listener can only register once.
             _listeners.Add(listener);
+            listener.Feed = this as GameEventFeed;
         }
 
         /// <summary>
@@ -44,7 +45,7 @@ namespace GalsaNia.BW.Game.Core.AI
         /// </summary>        
         public void Clear()
         {
-            _listeners.ForEach(l => l.StopListening());
+            _listeners.ToList().ForEach(l => l.StopListening());
             _listeners.Clear();
         }
 
