@@ -242,7 +242,7 @@ namespace GalsaNia.BW.Game.Core.AI
             AttackResult result = new AttackResult();
 
             Weapon.DamageRange baseValue = weapon.GetDamageRangeAgainstAC (target.ArmorClass, _unit);
-            var mods = new DamageMod (_unit, _health.Health, target);
+            var mods = new DamageMod (_unit, Health, target);
             result.Damage = mods.Modify (baseValue);
 
             HealthModule targetHealthModule = target.Modules.FindFirst<HealthModule>();
@@ -259,7 +259,7 @@ namespace GalsaNia.BW.Game.Core.AI
             AttackResult result = new AttackResult();
 
             Weapon.DamageRange baseValue = weapon.GetDamageRangeAgainstAC(target.ArmorClass, _unit);
-            var mods = new DamageMod(_unit, _health.Health, target);
+            var mods = new DamageMod(_unit, Health, target);
             result.Damage = mods.Modify(baseValue);
 
             HealthModule targetHealthModule = target.Modules.FindFirst<HealthModule>();
