@@ -55,8 +55,8 @@ namespace GalsaNia.BW.Game.Core.Achievements
         {
             // Category is matched exactly against "Buildings", case included. The team test reads
             // the unit as it stands when the event fires. Stat 48 rises by one per such building
-            // whose team is not the local player's, and only in online games.
-            if (e.Unit.Template.Category == "Buildings" && _game.Game.Processor.LastLocalHuman != null && !e.Unit.IsMyTeam(_game.Game.Processor.LastLocalHuman.Team) && _game.Multiplayer.IsOnlineGameRunning)
+            // whose team is now the local player's, and only in online games.
+            if (e.Unit.Template.Category == "Buildings" && _game.Game.Processor.LastLocalHuman != null && e.Unit.IsMyTeam(_game.Game.Processor.LastLocalHuman.Team) && _game.Multiplayer.IsOnlineGameRunning)
                 _manager.IncreaseStat(48);
         }
 
