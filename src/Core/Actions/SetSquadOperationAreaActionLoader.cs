@@ -34,8 +34,11 @@ namespace GalsaNia.BW.Game.Core.Actions
                 // be read back.
                 serializer.SetAttribute("type", "SetSquadOperationArea");
                 serializer.SetAttribute("squad", thisAction.SquadName);
-                serializer.SetAttribute("x", thisAction.CenterHex.X);
-                serializer.SetAttribute("y", thisAction.CenterHex.Y);
+                if (thisAction.CenterHex != null)
+                {
+                    serializer.SetAttribute("x", thisAction.CenterHex.X);
+                    serializer.SetAttribute("y", thisAction.CenterHex.Y);
+                }
                 return true;
             }
             return false;
