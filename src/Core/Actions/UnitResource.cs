@@ -38,7 +38,8 @@ namespace GalsaNia.BW.Game.Core.Actions
             {
                 // The map object is removed only when RemoveOnExecute is set and ChangeAmount
                 // returns more than zero.
-                if (this.RemoveOnExecute && 0 < unit.Resources.ChangeAmount(this.ResourceType, this.Amount))
+                var changed = unit.Resources.ChangeAmount(this.ResourceType, this.Amount);
+                if (this.RemoveOnExecute && 0 < changed)
                 {
                     RemoveMapObject removeMapObject = new RemoveMapObject();
                     removeMapObject.Execute(context);
