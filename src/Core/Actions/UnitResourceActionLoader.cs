@@ -28,6 +28,9 @@ namespace GalsaNia.BW.Game.Core.Actions
             if (changeNumber != null)
             {
                 serializer.SetAttribute("type", "UnitResource");
+                serializer.SetAttribute("amount", changeNumber.Amount);
+                serializer.SetAttribute("resourcetype", changeNumber.ResourceType);
+                serializer.SetAttribute("removeonexecute", changeNumber.RemoveOnExecute);
                 return true;
             }
 
