@@ -167,6 +167,7 @@ namespace GalsaNia.BW.Game.Core.Chat
             Logger.Log("Login to chat", LogLevel.Log);
 
             _galsaNiaIRCprotocol = new GalsaNiaIrcProtocol(_galsaNiaServerConnection);
+            _channels.Clear();
             _galsaNiaIRCprotocol.GeneralError += _galsaNiaIRCprotocol_GeneralError;
             _galsaNiaIRCprotocol.NoSuchNickError += _galsaNiaIRCprotocol_NoSuchNickError;
             _galsaNiaIRCprotocol.DisplayMessage += _galsaNiaIRCprotocol_DisplayMessage;
