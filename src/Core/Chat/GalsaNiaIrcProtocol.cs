@@ -451,8 +451,7 @@ namespace GalsaNia.BW.Game.Core.Chat
 			// the command part has no spaces.
 			int endOfPrefix = commandResponseComponents.IndexOf(' ');
 
-			// The prefix keeps its leading colon, so the handlers strip it with Substring(1). The
-			// NICK handler does not strip it, so its old nickname still starts with ":".
+			// The prefix keeps its leading colon, so the handlers strip it with Substring(1).
 			string prefix = endOfPrefix != -1 ? commandResponseComponents.Substring(0, endOfPrefix) : null;
 			string command = endOfPrefix != -1 ? commandResponseComponents.Substring(endOfPrefix + 1, commandResponseComponents.Length - endOfPrefix - 1) : commandResponseComponents;
 			// Everything after the command and one separating space becomes the parameter line.
@@ -526,8 +525,8 @@ namespace GalsaNia.BW.Game.Core.Chat
 			if (prefix == null || !HasParameters(parameters, 1))
 				return;
 
-			string oldNickName = prefix.Split('!')[0];
-			string newNickName = parameters[0];
+			string oldNickName = prefix.Split('!')[0].Substring(1);
+			string newNickName = parameters[0].TrimStart(':');
 
 
 			if (this.UserChangedNickNameInvoker != null)
@@ -539,9 +538,9 @@ namespace GalsaNia.BW.Game.Core.Chat
 			if (prefix == null || !HasParameters(parameters, 1))
 				return;
 			string nickname = prefix.Split('!')[0].Substring(1);
-			// Drops the first character of the channel parameter, so the event gets the channel
-			// without its leading colon or "#". PART passes its channel unchanged.
-			string channelId = parameters[0].Substring(1);
+			// Drops a leading colon from the channel parameter, so the event gets the channel
+			// with its "#", as PART does.
+			string channelId = parameters[0].TrimStart(':');
 
 			if (this.UserJoinedChannelInvoker != null)
 				this.UserJoinedChannelInvoker(channelId, nickname);
@@ -671,13 +670,12 @@ namespace GalsaNia.BW.Game.Core.Chat
 				return;
 			IrcUser recievedUser = new IrcUser();
 			string channelName = parameters[2];
-			// Splits the names trailing parameter on whitespace and colons. Because of the leading
-			// colon, the first entry is an empty string. The last name goes out on its own through
-			// UserReceived. "@" marks are removed only in the array passed to UsersReceived.
-			string[] userNames = Regex.Split(parameters[3], @"[\s:]");
+			// Splits the names trailing parameter on whitespace and colons and drops empty entries.
+			// The last name goes out on its own through UserReceived. "@" marks are removed.
+			string[] userNames = Regex.Split(parameters[3], @"[\s:]").Where(n => n.Length > 0).ToArray();
 
-			string myUserName = userNames[userNames.Length - 1];
-			recievedUser.name = myUserName;
+			string myUserName = userNames.Length > 0 ? userNames[userNames.Length - 1] : "";
+			recievedUser.name = myUserName.Replace("@", "");
 
 			IrcUser[] recievedUsers = new IrcUser[userNames.Length];
 
@@ -699,12 +697,13 @@ namespace GalsaNia.BW.Game.Core.Chat
 
 			string recipient = parameters[0];
 			string message = parameters[1];
-			// For example, "Highest connection count: 5 (4 clients)" splits into tokens where
-			// index 3 is "5" and index 6 is "4". Any other layout is ignored.
+			// For example, "Highest connection count: 5 (12 connections received)" splits into
+			// tokens where index 3 is "5" and the third from the end is "12"; a "(4 clients)" part
+			// before it leaves it third from the end. Any other layout is ignored.
 			string[] tokens = Regex.Split(message, @"\s+\(*"); //splits by whitespace and any following (
 			int connectionCount;
 			int clientIdentifiers;
-			if (tokens.Length < 7 || !Int32.TryParse(tokens[3], out connectionCount) || !Int32.TryParse(tokens[6], out clientIdentifiers))
+			if (tokens.Length < 7 || !Int32.TryParse(tokens[3], out connectionCount) || !Int32.TryParse(tokens[tokens.Length - 3], out clientIdentifiers))
 				return;
 
 			if (HighestConnectionCountInvoker != null)
