@@ -48,6 +48,7 @@ namespace GalsaNia.BW.Game.Tests
 
             IrcChannel aliceLobby = aliceChat.JoinChannel("#lobby");
             IrcChannel bobLobby = bobChat.JoinChannel("#lobby");
+            IrcChannel bobOther = bobChat.JoinChannel("#other");
             var received = new ConcurrentQueue<ChatMessage>();
             bobLobby.MessagesChanged += channel => received.Enqueue(channel.Messages.Last());
             WaitFor(() => aliceLobby.NumberOfUsers == 2);
@@ -57,8 +58,18 @@ namespace GalsaNia.BW.Game.Tests
             ChatMessage message = received.First(m => m.Message == "hello lobby");
             Assert.Equal("alice_chat", message.Sender);
             Assert.Equal("#lobby", message.Target);
+            Assert.Empty(bobOther.Messages);
             aliceChat.Logout();
             Assert.Equal(ChatConnection.ChatState.disconnected, aliceChat.State);
+
+            // Logged in again, alice joins the lobby anew and hears it.
+            aliceChat.Login();
+            WaitFor(() => aliceChat.State == ChatConnection.ChatState.loggedIn);
+            aliceLobby = aliceChat.JoinChannel("#lobby");
+            WaitFor(() => aliceLobby.NumberOfUsers == 2);
+            bobChat.SendMessage("#lobby", "welcome back");
+            WaitFor(() => aliceLobby.Messages.Any(m => m.Message == "welcome back"));
+            aliceChat.Logout();
             bobChat.Logout();
         }
 

@@ -178,8 +178,10 @@ namespace GalsaNia.BW.Game.Core.Chat
 		}
 		void _protocol_ChannelReceivedNewMessage(string channelName, string userName, string message)
 		{
-			// Messages are not filtered by channel name, so every joined channel stores every
-			// channel message.
+			// Only messages addressed to this channel are stored.
+			if (channelName != name)
+				return;
+
 			AddMessage(userName, message, channelName);
 		}
 		void _protocol_UserReceivedNewMessage(string target, string userName, string message)
