@@ -82,6 +82,7 @@ namespace GalsaNia.BW.Game.Core.Game
         public void ClearPlayers()
         {
             _players.Clear();
+            _lastLocalHuman = null;
         }
 
         /// <summary>
@@ -278,7 +279,9 @@ namespace GalsaNia.BW.Game.Core.Game
                 if (p.Team == activeTeam)
                     activePlayer = p;
             }
-            _startTeam = activePlayer.Team; // Set to the team saved for the save game
+            if (activePlayer == null && _players.Count > 0)
+                activePlayer = _players[0];
+            _startTeam = (activePlayer != null) ? activePlayer.Team : activeTeam; // Set to the team saved for the save game
             _startRound = round;
             _startTurn = turn;
         }
