@@ -42,11 +42,11 @@ namespace GalsaNia.BW.Game.Core.Highlights
 				// Origins come first, so the path reads from start to destination; with two
 				// origins and three path hexes the list holds five.
 				var movementPath = origins.Concat(pathingResult).ToList();
-				var directionTreshold = movementPath.Count - origins.Count;
+				var directionTreshold = movementPath.Count - 1;
 				List<HighlightSet.Entry> entries = new List<HighlightSet.Entry> ();
-				// Skips leading origins; with 2 origins and 3 path hexes it starts at index 2, so
+				// Skips leading origins; with 2 origins and 3 path hexes it starts at index 1, so
 				// only the last origin gets an arrow.
-				int firstIndex = Math.Min (movementPath.Count - origins.Count, origins.Count);
+				int firstIndex = Math.Max (origins.Count - 1, 0);
 				for (int i = firstIndex; i < movementPath.Count; i++) {
 					// Hexes before the threshold point toward the next hex; i + 1 stays in range
 					// because the threshold is below the list count.
@@ -67,9 +67,9 @@ namespace GalsaNia.BW.Game.Core.Highlights
 		{
 			// Skips rebuilding when the reachable set is unchanged, which avoids replaying the
 			// shrink animation every call.
-			if (_accessibleFields.SetEquals(reachable)) return;
+			if (reachable != null && _accessibleFields.SetEquals(reachable)) return;
 			_accessibleFields.Clear();
-			_accessibleFields.UnionWith(reachable);
+			if (reachable != null) _accessibleFields.UnionWith(reachable);
 
 			if (_accessible != null) Remove(_accessible, HighlightSet.Behavior.Shrink);
 			if (reachable != null) _accessible = Add(reachable, HighlightType.ACCESSABLE, sourcePos);
