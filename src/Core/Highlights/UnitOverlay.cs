@@ -102,6 +102,7 @@ namespace GalsaNia.BW.Game.Core.Highlights
             else
             {
                 HighlightSet highlightSet = new HighlightSet(Hex.ORIGIN, HighlightType.NEUTRAL);
+                highlightSet.Entries.Clear();
                 highlightSet.color = Manager.GetUnitColor(teamId);
                 teamHighlightSets[teamId] = highlightSet;
                 return highlightSet;
