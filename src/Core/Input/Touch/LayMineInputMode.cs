@@ -66,7 +66,7 @@ namespace GalsaNia.BW.Game.Core.Input.Touch
 			if ((button & InputManager.MouseFunction.INTERACT) == 0)
                 return;
             Logger.Log("LayMineInputMode:mouseup valid? " + _valid + " mo: " + (mouseOverHex==null?"null":mouseOverHex.ToString()), LogLevel.Log);
-            if (_valid)
+            if (_valid && mouseOverHex != null)
             {
                 // Tapping a different valid hex moves the marker. Tapping the marked hex again
                 // commits.
