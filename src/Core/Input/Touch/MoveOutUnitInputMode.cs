@@ -88,7 +88,7 @@ namespace GalsaNia.BW.Game.Core.Input.Touch
 				Manager.ClosePopupMenu();
 			}
 
-			if (_valid)
+			if (_valid && mouseOverHex != null)
 			{
 				// The first tap on a valid hex only arms it; the order is queued on a repeat tap
 				// of that hex.
