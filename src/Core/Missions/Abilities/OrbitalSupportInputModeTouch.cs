@@ -164,12 +164,12 @@ namespace GalsaNia.BW.Game.Core.Missions.Abilities
 				foreach (Unit unit in _dropSquad) {
 					MovementModule module = unit.Modules.FindFirst<MovementModule>();
 					// Except on the values already assigned stops two units from landing on the
-					// same hex. If no hex is free and legal, pos is null and the null is still
-					// stored.
+					// same hex. If no hex is free and legal, the unit gets no position.
 					Hex pos = _legalDropPositions.Except(_dropPositions.Values)
 						.OrderBy(field => field.Distance(spawnPoint))
 						.FirstOrDefault(pos2 => module.IsLegalHex(pos2, false));
-					_dropPositions[unit] = pos;
+					if (pos != null)
+						_dropPositions[unit] = pos;
 				}
 				
 
@@ -198,11 +198,12 @@ namespace GalsaNia.BW.Game.Core.Missions.Abilities
 			if (_dropPositions.Count > 0)
 			{
 				List<OrbitalSupportUnit> dropSquad = new List<OrbitalSupportUnit>();
-				foreach (Unit unit in _dropSquad)
+				foreach (Unit unit in _dropPositions.Keys)
 					dropSquad.Add(new OrbitalSupportUnit(unit, _dropPositions[unit], SegmentDirection.North));
 				_abilities.RequestOrbitalSupport(dropSquad);
-				// Clearing hands the units over to the ability, so Stop does not remove them.
-				_dropSquad.Clear();
+				// Removing hands the placed units over to the ability, so Stop removes only the
+				// units that found no hex.
+				_dropSquad.RemoveAll(_dropPositions.ContainsKey);
 			}
 		}
 	}
