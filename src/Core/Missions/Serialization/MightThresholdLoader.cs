@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using GalsaNia.BW.Game.Core.Resources;
 
 namespace GalsaNia.BW.Game.Core.Missions.Serialization
@@ -24,10 +25,10 @@ namespace GalsaNia.BW.Game.Core.Missions.Serialization
 		{
 			MightThreshold mightThreshold = new MightThreshold();
 			InitializeBase(mightThreshold, serializer);
-            // Without the attribute the threshold keeps its default. double.Parse uses the current
+            // Without the attribute the threshold keeps its default. double.Parse uses the invariant
             // culture's number format.
             if (serializer.HasAttribute(ThresholdAttributeName))
-                mightThreshold.Threshold = double.Parse(serializer.GetAttribute<string>(ThresholdAttributeName, null));
+                mightThreshold.Threshold = double.Parse(serializer.GetAttribute<string>(ThresholdAttributeName, null), CultureInfo.InvariantCulture);
 			return mightThreshold;
 		}
 
