@@ -402,10 +402,12 @@ namespace GalsaNia.BW.Game.Core.Multiplayer {
 		}
 		private void updateCurrentSavegame_onComplete(UpdateCurrentSavegameResponse response) {
 			this._sending = false;
+			SendPendingOrders();
 		}
 		private void updateCurrentSavegame_onError(JsonRpcError error) {
 			this._sending = false;
 			onError(error);
+			SendPendingOrders();
 		}
 
 		private void onError(JsonRpcError error) {
