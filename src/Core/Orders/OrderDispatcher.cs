@@ -102,6 +102,8 @@ namespace GalsaNia.BW.Game.Core.Orders
                 _currentOrder = _orderQueue.Dequeue();
                 if (OnOrderDequeuedInvoker != null)
                     OnOrderDequeuedInvoker(this, new OrderEventArgs(_currentOrder, true));
+                if (_currentOrder == null)
+                    continue;
 
                 bool result = _currentOrder.Execute(_executionContext);
                 if (OnOrderDispatchedInvoker != null)
