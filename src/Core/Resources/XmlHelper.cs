@@ -39,7 +39,7 @@ namespace GalsaNia.BW.Game.Core.Resources {
             this.xml = xml;
             // Kept so CreateChildNode can make elements in the same document; an element from
             // another document could not be appended.
-            doc = xml.OwnerDocument;
+            doc = xml != null ? xml.OwnerDocument : null;
         }
 
         public string Name {
