@@ -20,7 +20,7 @@ namespace GalsaNia.BW.Game.Core.Triggers.Implementation.Triggers
     public class UnitLeftTriggerEvent : TriggerEvent
     {
         private IUnitFilter _unitFilter;
-        private HashSet<Hex> _validHexes;
+        private HashSet<Hex> _validHexes = new HashSet<Hex>();
         private Map _map;
         private int _distance;        
 
