@@ -285,6 +285,8 @@ namespace GalsaNia.BW.Game.Tests
  <action type=""AddVariable"" variable=""counter"" value=""1""/></triggeredAction>
 <triggeredAction name=""near""><trigger type=""UnitProximity"" distance=""1""><triggeringunitfilter><id>1</id></triggeringunitfilter><targetunitfilter><id>2</id></targetunitfilter></trigger>
  <action type=""AddVariable"" variable=""reached"" value=""1""/></triggeredAction>
+<triggeredAction name=""company""><trigger type=""UnitProximity"" distance=""1""><triggeringunitfilter><id>2</id></triggeringunitfilter></trigger>
+ <action type=""AddVariable"" variable=""counter"" value=""100""/></triggeredAction>
 <triggeredAction name=""seen"" count=""1""><trigger type=""FieldDiscovered"" team=""1""><hexes><hex x=""5"" y=""3""/></hexes></trigger>
  <action type=""AddVariable"" variable=""reached"" value=""10""/></triggeredAction>");
             var tank = game.Units.GetUnit(1);
@@ -297,6 +299,10 @@ namespace GalsaNia.BW.Game.Tests
             tank.MoveTo(new Hex(3, 2), SegmentDirection.North);
             Assert.Equal(1, game.Variables.GetValue<int>("counter"));
             Assert.Equal(11, game.Variables.GetValue<int>("reached"));
+
+            // The enemy moves away from every other unit: it is no company of its own.
+            game.Units.GetUnit(2).MoveTo(new Hex(4, 0), SegmentDirection.North);
+            Assert.Equal(1, game.Variables.GetValue<int>("counter"));
         }
 
         [Fact]

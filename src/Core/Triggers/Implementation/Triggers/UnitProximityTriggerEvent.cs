@@ -59,9 +59,9 @@ namespace GalsaNia.BW.Game.Core.Triggers.Implementation.Triggers
                 return;
 
             bool satisfyProximity = false;
-            // The target scan can include the moving unit itself, whose distance to its own
+            // The target scan skips the moving unit itself, whose distance to its own
             // position is normally 0.
-            foreach (Units.Unit target in _units.GetUnits().Where(each=> _targetUnitFilter == null || _targetUnitFilter.Match(each)))
+            foreach (Units.Unit target in _units.GetUnits().Where(each=> each != e.Unit && (_targetUnitFilter == null || _targetUnitFilter.Match(each))))
             {
                 int dist=target.Placement.GetDistance(e.Unit.Placement.Position);
                 // The loop keeps scanning after a hit; the result is the same, only the work
