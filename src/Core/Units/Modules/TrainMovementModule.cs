@@ -33,7 +33,7 @@ namespace GalsaNia.BW.Game.Core.Units.Modules
                 return 0;
 
             int coupledUnits = 0;
-            foreach(Unit coupledUnit in Container.FindFirst<HitchModule>().GetTrainEnumerator())
+            foreach(Unit coupledUnit in GetTrainEnumerator())
             {
                 if(coupledUnit.Modules.FindFirst<TrainMovementModule>() == null)
                     ++coupledUnits;
@@ -102,8 +102,8 @@ namespace GalsaNia.BW.Game.Core.Units.Modules
             // The flood from the head starts along the head's facing, turned around when something
             // is coupled in front of it, so the search never runs back through the train.
             SegmentDirection startDirection = GetFirstTrainCar().Placement.Direction;
-            HitchModule hitch = (GetFirstTrainCar().Modules.OfType<HitchModule>()).First();
-            startDirection = hitch.FrontCoupledUnit == null ? startDirection : HexSegment.Reverse(startDirection);
+            HitchModule hitch = (GetFirstTrainCar().Modules.OfType<HitchModule>()).FirstOrDefault();
+            startDirection = hitch == null || hitch.FrontCoupledUnit == null ? startDirection : HexSegment.Reverse(startDirection);
             var linkProvider = new MultiHexUnitDirectedLinkProvider(_map.Navigation, true, GetTrainFields());
             // All train hexes are handed to the link provider so the train's own cars do not block
             // its flood. The start node is removed from the result because it is the current
@@ -119,7 +119,7 @@ namespace GalsaNia.BW.Game.Core.Units.Modules
             HitchModule hitch = GetLastTrainCar().Modules.FindFirst<HitchModule>();
             // The tail floods away from the train: reversed when nothing is coupled behind,
             // otherwise its facing already points outward.
-            startDirection = hitch.BackCoupledUnit == null ? HexSegment.Reverse(startDirection) : startDirection;
+            startDirection = hitch == null || hitch.BackCoupledUnit == null ? HexSegment.Reverse(startDirection) : startDirection;
             var linkProvider = new MultiHexUnitDirectedLinkProvider(_map.Navigation, true, GetTrainFields());
             DirectedNavNode start = linkProvider.getDirectedNavNode(GetTrainFields().Last(), startDirection, true);
             _map.Navigation.InternalFlood(start, costProvider, linkProvider);
@@ -250,16 +250,21 @@ namespace GalsaNia.BW.Game.Core.Units.Modules
                 if(node == null) continue;
                 // The start node has no predecessor and is never a valid target.
                 if(node.Previous == null) continue;
-                // The result keeps the reason from the last candidate checked, so a failure reason
-                // is reported even when no node is chosen.
-                result = _unitMovement.IsValidEndPoint(node, occupationFilter);
-                if(result.Possible && HasEnoughEndPoints(trainCount, node, occupationFilter))
+                // The result keeps the reason from the last failed candidate until a node is
+                // chosen, so a failure reason is reported even when no node is chosen.
+                ValidHexResult candidate = _unitMovement.IsValidEndPoint(node, occupationFilter);
+                if(candidate.Possible && HasEnoughEndPoints(trainCount, node, occupationFilter))
                 {
                     if(node.CombinedCost < bestCost)
                     {
                         bestNavNode = node;
                         bestCost = node.CombinedCost;
+                        result = candidate;
                     }
+                }
+                else if(bestNavNode == null)
+                {
+                    result = candidate.Possible ? new ValidHexResult(false, InvalidHexReason.NotReachable) : candidate;
                 }
             }
             return bestNavNode;
