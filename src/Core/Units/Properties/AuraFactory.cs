@@ -112,9 +112,9 @@ namespace GalsaNia.BW.Game.Core.Units.Properties
                     addAuraPropertyMod(a, "blockCostPercentage", PropertyModifierOperation.MULTIPLY, 0);
                     break;
                 case "squash5":
-                    // The key here is spelled "movecostID_9", while MovementCostModifier looks up
-                    // "moveCostId_" keys.
-                    addAuraPropertyMod(a, "movecostID_9", PropertyModifierOperation.SET, 5);
+                    // The key here is spelled "moveCostId_9", matching the "moveCostId_" keys
+                    // MovementCostModifier looks up.
+                    addAuraPropertyMod(a, "moveCostId_9", PropertyModifierOperation.SET, 5);
                     break;
                 case "hidden":
                     addAuraPropertyMod(a, "movementPoints", PropertyModifierOperation.MULTIPLY, 0.7f);
