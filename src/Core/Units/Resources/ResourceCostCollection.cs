@@ -3,12 +3,12 @@ using System.Collections.Generic;
 
 namespace GalsaNia.BW.Game.Core.Units.Resources {
     /// <summary>
-    /// Costs are keyed by resource type name. costs stays null until the first AddCost, so CanPay,
-    /// Pay and Clone need at least one cost added first.
+    /// Costs are keyed by resource type name. costs starts empty, so CanPay, Pay and Clone
+    /// also work when no cost was added.
     /// </summary>
     public class ResourceCostCollection {
 
-        Dictionary<String, int> costs;
+        Dictionary<String, int> costs = new Dictionary<String, int>();
 
         public bool CanPay(ResourceCollection resource) {
             foreach (String type in costs.Keys) {
