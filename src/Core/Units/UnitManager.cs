@@ -319,7 +319,7 @@ namespace GalsaNia.BW.Game.Core.Units
             unit.OrderVisualized += unit_OrderVisualized;
             unit.OrderReceived += unit_OrderReceived;
             unit.Died += unit_Died;
-            unit.HiddenChanged += this.OnUnitHiddenChanged;
+            unit.HiddenChanged += unit_HiddenChanged;
             HighlightSet highlight = new HighlightSet(unit.Placement.Position, HighlightType.JAMMED);
 
             if (OnUnitAdded != null) OnUnitAdded(this, new UnitEventArgs.UnitEventArgs(unit));
@@ -328,6 +328,12 @@ namespace GalsaNia.BW.Game.Core.Units
         private void unit_Died(object sender, DieEventArgs e)
         {
             UnitDied(e.Unit, e.Source);
+        }
+
+        private void unit_HiddenChanged(object sender, HiddenEventArgs e)
+        {
+            EventHandler<HiddenEventArgs> handler = OnUnitHiddenChanged;
+            if (handler != null) handler(sender, e);
         }
 
         void unit_OrderVisualized(object sender, EventArgs e)
