@@ -66,7 +66,7 @@ namespace GalsaNia.BW.Game.Unity.Components
             if (!AudioSource.isPlaying)
                 _repeatTimer -= deltaTime;
 
-            if (_repeatTimer <= 0)
+            if (!AudioSource.isPlaying && _repeatTimer <= 0)
                 playMusic();
         }
 
