@@ -318,13 +318,13 @@ namespace GalsaNia.BW.Game.Unity.Components
         }
 
         /// <summary>
-        /// Unlike the overload above, this one stores a screen position rather than a world point,
-        /// while the pan code subtracts a world point from _panStart.
+        /// Like the overload above, this one stores the world point under the current mouse or
+        /// touch position, which the pan code subtracts a world point from.
         /// </summary>
         public void SetPanning(bool mouseDown)
         {
             if (mouseDown && !_panning)
-                _panStart = GetMouseOrTouchPosition();
+                _panStart = ScreenToWorld(GetMouseOrTouchPosition());
 
             _panning = mouseDown;
         }
