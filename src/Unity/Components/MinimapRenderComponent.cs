@@ -295,6 +295,9 @@ namespace GalsaNia.BW.Game.Unity.Components
                 }                
             }
 
+            if (visible == null || discoveredStreets == null)
+                OnVisiblityChanged(this, EventArgs.Empty);
+
             // units
             meshSrc = new ColorHexMeshSource() { Name = "Minimap Units" };
             AddUnitQuads(meshSrc);
@@ -395,7 +398,7 @@ namespace GalsaNia.BW.Game.Unity.Components
                             meshSrc.PushQuad(position, Color.black, GameComponent.HexEdge, UnitBoundarySize * 1.5f);
                             meshSrc.PushQuad(position, buildingCol, GameComponent.HexEdge, UnitCoreSize * 1.5f);
                         }
-                        else if (ShowUnits)
+                        else if (ShowUnits && !unit.IsFacility())
                         {
                             meshSrc.PushQuad(position, Color.black, GameComponent.HexEdge, UnitBoundarySize);
                             meshSrc.PushQuad(position, col, GameComponent.HexEdge, UnitCoreSize);
