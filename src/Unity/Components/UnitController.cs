@@ -375,7 +375,7 @@ namespace GalsaNia.BW.Game.Unity.Components
                 _active = true;
 
                 GameObject unit = GetUnitGameObject();
-                if (!unit.activeInHierarchy)
+                if (unit != null && !unit.activeInHierarchy)
                 {
                     var anim = unit.animation;
                     if (anim != null)
@@ -384,7 +384,7 @@ namespace GalsaNia.BW.Game.Unity.Components
                         anim.enabled = true;
                     }
                 }
-                unit.SetActive(true);
+                if (unit != null) unit.SetActive(true);
 
                 foreach (GameObject se in GetSpecialEffectGameObjects())
                 {
