@@ -63,7 +63,7 @@ namespace GalsaNia.BW.Game.Unity.Components
                 var info = GameApp.StateHandler.StartupInfo;
                 if (info != null)
                 {
-                    if ( !String.IsNullOrEmpty( info.StartWindowName ) &&  GetViewModel<ViewModel>(info.StartWindowName) != null)
+                    if ( !String.IsNullOrEmpty( info.StartWindowName ) &&  _registeredViewmodels.ContainsKey(info.StartWindowName))
                     { 
                         if (!String.IsNullOrEmpty(info.StartWindowParams))
                             ShowWindow(info.StartWindowName, info.StartWindowParams, false);
