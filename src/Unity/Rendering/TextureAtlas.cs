@@ -44,6 +44,7 @@ namespace GalsaNia.BW.Game.Unity.Rendering
       _atlas.name = "Texture atlas";
       _atlas.SetPixels(temp.GetPixels());
       _atlas.Apply();
+      Object.Destroy(temp);
       _atlas.filterMode = FilterMode.Bilinear;
 
       _regions = new List<Rect>(regions);
