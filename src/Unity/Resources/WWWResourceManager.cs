@@ -32,6 +32,11 @@ namespace GalsaNia.BW.Game.Unity.Resources
             {
                 var www = _loadingResources[filename];
                 yield return www;
+
+                if(onResourceLoaded != null)
+                {
+                    onResourceLoaded(string.IsNullOrEmpty(www.error) ? www.bytes : null);
+                }
             }
             else
             {
