@@ -155,9 +155,9 @@ namespace GalsaNia.BW.Game.Unity.Terrain {
 			// low or high column?
 			if (baseX % 2 == 0) {
 				// high column
-				double right = fracXinv * fracXinv + midDist * midDist;
-				double leftLow = fracX * fracX + fracYinv * fracYinv;
-				double leftHigh = fracX * fracX + fracY * fracY;
+				double right = 0.75 * fracXinv * fracXinv + midDist * midDist;
+				double leftLow = 0.75 * fracX * fracX + fracYinv * fracYinv;
+				double leftHigh = 0.75 * fracX * fracX + fracY * fracY;
 				
 				// Ties fall through to the last branch.
 				if (leftLow < right && leftLow < leftHigh) {
@@ -172,9 +172,9 @@ namespace GalsaNia.BW.Game.Unity.Terrain {
 				}
 			} else {
 				// low column
-				double left = fracX * fracX + midDist * midDist;
-				double rightLow = fracXinv * fracXinv + fracYinv * fracYinv;
-				double rightHigh = fracXinv * fracXinv + fracY * fracY;
+				double left = 0.75 * fracX * fracX + midDist * midDist;
+				double rightLow = 0.75 * fracXinv * fracXinv + fracYinv * fracYinv;
+				double rightHigh = 0.75 * fracXinv * fracXinv + fracY * fracY;
 				
 				// Ties fall through to the left field.
 				if (rightLow < left && rightLow < rightHigh) {
