@@ -76,14 +76,14 @@ namespace GalsaNia.BW.Game.Unity.Units
       _animationName = null;
       // The clip is the animation object's name plus "@attack"; without that clip nothing plays
       // and Update waits only for the launchers.
-      if(animationSoundPlayer != null && animation && animation[this.animation.gameObject.name + "@attack"])
+      if(animation && animation[this.animation.gameObject.name + "@attack"])
       {
         _animationName = this.animation.gameObject.name + "@attack";
         this.animation.Play(_animationName);
       }
 
       //Play Animation__SOUND (attack)
-      if(animationSoundPlayer != null)
+      if(animationSoundPlayer != null && animation)
       {
         var animationName = this.animation.gameObject.name + "@attack";
         animationSoundPlayer.PlayAnimationSound(animationName, false);
