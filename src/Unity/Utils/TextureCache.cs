@@ -68,13 +68,23 @@ namespace GalsaNia.BW.Game.Unity.Utils
 			// arrives later, when LoadAsync completes.
 			if( _imageCache.ContainsKey( filename ) )
 			{
-				onImageLoaded( _imageCache[ filename ] );
+				if( onImageLoaded != null )
+				{
+					onImageLoaded( _imageCache[ filename ] );
+				}
 			}
 			else
 			{
 				// The result is cached even when decoding fails, so that file is not fetched
 				// again.
-				_resource.LoadAsync( behaviour, filename, bytes => onImageLoaded( CacheTexture( filename, CreateTexture( bytes ) ) ) );
+				_resource.LoadAsync( behaviour, filename, bytes =>
+				{
+					Texture2D texture = CacheTexture( filename, CreateTexture( bytes ) );
+					if( onImageLoaded != null )
+					{
+						onImageLoaded( texture );
+					}
+				} );
 			}
 		}
 
