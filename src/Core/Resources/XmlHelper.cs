@@ -95,7 +95,7 @@ namespace GalsaNia.BW.Game.Core.Resources {
             // Enums are written as their number, which the numeric branch of GetAttribute<T> reads
             // back. The unboxing cast only succeeds for enums whose underlying type is int.
             if (value.GetType().IsEnum) xml.SetAttribute(attribute, ((int) value).ToString());
-            else xml.SetAttribute(attribute, (value.ToString()));
+            else xml.SetAttribute(attribute, Convert.ToString(value, CultureInfo.InvariantCulture));
         }
 
         /// <summary>
