@@ -516,6 +516,11 @@ namespace GalsaNia.BW.Game.Tests
             Tap(new Hex(5, 5));
             Dispatch(game, shown);
             Assert.Null(game.Map.Units[new Hex(5, 5)]);
+            // A click off the map after hovering the deploy field lays nothing.
+            GameApplication.Instance.Input.injectMouseOverHex(field);
+            Tap(null);
+            Dispatch(game, shown);
+            Assert.Equal(1, layer.Resources.GetValue("mines"));
             Tap(field);
             Dispatch(game, shown);
             Assert.Equal("mine", game.Map.Units[field].Template.Name);

@@ -50,7 +50,7 @@ namespace GalsaNia.BW.Game.Core.Input
 		{
 			base.update();
 
-			// Leaving the map keeps the last _valid, so mouseUp can still use the earlier result.
+			// Leaving the map keeps the last _valid; mouseUp acts only with a hex under the mouse.
 			if (mouseOverHex == null)
 				return;
 
@@ -76,7 +76,7 @@ namespace GalsaNia.BW.Game.Core.Input
 				(mouseOverHex != null ? mouseOverHex.ToString() : "null"),
 				LogLevel.Log);
 
-			if (_valid)
+			if (_valid && mouseOverHex != null)
 				OrderDispatcher.Queue(new LayMineOrder(_mineLayer, mouseOverHex));
 		}
 

@@ -95,7 +95,7 @@ namespace GalsaNia.BW.Game.Core.Input {
             if ((button & InputManager.MouseFunction.INTERACT) == 0)
                 return;
 
-            if (_valid) OrderDispatcher.Queue(new UnloadUnitOrder(_containerUnit, _unitToUnload, mouseOverHex));
+            if (_valid && mouseOverHex != null) OrderDispatcher.Queue(new UnloadUnitOrder(_containerUnit, _unitToUnload, mouseOverHex));
 	    }
 
 	    public override void Stop() {
