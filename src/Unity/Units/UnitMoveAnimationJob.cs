@@ -74,7 +74,7 @@ namespace GalsaNia.BW.Game.Unity.Units
 
             if (_startIndex == 0)
             {
-                if (animationSoundPlayer != null)
+                if (animationSoundPlayer != null && animation)
                 {
                     animationSoundPlayer.PlayAnimationSound(animation.GetClip(animation.gameObject.name +"@anfahren"), false);
                 }
@@ -146,7 +146,7 @@ namespace GalsaNia.BW.Game.Unity.Units
 
         public override void Finish()
         {
-            if (animationSoundPlayer != null)
+            if (animationSoundPlayer != null && animation)
                 animationSoundPlayer.StopAnimationSound(
                     animation.GetClip(animation.gameObject.name + "@anfahren"), 0.75f);
 
