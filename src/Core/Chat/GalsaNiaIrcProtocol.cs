@@ -702,12 +702,12 @@ namespace GalsaNia.BW.Game.Core.Chat
 			// before it leaves it third from the end. Any other layout is ignored.
 			string[] tokens = Regex.Split(message, @"\s+\(*"); //splits by whitespace and any following (
 			int connectionCount;
-			int clientIdentifiers;
-			if (tokens.Length < 7 || !Int32.TryParse(tokens[3], out connectionCount) || !Int32.TryParse(tokens[tokens.Length - 3], out clientIdentifiers))
+			int connectionsReceived;
+			if (tokens.Length < 7 || !Int32.TryParse(tokens[3], out connectionCount) || !Int32.TryParse(tokens[tokens.Length - 3], out connectionsReceived))
 				return;
 
 			if (HighestConnectionCountInvoker != null)
-				HighestConnectionCountInvoker(connectionCount, clientIdentifiers);
+				HighestConnectionCountInvoker(connectionCount, connectionsReceived);
 		}
 
 		private void HandleNameListEndReply(string prefix, string[] parameters)
