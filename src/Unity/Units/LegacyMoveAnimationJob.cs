@@ -172,7 +172,8 @@ namespace GalsaNia.BW.Game.Unity.Units {
             if (animation.IsPlaying (this.animation.gameObject.name + "@fahren")) {
                 if (this._animationState == MoveAnimationState.START) {
                     _animationState = MoveAnimationState.DRIVE;
-                    // hotfix #294
+                    // The drive clip may already play while the state is still START; the unit
+                    // snaps to the curve start here too.
                     transform.position = this.pathPositions [0];
                 }
                 // Bump 16*t^2*(1-t)^2 is 0 at both ends and 1 at t=0.5, so speed rises from _speed
