@@ -208,7 +208,7 @@ namespace GalsaNia.BW.Game.Unity.Components
 
             var material = new Material(OverlayMaterial);
             material.color = new Color((float)set.color.Red, (float)set.color.Green, (float)set.color.Blue, (float)set.color.Alpha);
-            material.renderQueue = 2700;
+            material.renderQueue = (int)RenderQueue.HEXGRID_OVERLAY;
 
 
             float tweenDuration = 0;

@@ -64,7 +64,7 @@ namespace GalsaNia.BW.Game.Unity.Components {
 
 
         protected override void Rebuild() {
-            CreateJobs(2501);
+            CreateJobs((int)RenderQueue.SEAM_OBJECTS);
         }
 
 

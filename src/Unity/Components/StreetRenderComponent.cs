@@ -56,7 +56,7 @@ namespace GalsaNia.BW.Game.Unity.Components
         {
             var log = new TimeLog();
             // All street and track materials share one render queue value.
-            CreateMeshes(2500);
+            CreateMeshes((int)RenderQueue.STREETS);
         }
 
         private void CreateMeshes(int baseRenderQueue)

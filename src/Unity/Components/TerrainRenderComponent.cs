@@ -219,7 +219,7 @@ namespace GalsaNia.BW.Game.Unity.Components
             // sample from it.
             UpdateHexGrid();
 
-            RebuildMeshes(100, RegionFlags.Any);
+            RebuildMeshes((int)RenderQueue.TERRAIN_BASE, RegionFlags.Any);
             SyncObjectMaterials();
         }
         
@@ -461,7 +461,7 @@ namespace GalsaNia.BW.Game.Unity.Components
 
             // Queue 2501 draws these objects after the ground and foliage queues set in
             // RebuildMeshes.
-            objMaterial.renderQueue = 2501;
+            objMaterial.renderQueue = (int)RenderQueue.MAP_OBJECTS;
             objMaterial.SetColor("_GridColor", _showGrid ? HEX_GRID_COLOR : Color.black);
 
             if (objMaterial.shader.name == "BW/VeryBasicShader")

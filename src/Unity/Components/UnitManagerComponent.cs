@@ -9,6 +9,7 @@ using GalsaNia.BW.Game.Unity.Components.Projectiles;
 using GalsaNia.BW.Game.Unity.ScriptableObjects;
 using GalsaNia.BW.Game.Unity.Terrain;
 using GalsaNia.BW.Game.Unity.Extensions;
+using GalsaNia.BW.Game.Unity.Rendering;
 using GalsaNia.BW.Game.Core.Highlights;
 using Logger = GalsaNia.BW.Game.Core.Utils.Logger;
 using LogLevel = GalsaNia.BW.Game.Core.Utils.LogLevel;
@@ -950,7 +951,7 @@ namespace GalsaNia.BW.Game.Unity.Components
                     // Every unit renderer gets render queue 2800, which lies between Unity's
                     // opaque geometry (2000) and transparent queue (3000), so unit materials are
                     // drawn after the terrain.
-                    ren.material.renderQueue = 2800;
+                    ren.material.renderQueue = (int)RenderQueue.UNITS;
                 }
 
                 // Gameobject parent setzen

@@ -38,7 +38,7 @@ namespace GalsaNia.BW.Game.Unity.Components
             Game.Map.Visibility.CurrentVisiblityChanged += OnVisiblityChanged;
 
             InvisibleMaterial = new Material(InvisibleMaterial);
-            InvisibleMaterial.renderQueue = 3500;
+            InvisibleMaterial.renderQueue = (int)RenderQueue.FOG_OF_WAR;
 
             UndiscoveredMaterial = new Material(UndiscoveredMaterial);
             UndiscoveredMaterial.renderQueue = 3501;
