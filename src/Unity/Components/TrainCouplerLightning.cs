@@ -40,7 +40,7 @@ namespace GalsaNia.BW.Game.Unity.Components
 			_gameObject = new GameObject("TrainCouplerLightning");
 			_line = new BatchedLine();
 			_line.material = material;
-			_line.SetWidth(0.1f);
+			_line.SetWidth(Width);
 			_line.SetTransforms(startTransform, endTransform);
 			_gameObject.transform.parent = startTransform;
 		}
@@ -69,7 +69,7 @@ namespace GalsaNia.BW.Game.Unity.Components
 			// and the rest reuse it.
 			if (_colorUpdateFrame == Time.frameCount) return;
 			_colorUpdateFrame = Time.frameCount;
-			float time = (Time.time / 1f);
+			float time = (Time.time / ColorCycleLength);
 			// Keeps only the fractional part, so 3.25 becomes 0.25, placing time within a
 			// one-second cycle.
 			time -= (int)time;
@@ -80,7 +80,7 @@ namespace GalsaNia.BW.Game.Unity.Components
 		{
 			// Lerp swings between 0.2 and 0.6. At 0.25 into the cycle it peaks at 0.6, scaling
 			// brightness and alpha together.
-			float lerp = 0.4f + (Mathf.Sin(time * 6.2831855f) * 0.2f);
+			float lerp = ColorEffectReference + (Mathf.Sin(time * Pi2) * ColorEffectAmplitude);
 			return Color.Lerp(Color.clear, Color.white, lerp);
 		}
 	}

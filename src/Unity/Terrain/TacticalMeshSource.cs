@@ -30,7 +30,7 @@ namespace GalsaNia.BW.Game.Unity.Terrain
         /// </summary>
         public void PushQuad(Core.Hex field, Color color, float edgeLength, Rect texRect)
         {
-            var deltaZ = -(edgeLength * 0.866025404f);
+            var deltaZ = -(edgeLength * HexGrid.HALF_SQRT_3);
             var deltaX = edgeLength;
 
             var pos = HexGrid.HexToWorldPos(field, edgeLength);
@@ -44,7 +44,7 @@ namespace GalsaNia.BW.Game.Unity.Terrain
         /// </summary>
         public void PushQuad(Core.Hex field, Color color, float edgeLength, Rect texRect, Vector2 scale)
         {
-            var deltaZ = -(edgeLength * 0.866025404f * scale.y);
+            var deltaZ = -(edgeLength * HexGrid.HALF_SQRT_3 * scale.y);
             var deltaX = (edgeLength * scale.x);
 
             var pos = HexGrid.HexToWorldPos(field, edgeLength);
