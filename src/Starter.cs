@@ -334,9 +334,7 @@ namespace GalsaNia.BW.Game
 
 				private void UnitManager_OnUnitSelected(object sender, UnitEventArgs e)
 				{
-						Unit unit = e.Unit;
-
-						StartInputMode(unit);
+						StartInputMode(e.Unit);
 				}
 
 				private void Translator_OnVoiceLanguageChanged(object sender, EventArgs e)

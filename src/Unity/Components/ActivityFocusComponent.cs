@@ -99,8 +99,7 @@ namespace GalsaNia.BW.Game.Unity.Components
 
 		private void OnUnitSetBusy(object sender, Core.Units.UnitEventArgs.UnitEventArgs e)
 		{
-			Unit unit = e.Unit;
-			FocusUnit(unit);
+			FocusUnit(e.Unit);
 		}
 
 		/// <summary>

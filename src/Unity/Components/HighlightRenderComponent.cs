@@ -120,7 +120,7 @@ namespace GalsaNia.BW.Game.Unity.Components
 
             _unusedIconRenderJobs = _iconRenderJobs.ToArray();
 
-            IMeshSource meshSource = new TacticalMeshSource();
+            var meshSource = new TacticalMeshSource();
 
             _iconRenderJobs.Clear();
             foreach (HighlightSet set in _highlightSets)
@@ -140,7 +140,7 @@ namespace GalsaNia.BW.Game.Unity.Components
                     var iconScale = new Vector2(1,_atlas.GetRatio(iconIndex) / (Mathf.Sqrt(3) / 2));
                     iconScale *= _atlas.GetSize(iconIndex).x / IconBaseSize;
 
-                    ((TacticalMeshSource)meshSource).PushQuad(
+                    meshSource.PushQuad(
                         element.Field, set.color.ToUnityColor(), HexEdge,
                         iconUV,iconScale);
                 }
@@ -188,7 +188,7 @@ namespace GalsaNia.BW.Game.Unity.Components
 
         private void CreateOutline(HighlightSet set, OutlineProperties outline)
         {
-            IMeshSource meshes = new OutlineHexMeshSource();
+            var meshes = new OutlineHexMeshSource();
 
             Material material = new Material(OutlineMaterial);
             material.renderQueue = 2701;
@@ -196,7 +196,7 @@ namespace GalsaNia.BW.Game.Unity.Components
             var color = set.color.ToUnityColor();
             color.a = 1f;
 
-            ((OutlineHexMeshSource)meshes).PushOutline(set.Origin, set.Fields,
+            meshes.PushOutline(set.Origin, set.Fields,
                 color, HexEdge);
             _dynamicJobs.Add(new DynamicRenderJob(set, meshes, material, true, 0, outline.Smoothness, outline.Delay));
         }

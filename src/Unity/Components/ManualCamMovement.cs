@@ -559,10 +559,9 @@ namespace GalsaNia.BW.Game.Unity.Components
             _targetRotation = Quaternion.Euler(50.0f, 0, 0);
             dist = distCurve.Evaluate( _scrollWheel );
 
-            const float aspect = 0.2f;
             // The ortho size is a fixed 0.2 of the distance. For example, a distance of 50 gives
             // an ortho size of 10.
-            float ys = aspect * dist;
+            const float orthoSizePerDistance = 0.2f;
 
             var centerDir = new Vector3(0.0f, 0.0f, -1.0f);
             var camDir = _targetRotation * centerDir;
@@ -570,7 +569,7 @@ namespace GalsaNia.BW.Game.Unity.Components
             // The camera sits dist units behind the root along a direction pitched 50 degrees
             // down.
             _targetPosition = camDir * dist;
-            _targetOrthoSize = ys;
+            _targetOrthoSize = orthoSizePerDistance * dist;
         }
 
         public void CenterViewOn(Vector3 worldPosition)

@@ -603,7 +603,7 @@ namespace GalsaNia.BW.Game.Unity.Components
                 // The name must contain an underscore after "effect", or attachment[1] does not
                 // exist.
                 string[] attachment = name.Substring(1).Split('_');
-                Object effect = null;
+                GameObject effect = null;
 
                 switch (attachment[0])
                 {
@@ -631,9 +631,9 @@ namespace GalsaNia.BW.Game.Unity.Components
                     return;
                 }
 
-                (effect as GameObject).transform.parent = gameObject.transform;
-                (effect as GameObject).transform.localRotation = Quaternion.identity;
-                (effect as GameObject).transform.localPosition = Vector3.zero;
+                effect.transform.parent = gameObject.transform;
+                effect.transform.localRotation = Quaternion.identity;
+                effect.transform.localPosition = Vector3.zero;
             }
 
             /// <summary>
@@ -923,10 +923,8 @@ namespace GalsaNia.BW.Game.Unity.Components
         {
             Logger.Log("Unit " + args.Unit.ToString() + " added!", LogLevel.Log);
 
-            Unit unit = args.Unit;
-
             // Einheit zur Erstellliste hinzufügen (damit die Szene aufgebaut ist)
-            _unitsToAdd.Enqueue(unit);
+            _unitsToAdd.Enqueue(args.Unit);
         }
 
         // Eigenschaft einer Einheit hat sich geändert
@@ -934,8 +932,6 @@ namespace GalsaNia.BW.Game.Unity.Components
         {
 
             Logger.Log("Unit " + e.Unit.ToString() + " changed!", LogLevel.Log);
-
-            Unit unit = e.Unit;
 
             GetUnitControllerByUnit(e.Unit).UpdateUnitColor();
         }

@@ -37,9 +37,7 @@ namespace GalsaNia.BW.Game.Unity.Components
         /// </summary>
         void OnUnitHighlighted(object sender, UnitEventArgs e)
         {
-            Unit highlightedUnit = e.Unit;
-
-            this._selectedUnit = this.UnitManager.GetUnitControllerByUnit(highlightedUnit);
+            this._selectedUnit = this.UnitManager.GetUnitControllerByUnit(e.Unit);
 
         }
 

@@ -176,8 +176,7 @@ namespace GalsaNia.BW.Game.Unity.Components
 
         public void ShowWindow(String window, String parameters, bool isModal)
         {
-            var arr = parseParameters(parameters);
-            ShowWindow(window, arr, isModal);
+            ShowWindow(window, parseParameters(parameters), isModal);
         }
 
         private static String[,] parseParameters(String parameters)

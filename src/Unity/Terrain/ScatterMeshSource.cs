@@ -70,7 +70,7 @@ namespace GalsaNia.BW.Game.Unity.Terrain
 			float frnd = Scrambler.Scramble(field.X, field.Y);
 			// If frnd is 0.5 on a 4x4 grid, rnd = 0.5 * 16 / 2 + 8 = 12, which picks row 3, column
 			// 0.
-			rnd = (int) ((float) frnd * col * row / 2.0f) + this.FoliageTextureSpriteCount;
+			rnd = (int) (frnd * col * row / 2.0f) + this.FoliageTextureSpriteCount;
 			float size = (MaxSize - MinSize) * frnd + MinSize;
 
 			int rowIndex = rnd / row;

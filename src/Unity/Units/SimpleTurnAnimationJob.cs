@@ -37,8 +37,7 @@ namespace GalsaNia.BW.Game.Unity.Units {
             if (_instantTurn) {
                 Finish();
             }
-            Quaternion rotation = transform.rotation;
-            _angle = Quaternion.Angle(rotation, _targetRotation);
+            _angle = Quaternion.Angle(transform.rotation, _targetRotation);
         }
         
         public override void Update() {

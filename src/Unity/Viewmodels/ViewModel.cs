@@ -186,18 +186,15 @@ namespace GalsaNia.BW.Game.Unity.Viewmodels {
         
         public string translate(string key, KeyValuePair<string, string>[] tokens) {
             // Turns literal backslash-n pairs in translated text into real line breaks.
-            string result = BW.Game.GameApp.I18n.Translate(key, tokens).Replace("\\n", "\n");
-            return result;
+            return BW.Game.GameApp.I18n.Translate(key, tokens).Replace("\\n", "\n");
         }
 
         public string translate(string key) {
-            string result = BW.Game.GameApp.I18n.Translate(key).Replace("\\n", "\n");
-            return result;
+            return BW.Game.GameApp.I18n.Translate(key).Replace("\\n", "\n");
         }
 
         public string translate(string key, string standard) {
-            string result = BW.Game.GameApp.I18n.Translate(key, standard).Replace("\\n", "\n");
-            return result;
+            return BW.Game.GameApp.I18n.Translate(key, standard).Replace("\\n", "\n");
         }
 
         public virtual void OnTooltip(UIElement uIElement, bool show) {
