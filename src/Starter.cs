@@ -116,10 +116,10 @@ namespace GalsaNia.BW.Game
 					_app.Resources.LoadManifestXml(_app.Resources.GetFileContents(
 						Path.Combine(Application.streamingAssetsPath, "Grounds/upgrades.xml")));
 
-					var belowGames = _app.Resources.GetFilePathsFromManifest(Application.streamingAssetsPath, Application.streamingAssetsPath+"/Units/manifest.xml", ".*");
-					foreach (var manifesttouse in belowGames)
+					var unitManifests = _app.Resources.GetFilePathsFromManifest(Application.streamingAssetsPath, Application.streamingAssetsPath+"/Units/manifest.xml", ".*");
+					foreach (var manifestPath in unitManifests)
 					{
-					   _app.Resources.LoadManifestXml(_app.Resources.GetFileContents(manifesttouse));
+					   _app.Resources.LoadManifestXml(_app.Resources.GetFileContents(manifestPath));
 					}
 					
 					timeLog.Log("#GS# Manifestes!");
@@ -186,13 +186,13 @@ namespace GalsaNia.BW.Game
 					timeLog.Log("#GS# Profiles!");
 
 					// Start the GameStateHandler
-					var go = gameObject.AddComponent<GameStateHandler>();
-					go.SetApplication(_app);
-					go.Background = loadingBackground;
-					go.ProgressBarBack = loadingProgressBarBackground;
-					go.TipBackground = TipBackground;
-					go.ProgressBar = loadingProgressBar;
-					_app.StateHandler = go;
+					var stateHandler = gameObject.AddComponent<GameStateHandler>();
+					stateHandler.SetApplication(_app);
+					stateHandler.Background = loadingBackground;
+					stateHandler.ProgressBarBack = loadingProgressBarBackground;
+					stateHandler.TipBackground = TipBackground;
+					stateHandler.ProgressBar = loadingProgressBar;
+					_app.StateHandler = stateHandler;
 					timeLog.Log("StateHandler: " + _app.StateHandler);
 					timeLog.Log("#GS# GameStateHandler!");
 
@@ -256,20 +256,20 @@ namespace GalsaNia.BW.Game
 						{
 								var hisHash = e.Order.Hash;
 
-								var message3 = string.Format("my: {0} his: {1} order: {2}", myHash, hisHash, e.Order.Id);
+								var message = string.Format("my: {0} his: {1} order: {2}", myHash, hisHash, e.Order.Id);
 								if (hisHash == myHash)
 								{
-										Logger.Log(message3 + " StateHash matches!", LogLevel.Trace);
+										Logger.Log(message + " StateHash matches!", LogLevel.Trace);
 								}
 								else
 								{
-										Logger.Log(message3 + " StateHash does NOT match! Game is async! ", LogLevel.Error);
+										Logger.Log(message + " StateHash does NOT match! Game is async! ", LogLevel.Error);
 								}
 						}
 						else
 						{
-								var message3 = string.Format("my: {0} order: {1}", myHash, e.Order.Id);
-								Logger.Log(message3, LogLevel.Trace);
+								var message = string.Format("my: {0} order: {1}", myHash, e.Order.Id);
+								Logger.Log(message, LogLevel.Trace);
 								e.Order.Hash = myHash;
 						}
 				}

@@ -356,8 +356,8 @@ namespace GameServer
                     };
                 case "gameservice.getOrders":
                     Game ordersGame = CurrentGame(me, session);
-                    Turn open2 = ordersGame.Turns.GetValueOrDefault((int)q["turnId"]);
-                    return new JsonObject { ["orders"] = new JsonArray(open2 == null ? new JsonNode[0] : open2.Orders.Select(o => o.DeepClone()).ToArray()) };
+                    Turn requested = ordersGame.Turns.GetValueOrDefault((int)q["turnId"]);
+                    return new JsonObject { ["orders"] = new JsonArray(requested == null ? new JsonNode[0] : requested.Orders.Select(o => o.DeepClone()).ToArray()) };
                 case "gameservice.logOrders":
                     return LogOrders(me, session, q);
                 case "gameservice.endTurn":

@@ -73,8 +73,8 @@ namespace GalsaNia.BW.Game.Unity.Components {
 		/// <summary>
 		/// Only records the flag; what is drawn changes only when a subclass reads visible.
 		/// </summary>
-		internal void SetVisible(bool selected) {
-			visible = selected;
+		internal void SetVisible(bool isVisible) {
+			visible = isVisible;
 		}
 
 		public virtual void AddScrollingMessage(BattleMessage message) {

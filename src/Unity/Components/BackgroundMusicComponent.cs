@@ -18,14 +18,14 @@ namespace GalsaNia.BW.Game.Unity.Components
         public AudioSource AudioSource;
         public float RepeatDelay;
 
-        private string _playBackgroundMusic;
+        private string _musicVolume;
 
         public override bool InitializeComponent()
         {
             if (!base.InitializeComponent())
                 return false;
             GameApp.Settings.InitList("Music", "Game", volume, "50%").Changed += BackgroundMusicComponent_Changed;
-            _playBackgroundMusic = GameApp.Settings.GetList("Music").Value;
+            _musicVolume = GameApp.Settings.GetList("Music").Value;
 
             if (AudioSource == null)
                 AudioSource = gameObject.audio;
@@ -60,7 +60,7 @@ namespace GalsaNia.BW.Game.Unity.Components
         {
             base.UpdateComponent(deltaTime);
 
-            if (_playBackgroundMusic == "0%")
+            if (_musicVolume == "0%")
                 return;
 
             if (!AudioSource.isPlaying)
@@ -72,12 +72,12 @@ namespace GalsaNia.BW.Game.Unity.Components
 
         private void playMusic()
         {
-            if (_playBackgroundMusic == "0%" || _musicDisabled)
+            if (_musicVolume == "0%" || _musicDisabled)
                 return;
 
             AudioSource.clip = MusicClip;
             // Volume is the label index times 0.1 with no category factor. "50%" gives 0.5.
-            AudioSource.volume = volume.IndexOf(_playBackgroundMusic) * 0.1f;
+            AudioSource.volume = volume.IndexOf(_musicVolume) * 0.1f;
             AudioSource.Play();
 
             _repeatTimer = RepeatDelay;
@@ -98,20 +98,20 @@ namespace GalsaNia.BW.Game.Unity.Components
 
         private void BackgroundMusicComponent_Changed(object sender, ValueChangedEventArgs<string> e)
         {
-            _playBackgroundMusic = e.NewValue;
+            _musicVolume = e.NewValue;
 
-            if (AudioSource.isPlaying && _playBackgroundMusic == "0%")
+            if (AudioSource.isPlaying && _musicVolume == "0%")
                 AudioSource.Stop();
 
             // A zero timer makes the next update start playback right away after music is unmuted.
-            if (!AudioSource.isPlaying && _playBackgroundMusic != "0%")
+            if (!AudioSource.isPlaying && _musicVolume != "0%")
             {
                 _repeatTimer = 0;
             }
 
             if (AudioSource.isPlaying && e.OldValue != e.NewValue && e.NewValue != "0%")
             {
-                AudioSource.volume = volume.IndexOf(_playBackgroundMusic) * 0.1f;
+                AudioSource.volume = volume.IndexOf(_musicVolume) * 0.1f;
             }
         }
     }

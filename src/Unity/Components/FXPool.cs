@@ -58,8 +58,8 @@ namespace GalsaNia.BW.Game.Unity.Components
                 instance.UnusedFX.Add(FXPrefabName, new Queue<GameObject>());
             }
 
-            Queue<GameObject> count = instance.UnusedFX[FXPrefabName];
-            if (count.Count > 0)
+            Queue<GameObject> queue = instance.UnusedFX[FXPrefabName];
+            if (queue.Count > 0)
             {
                 GameObject go = instance.UnusedFX[FXPrefabName].Dequeue();
                 go.SetActive( true );

@@ -138,11 +138,11 @@ namespace GalsaNia.BW.Game.Unity.Components
             // of the stored direction.
             UnitController guideUnitController = _unitManagerComponent.GetUnitControllerByUnit(e.MapObject.GuideUnit);
             GameObject go = CreateVisualMapObject(e.MapObject, guideUnitController);
-            MapObjectInstance knowledge = new MapObjectInstance { MapObject = e.MapObject, GameObject = go };
-            _mapObjectInstances.Add(knowledge);
+            MapObjectInstance instance = new MapObjectInstance { MapObject = e.MapObject, GameObject = go };
+            _mapObjectInstances.Add(instance);
             // Raised after the instance is in the list, so handlers can already find it through
             // GetMapObjectInstances.
-            OnMapObjectInstanceAddedInvoker?.Invoke(this, new MapObjectInstanceEventArgs(knowledge));
+            OnMapObjectInstanceAddedInvoker?.Invoke(this, new MapObjectInstanceEventArgs(instance));
         }
 
         /// <summary>
@@ -200,27 +200,27 @@ namespace GalsaNia.BW.Game.Unity.Components
                 }
             }
 
-            GameObject mapObjectTransform = new GameObject(name);
-            go.transform.parent = mapObjectTransform.transform;
-            mapObjectTransform.transform.parent = transform;
+            GameObject mapObjectRoot = new GameObject(name);
+            go.transform.parent = mapObjectRoot.transform;
+            mapObjectRoot.transform.parent = transform;
 
             Vector3 spawnPosition = _unitManagerComponent.GetScenePositionOfField(mapObject.Position);
             // Objects sit on the ground plane whatever height the unit position has.
             spawnPosition.y = 0;
-            mapObjectTransform.transform.localPosition = spawnPosition; 
-            mapObjectTransform.transform.RotateAround(Vector3.left, -Mathf.PI / 2);
+            mapObjectRoot.transform.localPosition = spawnPosition; 
+            mapObjectRoot.transform.RotateAround(Vector3.left, -Mathf.PI / 2);
 
             // setting spawn drection to the guide unit dirction or to unset direction
             if (guideUnitController == null)
-                mapObjectTransform.transform.RotateAround(Vector3.up, (int) mapObject.Direction*Mathf.PI/3);
+                mapObjectRoot.transform.RotateAround(Vector3.up, (int) mapObject.Direction*Mathf.PI/3);
             else
-                mapObjectTransform.transform.RotateAround(Vector3.up, guideUnitController.transform.eulerAngles.y*Mathf.PI/180);
+                mapObjectRoot.transform.RotateAround(Vector3.up, guideUnitController.transform.eulerAngles.y*Mathf.PI/180);
 
-            var animators = mapObjectTransform.GetComponentsInChildren<Animator>();
+            var animators = mapObjectRoot.GetComponentsInChildren<Animator>();
             foreach(var animator  in animators)
                 animator.enabled = false;
             
-            return mapObjectTransform;
+            return mapObjectRoot;
         }
 
         /// <summary>

@@ -63,8 +63,8 @@ namespace GalsaNia.BW.Game.Unity.Components
 				FXPool.SpawnEffect(MuzzleFlashName, transform.position, transform.rotation, 0.5f);
 			if (ProjectilePrefabName != "")
 			{
-				GameObject projectiletest = FXPool.SpawnProjectile(ProjectilePrefabName, transform.position, _target);
-				_projectiles.Add(projectiletest);
+				GameObject projectile = FXPool.SpawnProjectile(ProjectilePrefabName, transform.position, _target);
+				_projectiles.Add(projectile);
 			}
 			_shot++;
 		}

@@ -135,13 +135,13 @@ namespace GalsaNia.BW.Game.Unity.Components {
             _seed = RandomSeed;
             int regid = GetRegionID(edge.X, edge.Y);
             // A Density of 0 places no objects.
-            for (int i = tmpl.Density, _i = 0; _i < i; _i++) {
+            for (int count = tmpl.Density, i = 0; i < count; i++) {
                 SeamTemplate.SeamObject obj = tmpl.GetSeamObject(Rnd(edge), Rnd(edge));
 
                 Vector3 origin = HexGrid.HexToWorldPos(edge, 1f);
-                // The i-th of n objects gets its own tangent slice. With Density 4 and _i 1 this
+                // The i-th of n objects gets its own tangent slice. With Density 4 and i 1 this
                 // gives 0.25 + Rnd * 0.25.
-                Vector3 offset = CalcOffset(edge, tmpl, (float)_i / (float)i, 1f/i);
+                Vector3 offset = CalcOffset(edge, tmpl, (float)i / (float)count, 1f/count);
                 offset.y += tmpl.VerticalOffset;
                 AddRenderJob(new SeamRenderJob(obj, (origin + offset)), regid);
             }

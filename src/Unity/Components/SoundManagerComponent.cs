@@ -417,14 +417,14 @@ namespace GalsaNia.BW.Game.Unity.Components
                         if (dominantSS == null)
                             continue;
                         // Get soundscape object by name
-                        AmbientSoundscape ss2 = Ambience.Where(ss => ss.Name == dominantSS).FirstOrDefault();
+                        AmbientSoundscape soundscape = Ambience.Where(ss => ss.Name == dominantSS).FirstOrDefault();
 
-                        if (ss2 == null)
+                        if (soundscape == null)
                             continue;
 
                         // Determine audio track of soundscape
-                        int z = (x + y) % ss2.Clips.Count;
-                        AudioClip clip = ss2.Clips[z];
+                        int clipIndex = (x + y) % soundscape.Clips.Count;
+                        AudioClip clip = soundscape.Clips[clipIndex];
 
                         if (clip == null)
                             continue;

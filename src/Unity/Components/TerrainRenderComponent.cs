@@ -244,7 +244,6 @@ namespace GalsaNia.BW.Game.Unity.Components
                 // both draw after it.
                 groundMaterial.renderQueue = baseRenderQueue;
 
-            var numRegions = _visualGrounds.Count;
             int layer = LayerMask.NameToLayer("Terrain");
             int transitionLayer = LayerMask.NameToLayer("Transition");
 
@@ -573,24 +572,24 @@ namespace GalsaNia.BW.Game.Unity.Components
                         CornerDirection dir = (CornerDirection)i;
 
                         // get left and right neighbors
-                        HexField neighbourField_ccw, neighbourField_cycw;
+                        HexField neighbourField_ccw, neighbourField_cw;
                         // The return values are ignored. For an edge hex, the off-map neighbour
                         // keeps whatever Type the out value holds, and GetGroundHeight then throws
                         // if that type has no VisualGround.
                         GroundMap.GetNeighbour(field, HexCorner.SegDirCCW(dir), out neighbourField_ccw);
-                        GroundMap.GetNeighbour(field, HexCorner.SegDirCW(dir), out neighbourField_cycw);
+                        GroundMap.GetNeighbour(field, HexCorner.SegDirCW(dir), out neighbourField_cw);
 
                         float ccw_height = GetGroundHeight(neighbourField_ccw.Type);
-                        float cycw_height = GetGroundHeight(neighbourField_cycw.Type);
+                        float cw_height = GetGroundHeight(neighbourField_cw.Type);
                         // A corner takes the highest of the three hexes that meet there, so lower
                         // ground slopes up toward higher ground and no gaps open between them.
-                        float corner_height = Math.Max(current_height, Math.Max(ccw_height, cycw_height));
+                        float corner_height = Math.Max(current_height, Math.Max(ccw_height, cw_height));
 
                         float narrowHeight = 0;
                         // When both neighbours are higher, the corner sits in a narrow notch and
                         // is raised further. For example, with the current hex at 0, the max
                         // corner at 2 and NarrowCornerElevation 0.2, it is raised by 0.4.
-                        if (cycw_height > current_height && ccw_height > current_height)
+                        if (cw_height > current_height && ccw_height > current_height)
                             narrowHeight = (corner_height - current_height) * NarrowCornerElevation;
 
                         _topography.SetHeight(new HexCorner(field, dir), corner_height, narrowHeight);

@@ -550,12 +550,12 @@ namespace GalsaNia.BW.Game.Unity.Components
         /// </summary>
         public void UpdateUnitColor()
         {
-            // Here "dead" means on turn with active abilities but no longer active. Its team
+            // An exhausted unit is on turn with active abilities but no longer active. Its team
             // colour is halved, so a 0.8 channel becomes 0.4. Alpha is left alone.
-            bool dead = _unit.HasActiveAbilities() && _unit.IsOnTurn && !_unit.IsActive();
+            bool exhausted = _unit.HasActiveAbilities() && _unit.IsOnTurn && !_unit.IsActive();
 
             Color color = Manager.GetUnitColor(_unit.Team);
-            if (dead)
+            if (exhausted)
             {
                 color.r *= 0.5f;
                 color.g *= 0.5f;
@@ -642,11 +642,11 @@ namespace GalsaNia.BW.Game.Unity.Components
         private void updateSmoke()
         {
             var health = _unit.Modules.FindFirst<HealthModule>();
-            var conquerwhatever = _unit.Modules.FindFirst<ConquerableModule>();
+            var conquerable = _unit.Modules.FindFirst<ConquerableModule>();
 
 			// Without a HealthModule, a contested conquerable counts as health 0 (heaviest smoke).
 			// Everything else counts as 1 (no smoke).
-			updateSmoke(health == null ? conquerwhatever != null && conquerwhatever.Contested ? 0.0f : 1.0f : health.Health);
+			updateSmoke(health == null ? conquerable != null && conquerable.Contested ? 0.0f : 1.0f : health.Health);
         }
 
         private void updateSmoke(float health)
@@ -701,20 +701,20 @@ namespace GalsaNia.BW.Game.Unity.Components
         /// A depth-first search over descendants only, not the root itself. It returns the first
         /// match in child order, or null.
         /// </summary>
-        private GameObject GetTaggedChild(Transform targetPrefab, string tag)
+        private GameObject GetTaggedChild(Transform root, string tag)
         {
-            int count = targetPrefab.childCount;
+            int count = root.childCount;
             for (int i = 0; i < count; i++)
             {
-                Transform child = targetPrefab.GetChild(i);
+                Transform child = root.GetChild(i);
                 if (child.CompareTag(tag))
                 {
                     return child.gameObject;
                 }
                 else
                 {
-                    GameObject after = GetTaggedChild(child, tag);
-                    if (after != null) return after;
+                    GameObject found = GetTaggedChild(child, tag);
+                    if (found != null) return found;
                 }
             }
             return null;

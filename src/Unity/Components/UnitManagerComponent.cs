@@ -321,7 +321,7 @@ namespace GalsaNia.BW.Game.Unity.Components
             }
 
             Rectangle2D viewArea = _view.GetVisibleArea();
-            for (int index = this.controllers.Length, i = 0; i < index; i++)
+            for (int count = this.controllers.Length, i = 0; i < count; i++)
             {
                 UnitController controller = this.controllers[i];
                 if (controller != null)
@@ -347,7 +347,7 @@ namespace GalsaNia.BW.Game.Unity.Components
                 return;
             }
 
-            for(int index = this.controllers.Length, i = 0; i < index; i++)
+            for(int count = this.controllers.Length, i = 0; i < count; i++)
             {
                 UnitController controller = this.controllers[i];
                 if (controller != null)
@@ -366,7 +366,7 @@ namespace GalsaNia.BW.Game.Unity.Components
                 return;
             }
 
-            for (int index = this.controllers.Length, i = 0; i < index; i++)
+            for (int count = this.controllers.Length, i = 0; i < count; i++)
             {
                 UnitController controller = this.controllers[i];
                 if (controller != null)
@@ -514,7 +514,7 @@ namespace GalsaNia.BW.Game.Unity.Components
                     // Units auf visibility prüfen
                     if (this.Game.Processor.CurrentPlayer != null)
                     {
-                        var lens = this.Game.Map.Visibility.CurrentPerspectiveTeam;
+                        var perspectiveTeam = this.Game.Map.Visibility.CurrentPerspectiveTeam;
                         // Iterating this transform covers only unit objects parented here by
                         // addGameObject. Corpses under CorpseNode are not reached.
                         foreach (Transform unitTransform in base.transform)
@@ -523,7 +523,7 @@ namespace GalsaNia.BW.Game.Unity.Components
                             if (controller != null)
                             {
                                 Unit unit = controller.GetUnit();
-                                if (unit != null && unit.Team == lens) controller.SetHighlighted(true);
+                                if (unit != null && unit.Team == perspectiveTeam) controller.SetHighlighted(true);
                             }
                         }
                     }
@@ -565,11 +565,11 @@ namespace GalsaNia.BW.Game.Unity.Components
                             
 							GameObject wreck = FX.Spawn(subchild.gameObject);
 
-                            foreach (Transform subchil in wreck.transform)
+                            foreach (Transform wreckChild in wreck.transform)
                             {
-                                if (subchil.name == "explosion")
+                                if (wreckChild.name == "explosion")
                                 {
-									subchil.animation.Play();
+									wreckChild.animation.Play();
                                 }
                             }
 							ApplyEffects(wreck);
@@ -767,7 +767,7 @@ namespace GalsaNia.BW.Game.Unity.Components
                 return;
             }
 
-            for (int index = this.controllers.Length, i = 0; i < index; i++)
+            for (int count = this.controllers.Length, i = 0; i < count; i++)
             {
                 controllers[i].ControllerUpdate();
             }
@@ -784,8 +784,8 @@ namespace GalsaNia.BW.Game.Unity.Components
             {
                 // The lookup takes the first AnimationSoundPlayer, including inactive ones, and it
                 // is expected that every corpse has one.
-                AnimationSoundPlayer anim = t.gameObject.GetComponentsInChildren<AnimationSoundPlayer>(true)[0];
-                if (!t.gameObject.animation.isPlaying && !anim.gameObject.audio.isPlaying)
+                AnimationSoundPlayer soundPlayer = t.gameObject.GetComponentsInChildren<AnimationSoundPlayer>(true)[0];
+                if (!t.gameObject.animation.isPlaying && !soundPlayer.gameObject.audio.isPlaying)
                 {
                     Vector3 pos = t.gameObject.transform.position;
                     if (pos.y <= -13) Destroy(t.gameObject);
@@ -962,13 +962,13 @@ namespace GalsaNia.BW.Game.Unity.Components
         private UnitController addControllers(GameObject unitGo, Unit unit)
         {
             // Visual-Template abholen für Scale
-            VisualUnit visuald = this.GetVisualUnitByTypename(unit.Template.VisualTemplate);
+            VisualUnit visualUnit = this.GetVisualUnitByTypename(unit.Template.VisualTemplate);
 
             if (unitGo != null)
             {
                 // Damit auf alle Einheiten zugegriffen werden kann (EventBus geht irgendwie nicht...)
                 UnitController controller = unitGo.AddComponent<UnitController>();
-                controller.Init(this, visuald, unit, UnitScale);
+                controller.Init(this, visualUnit, unit, UnitScale);
                 _unitControllerOfUnit[unit] = controller;
 
                 // Unterstes gameobject bekommt die HUD-Elemente
@@ -1268,24 +1268,24 @@ namespace GalsaNia.BW.Game.Unity.Components
         /// </summary>
         internal void VisualizeDead(Unit unit, GameObject gameObject)
         {
-            var prefabName = unit.Name + "2d@die";
+            var dieClipName = unit.Name + "2d@die";
             
-            AnimationSoundPlayer anim = gameObject.transform.parent.GetComponentInChildren<AnimationSoundPlayer>();
-            if (anim != null)
+            AnimationSoundPlayer soundPlayer = gameObject.transform.parent.GetComponentInChildren<AnimationSoundPlayer>();
+            if (soundPlayer != null)
             {
-                anim.transform.parent = gameObject.transform;
-                anim.PlayAnimationSound(prefabName, false);
+                soundPlayer.transform.parent = gameObject.transform;
+                soundPlayer.PlayAnimationSound(dieClipName, false);
             }
 
-            var go = gameObject.animation;
-            if (go && go[prefabName])
+            var deathAnimation = gameObject.animation;
+            if (deathAnimation && deathAnimation[dieClipName])
             {
                 gameObject.transform.parent = CorpseNode;
-                go.Play(prefabName);
+                deathAnimation.Play(dieClipName);
 
                 if (gameObject.transform.Find("explosion")) gameObject.transform.Find("explosion").gameObject.SetActive(true);
             }
-            else if (anim != null && anim.gameObject.audio.isPlaying)
+            else if (soundPlayer != null && soundPlayer.gameObject.audio.isPlaying)
             {
                 gameObject.transform.parent = CorpseNode;
                 gameObject.transform.position = new Vector3(gameObject.transform.position.x, -10, gameObject.transform.position.z);

@@ -8,7 +8,7 @@ namespace GalsaNia.BW.Game.Unity.Components
     [AddComponentMenu("GalsaNia/Battleworlds/UnitMouseOverComponent")]
     public class UnitMouseOverComponent : GameComponent
     {
-        private UnitController _selectedUnit;
+        private UnitController _highlightedUnit;
 
         public UnitManagerComponent UnitManager { get; private set; }
 
@@ -37,7 +37,7 @@ namespace GalsaNia.BW.Game.Unity.Components
         /// </summary>
         void OnUnitHighlighted(object sender, UnitEventArgs e)
         {
-            this._selectedUnit = this.UnitManager.GetUnitControllerByUnit(e.Unit);
+            this._highlightedUnit = this.UnitManager.GetUnitControllerByUnit(e.Unit);
 
         }
 

@@ -285,10 +285,8 @@ namespace GalsaNia.BW.Game.Unity.Terrain
 				counted.Add(counted.Last().NextCW);
 
 				int i;
-				foreach (var counter in counted)
+				foreach (var segTest in counted)
 				{
-					var segTest = counter;
-					
 					if (Contains(segTest))
 					{
 						i = SegmentIndex(segTest);
@@ -437,8 +435,8 @@ namespace GalsaNia.BW.Game.Unity.Terrain
 			int mid = (y * 2 + 1) * _line + i;
 
 			// idices to upper and underlying node
-			int ytest0 = mid - _line;
-			int ytest1 = mid + _line;
+			int upper = mid - _line;
+			int lower = mid + _line;
 
 			// if we are in one of the lower columns, we need to offset
 			// indices by two position, because of larger amount
@@ -446,9 +444,9 @@ namespace GalsaNia.BW.Game.Unity.Terrain
 			if (HexGrid.IsLowCollumn(x))
 			{
 				// Low columns sit half a hex lower, so their indices move down a line and over.
-				ytest0 += _line + 2;
+				upper += _line + 2;
 				mid += _line + 1;
-				ytest1 += _line + 2;
+				lower += _line + 2;
 			}
 
 			switch (dir)
@@ -457,19 +455,19 @@ namespace GalsaNia.BW.Game.Unity.Terrain
 					return mid + 1;
 
 				case CornerDirection.NorthWest:
-					return ytest0;
+					return upper;
 
 				case CornerDirection.NorthEast:
-					return ytest0 + 1;
+					return upper + 1;
 
 				case CornerDirection.East:
 					return mid + 2;
 
 				case CornerDirection.SouthEast:
-					return ytest1 + 1;
+					return lower + 1;
 
 				case CornerDirection.SouthWest:
-					return ytest1;
+					return lower;
 
 				case CornerDirection.West:
 					return mid;

@@ -80,8 +80,8 @@ namespace GalsaNia.BW.Game.Unity.Terrain
 
 			var uvStart = new Vector2(colIndex * pieceSize.x, rowIndex * pieceSize.y) + FoliageTextureOffset;
 
-			var sizee = new Vector2(size, size);
-			PushQuad(hexpos + pos, sizee, uvStart, uvStart + pieceSize);
+			var quadSize = new Vector2(size, size);
+			PushQuad(hexpos + pos, quadSize, uvStart, uvStart + pieceSize);
 		}
 
 		/// <summary>
@@ -113,7 +113,7 @@ namespace GalsaNia.BW.Game.Unity.Terrain
 				// The square root spreads the rings evenly by area rather than by radius. With
 				// NumQuads = 20 and i = 5, percent is 0.25 and the radius is half of edgeLength +
 				// overlap. Quad 0 always sits at the hex centre.
-				float offsetZ = (edgeLength + overlap) * (float)Math.Sqrt(percent);
+				float radius = (edgeLength + overlap) * (float)Math.Sqrt(percent);
 
 				// obtain size in range from MinSize to MaxSize
 				// randomize size based on 'percent'
@@ -127,7 +127,7 @@ namespace GalsaNia.BW.Game.Unity.Terrain
 
 				// Using i as an angle in radians turns each quad about 57 degrees from the
 				// previous one. Randomization * rnd then adds jitter on top.
-				offset = new Vector3((float)Math.Sin(angle) * offsetZ, 0.0f, (float)Math.Cos(angle) * offsetZ);
+				offset = new Vector3((float)Math.Sin(angle) * radius, 0.0f, (float)Math.Cos(angle) * radius);
 
 				// When rnd is in [0, 1), col falls in 0..7. Columns 0-3 and 4-7 then select two
 				// sprite bands.
@@ -157,8 +157,8 @@ namespace GalsaNia.BW.Game.Unity.Terrain
 
 					// Quad height follows the piece height, so a 0.75-tall piece is three times as
 					// tall as a 0.25 piece.
-					Vector2 sizee = new Vector2(size * 0.5f, pieceSize.y * size);
-					PushQuad(hexPos + offset, sizee, uvStart, uvStart + pieceSize);
+					Vector2 quadSize = new Vector2(size * 0.5f, pieceSize.y * size);
+					PushQuad(hexPos + offset, quadSize, uvStart, uvStart + pieceSize);
 				}
 				else
 				{
@@ -170,8 +170,8 @@ namespace GalsaNia.BW.Game.Unity.Terrain
 					// 0.5).
 					uvStart = new Vector2((col % 4) / 4.0f, (col / 4) / 2.0f);
 
-					Vector2 sizee = new Vector2(size * 0.5f, size);
-					PushQuad(hexPos + offset, sizee, uvStart, uvStart + pieceSize);
+					Vector2 quadSize = new Vector2(size * 0.5f, size);
+					PushQuad(hexPos + offset, quadSize, uvStart, uvStart + pieceSize);
 				}
 			}
 		}

@@ -103,8 +103,7 @@ namespace GalsaNia.BW.Game.Unity.Units
       bool animationPlaying = (animation != null && _animationName != null && animation.IsPlaying(_animationName));
 
       // The job finishes only once every launcher reports Done and the attack clip has stopped.
-      var transit = launchersDone && !animationPlaying;
-      if(transit)
+      if(launchersDone && !animationPlaying)
       {
         Finish();
       }

@@ -23,7 +23,7 @@ namespace GalsaNia.BW.Game.Unity.Units
         /// <summary>
         /// Turret animation skipping angle
         /// </summary>
-        const int RotationAngle0 = 5;
+        const int MinAnimatedAngle = 5;
 
         /// <summary>
         /// The turret transform.
@@ -96,7 +96,7 @@ namespace GalsaNia.BW.Game.Unity.Units
             float targetAngle = Quaternion.Angle( Quaternion.identity, _targetRotation );
             // Turns under 5 degrees snap at once; otherwise the time is 0.5 s plus up to 0.5 s,
             // for example 90 degrees gives 0.75 s.
-            _maxTime = targetAngle < RotationAngle0 ? 0.0f : AnimMinTime + targetAngle * ( AnimMaxTime - AnimMinTime ) / 180.0f;
+            _maxTime = targetAngle < MinAnimatedAngle ? 0.0f : AnimMinTime + targetAngle * ( AnimMaxTime - AnimMinTime ) / 180.0f;
             // Turns the world-space delta into an absolute target by applying it on top of the
             // current turret rotation.
             _targetRotation *=  _turretTransform.rotation ;
