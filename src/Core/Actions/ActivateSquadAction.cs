@@ -60,9 +60,9 @@ namespace GalsaNia.BW.Game.Core.Actions {
             // Other types return null so another loader can try. A missing squad attribute gives
             // an empty name, which then matches only a squad named that way.
             if (actionNode.GetAttribute("type", "") == "ActivateSquad") {
-                ActivateSquad mta = new ActivateSquad();
-                mta.SquadName = actionNode.GetAttribute("squad", "");
-                return mta;
+                ActivateSquad activateSquad = new ActivateSquad();
+                activateSquad.SquadName = actionNode.GetAttribute("squad", "");
+                return activateSquad;
             }
             return null;
         }
@@ -72,10 +72,10 @@ namespace GalsaNia.BW.Game.Core.Actions {
         /// </summary>
         public bool Save(Action action, IGraphSerializer actionNode) {
             // Declines other action types by returning false.
-            ActivateSquad mta = action as ActivateSquad;
-            if (mta != null) {
+            ActivateSquad activateSquad = action as ActivateSquad;
+            if (activateSquad != null) {
                 actionNode.SetAttribute("type", "ActivateSquad");
-                actionNode.SetAttribute("squad", mta.SquadName);
+                actionNode.SetAttribute("squad", activateSquad.SquadName);
                 return true;
             }
             return false;

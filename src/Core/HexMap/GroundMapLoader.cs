@@ -54,17 +54,17 @@ namespace GalsaNia.BW.Game.Core.HexMap
             StringReader reader = new StringReader(data);
             for (int y = 0; y < grounds.Height; y++)
 			{
-				var str = reader.ReadLine();
+				var line = reader.ReadLine();
 				// Each row ends with a trailing space, so the split yields an extra empty token
 				// that the Width loop never reads.
-				var strArray = str.Split(' ');
+				var tokens = line.Split(' ');
 				for (int x = 0; x < grounds.Width; x++) {
-					var array = strArray[x];
+					var token = tokens[x];
 					// A token without '|' makes IndexOf return -1 and the parse fails.
-					int id = int.Parse(array.Substring(0, array.IndexOf('|')));
-					int od = int.Parse(array.Substring(array.IndexOf('|') + 1));
-					streets.SetData(x, y, od);
-					grounds.SetData(x, y, id);
+					int groundId = int.Parse(token.Substring(0, token.IndexOf('|')));
+					int streetId = int.Parse(token.Substring(token.IndexOf('|') + 1));
+					streets.SetData(x, y, streetId);
+					grounds.SetData(x, y, groundId);
 				}
 			}
         }

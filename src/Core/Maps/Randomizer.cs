@@ -294,9 +294,9 @@ namespace GalsaNia.BW.Game.Core.Maps
         /// </summary>
         private void PlaceBase(Hex baseCenter)
         {
-            int map = _rand.Next(100);
+            int roll = _rand.Next(100);
             SegmentDirection dir;
-            if (map < 50)
+            if (roll < 50)
             {
                 dir = (SegmentDirection)_rand.Next(0, 6);
                 PlaceUnit(GetTemplateForBaseBig(), _team, baseCenter.GetNeighbour(dir, _rand.Next(1, 3)), dir);
@@ -304,7 +304,7 @@ namespace GalsaNia.BW.Game.Core.Maps
                 dir = (SegmentDirection)(((int)dir + 3) % 6);
                 PlaceUnit(GetTemplateForBaseBig(), _team, baseCenter.GetNeighbour(dir, _rand.Next(1, 3)), dir);
             }
-            else if (map < 100)
+            else if (roll < 100)
             {
                 int start = _rand.Next(6);
                 for (int i = 0; i < 6; i++)

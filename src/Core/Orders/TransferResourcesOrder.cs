@@ -52,20 +52,20 @@ namespace GalsaNia.BW.Game.Core.Orders
         {
             base.Serialize(orderNode);
             // The child node name must match the one Deserialize reads.
-            IGraphSerializer templateNode = orderNode.CreateChildNode("targetunit");
-            templateNode.SetAttribute("id", _targetUnitId);
-            templateNode.SetAttribute("resource", _resource);
-            templateNode.SetAttribute("amount", (object)_amount);
+            IGraphSerializer targetNode = orderNode.CreateChildNode("targetunit");
+            targetNode.SetAttribute("id", _targetUnitId);
+            targetNode.SetAttribute("resource", _resource);
+            targetNode.SetAttribute("amount", (object)_amount);
         }
 
         public override void Deserialize(IGraphSerializer orderNode)
         {
             base.Deserialize(orderNode);
-            IGraphSerializer templateNode = orderNode.GetChildNode("targetunit");
-            _targetUnitId = templateNode.GetAttribute("id", "");
-            _resource = templateNode.GetAttribute("resource", "");
+            IGraphSerializer targetNode = orderNode.GetChildNode("targetunit");
+            _targetUnitId = targetNode.GetAttribute("id", "");
+            _resource = targetNode.GetAttribute("resource", "");
             // A missing amount reads as 0.
-            _amount = templateNode.GetAttribute<int>("amount", 0);
+            _amount = targetNode.GetAttribute<int>("amount", 0);
         }
     }
 }

@@ -10,9 +10,9 @@ namespace GalsaNia.BW.Game.Core.Units
     {
         private readonly IMoveCostProvider _inner;
 
-        public AmphibiousMovementcostDecorator(IMoveCostProvider result)
+        public AmphibiousMovementcostDecorator(IMoveCostProvider inner)
         {
-            _inner = result;
+            _inner = inner;
         }
 
         public int GetCost(int moveCostId)

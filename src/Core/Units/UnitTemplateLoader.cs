@@ -294,9 +294,9 @@ namespace GalsaNia.BW.Game.Core.Units
                 if ( result == null )
                     result = new ResourceCostCollection();
 
-                string targetValue = costXml.GetAttribute<string>( "resourcetype", null );
+                string resourceType = costXml.GetAttribute<string>( "resourcetype", null );
                 int amount = costXml.GetAttribute<int>( "amount", 0 );
-                result.AddCost( targetValue, amount );
+                result.AddCost( resourceType, amount );
             }
 
             return result;

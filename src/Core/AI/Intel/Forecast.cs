@@ -67,13 +67,13 @@ namespace GalsaNia.BW.Game.Core.AI.Intel
       if (!this._damageOnUnits.ContainsKey(attackOption.Target))
       {
         // Both modules are read from the target. The target must have a HealthModule.
-        var attackerHealth = attackOption.Target.Modules.FindFirst<HealthModule>();
-        var attackerInteract = attackOption.Target.Modules.FindFirst<InteractModule>();
+        var targetHealth = attackOption.Target.Modules.FindFirst<HealthModule>();
+        var targetInteract = attackOption.Target.Modules.FindFirst<InteractModule>();
 
         // A target without an InteractModule counts as having no shootbacks, so it never counts a
         // counter attack.
-        var shootbacks = attackerInteract != null ? attackerInteract.CurrentShootbacks : 0;
-        this._damageOnUnits[attackOption.Target] = new EnemyState(attackerHealth.Hitpoints, shootbacks);
+        var shootbacks = targetInteract != null ? targetInteract.CurrentShootbacks : 0;
+        this._damageOnUnits[attackOption.Target] = new EnemyState(targetHealth.Hitpoints, shootbacks);
       }
 
       this._damageOnUnits[attackOption.Target].InflictDamage(attacker, attackOption);

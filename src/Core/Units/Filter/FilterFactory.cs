@@ -40,10 +40,10 @@ namespace GalsaNia.BW.Game.Core.Units.Filter
                 filters.Add(createId(idNode));
             // lastCreated takes nothing from its node; each such node yields one new LastCreated
             // filter.
-            foreach (var idNode in filternode.GetChildNodes("lastCreated"))
+            foreach (var lastCreatedNode in filternode.GetChildNodes("lastCreated"))
                 filters.Add(createLastCreated());
-            foreach (var idNode in filternode.GetChildNodes(TypeKeyBelongsToSquad))
-                filters.Add(CreateBelongsToSquad(idNode));
+            foreach (var squadNode in filternode.GetChildNodes(TypeKeyBelongsToSquad))
+                filters.Add(CreateBelongsToSquad(squadNode));
             return filters;
         }
 

@@ -315,14 +315,14 @@ namespace GalsaNia.BW.Game.Core.Units.Modules
                 return false;
             }
 
-            HealthModule hitpoints = unit.Modules.FindFirst<HealthModule>();
-            if (hitpoints == null || unit.Template.BuildInfo == null)
+            HealthModule health = unit.Modules.FindFirst<HealthModule>();
+            if (health == null || unit.Template.BuildInfo == null)
             {
                 return false;
             }
 
             int unitCost = unit.Template.BuildInfo.Cost;
-            float healthMissing = 1 - hitpoints.Health;
+            float healthMissing = 1 - health.Health;
             // Example: cost 200, health 0.35, so missing is 0.65 and the full repair costs 130
             // material.
             int missingCost = (int) Math.Ceiling(healthMissing * unitCost);
@@ -338,11 +338,11 @@ namespace GalsaNia.BW.Game.Core.Units.Modules
             missingCost = Math.Min(materialAvailable, missingCost);
 
             healthMissing = (float) missingCost / (float) unitCost;
-            int healAmount = (int) Math.Ceiling(healthMissing * hitpoints.MaxHitpoints);
+            int healAmount = (int) Math.Ceiling(healthMissing * health.MaxHitpoints);
 
             resources.ChangeAmount("material", -1 * missingCost);
             loadedUnit.Locked = true;
-            hitpoints.ApplyHeal(healAmount);
+            health.ApplyHeal(healAmount);
 
             return true;
         }
@@ -358,14 +358,14 @@ namespace GalsaNia.BW.Game.Core.Units.Modules
                 return 0;
             }
 
-            HealthModule hitpoints = unit.Modules.FindFirst<HealthModule>();
-            if (hitpoints == null || unit.Template.BuildInfo == null)
+            HealthModule health = unit.Modules.FindFirst<HealthModule>();
+            if (health == null || unit.Template.BuildInfo == null)
             {
                 return 0;
             }
 
             int unitCost = unit.Template.BuildInfo.Cost;
-            float healthMissing = 1 - hitpoints.Health;
+            float healthMissing = 1 - health.Health;
             int missingCost = (int)Math.Ceiling(healthMissing * unitCost);
 
             Units.Resources.ResourceCollection resources = Container.Unit.Resources;

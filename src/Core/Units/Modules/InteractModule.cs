@@ -405,11 +405,11 @@ namespace GalsaNia.BW.Game.Core.Units.Modules
                 Unit source = (Unit)o.Executer;
                 Unit target = o.TargetUnit;
 
-                // targetModule belongs to the executer. Its tool decides whether the hit just made
+                // sourceModule belongs to the executer. Its tool decides whether the hit just made
                 // allows a counter, and finding no tool counts as allowed.
-                InteractModule targetModule = source.Modules.FindFirst<InteractModule>();
+                InteractModule sourceModule = source.Modules.FindFirst<InteractModule>();
 
-                Tool tool = targetModule.Tools.FindTool(source, target, source.Resources, Tool.InteractionType.ANY, false);
+                Tool tool = sourceModule.Tools.FindTool(source, target, source.Resources, Tool.InteractionType.ANY, false);
                 if (tool == null || tool.AllowsOpportunityAttack)
                 {
                     HealthModule hm = target.Modules.FindFirst<HealthModule>();

@@ -23,10 +23,10 @@ namespace GalsaNia.BW.Game.Core.Units.Modules
             public string eventName;
             public Dictionary<string, string> transitions;
 
-            public Mode(string newMode, string aura, string animation, bool hiddenMode)
+            public Mode(string name, string aura, string animation, bool hiddenMode)
             {
                 this.hiddenMode = hiddenMode;
-                name = newMode;
+                this.name = name;
                 this.aura = aura;
                 this.animation = animation;
             }

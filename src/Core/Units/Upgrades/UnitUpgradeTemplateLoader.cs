@@ -16,12 +16,12 @@ namespace GalsaNia.BW.Game.Core.Units.Upgrades {
 		/// the rest still load.
 		/// </summary>
 		public void LoadManifest(IGraphSerializer upgradesElement) {
-			foreach (var unitNode in upgradesElement.GetChildNodes("upgrade")) {
+			foreach (var upgradeNode in upgradesElement.GetChildNodes("upgrade")) {
 				// The name is read outside the try so the error log can show it. It is null if the
 				// attribute is absent.
-				string name = unitNode.GetAttribute<string>("name", null);
+				string name = upgradeNode.GetAttribute<string>("name", null);
 				try {
-					var template = LoadUpgradeTemplate(unitNode);
+					var template = LoadUpgradeTemplate(upgradeNode);
 					_unitUpgradeTemplates.AddTemplate(template);
 
 				}

@@ -19,9 +19,9 @@ namespace GalsaNia.BW.Game.Core.Units.Upgrades
             _upgrades.Add(upgradeScemeEntry);
         }
 
-        public UpgradeScemeEntry Get(string prerequisite)
+        public UpgradeScemeEntry Get(string name)
         {
-            return _upgrades.Find(each => each.Name == prerequisite);
+            return _upgrades.Find(each => each.Name == name);
         }
 
         public string GetKey(UpgradeScemeEntry upgrade)

@@ -3,15 +3,15 @@ namespace GalsaNia.BW.Game.Core.WebServices.DataTransfer
     public class UpdateMapResponse
     {
 
-        private bool ark;
+        private bool _success;
 
         /// <summary>
-        /// Backed by ark, which defaults to false, so an unset response reads as failure.
+        /// Backed by _success, which defaults to false, so an unset response reads as failure.
         /// </summary>
         public bool success
         {
-            get { return ark; }
-            set { ark = value; }
+            get { return _success; }
+            set { _success = value; }
         }
 
         

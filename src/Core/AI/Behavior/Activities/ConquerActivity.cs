@@ -28,7 +28,7 @@ namespace GalsaNia.BW.Game.Core.AI.Behavior.Activities
 
         public override void Plan()
         {
-            float conquerRange = -1000;
+            float bestScore = -1000;
 
             _conquerTarget = null;
 
@@ -40,10 +40,10 @@ namespace GalsaNia.BW.Game.Core.AI.Behavior.Activities
                 var io = Actor.GetInteractOptions (pos, InteractionType.CONQUER, true).FirstOrDefault();
                 if (io != null)
                 {
-                    var newConquerRange = this._fieldScore.Evaluate (pos);
-                    if (newConquerRange > conquerRange)
+                    var score = this._fieldScore.Evaluate (pos);
+                    if (score > bestScore)
                     {
-                        conquerRange = newConquerRange;
+                        bestScore = score;
                         _conquerPosition = pos;
                         _conquerTarget = io.Target;
                     }

@@ -230,19 +230,19 @@ namespace GalsaNia.BW.Game.Core.Triggers.Implementation.Triggers
         public bool Save(TriggerEvent item, IGraphSerializer serializer)
         {
             // Returning false lets other savers handle events of other types.
-            T conditionToSave = item as T;
-            if (conditionToSave == null)
+            T compositeEvent = item as T;
+            if (compositeEvent == null)
                 return false;
 
             serializer.SetAttribute(KeyType, TypeName);
 
             IGraphSerializer xmlSubEvents = serializer.CreateChildNode(KeySubEvents);
-            foreach (TriggerEvent triggerEvent in conditionToSave.SubEvents)
+            foreach (TriggerEvent triggerEvent in compositeEvent.SubEvents)
             {
                 IGraphSerializer xmlEvent = xmlSubEvents.CreateChildNode(KeyEvent);
                 GameApplication.Instance.Game.EventLoaders.Save(triggerEvent, xmlEvent);
             }
-            SaveSubClass(conditionToSave, serializer);
+            SaveSubClass(compositeEvent, serializer);
             return true;
         }
 
