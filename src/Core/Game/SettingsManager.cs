@@ -7,25 +7,25 @@ namespace GalsaNia.BW.Game.Core.Game
     {
         private readonly Dictionary<string, ISetting> _settings = new Dictionary<string, ISetting>();
 
-        public BooleanSetting GetBool(string v) { return (BooleanSetting)_settings[v]; }
+        public BooleanSetting GetBool(string name) { return (BooleanSetting)_settings[name]; }
 
         public EnumSetting<T> GetEnum<T>(string name) { return (EnumSetting<T>)_settings[name]; }
 
-        public ListSetting GetList(string v) { return (ListSetting)_settings[v]; }
+        public ListSetting GetList(string name) { return (ListSetting)_settings[name]; }
 
         // Any registered setting by its name, as the options screen offers it.
         public ISetting Get(string name) { return _settings[name]; }
 
         // An Init of a name already known hands back the existing setting with its current value.
-        public BooleanSetting InitBool(string v1, string v2, bool v3)
+        public BooleanSetting InitBool(string name, string category, bool defaultValue)
         {
-            if (!_settings.ContainsKey(v1))
+            if (!_settings.ContainsKey(name))
             {
-                var setting = new BooleanSetting(v1, v2);
-                setting.Value = v3;
-                _settings[v1] = setting;
+                var setting = new BooleanSetting(name, category);
+                setting.Value = defaultValue;
+                _settings[name] = setting;
             }
-            return GetBool(v1);
+            return GetBool(name);
         }
 
         public EnumSetting<T> InitEnum<T>(string name, string category, T defaultValue)

@@ -28,15 +28,15 @@ namespace GalsaNia.BW.Game.Core.I18n
             _providers.Add(provider);
         }
 
-        public void Init(string v)
+        public void Init(string language)
         {
             string previous = Language;
-            Language = v;
+            Language = language;
             _fallbackTexts = LoadLanguage(FallbackLanguage);
-            _texts = v == FallbackLanguage ? _fallbackTexts : LoadLanguage(v);
-            Logger.Log("I18n: " + v + " with " + _texts.Count + " texts (" + _fallbackTexts.Count + " in " + FallbackLanguage + ")", LogLevel.Log);
+            _texts = language == FallbackLanguage ? _fallbackTexts : LoadLanguage(language);
+            Logger.Log("I18n: " + language + " with " + _texts.Count + " texts (" + _fallbackTexts.Count + " in " + FallbackLanguage + ")", LogLevel.Log);
             // The voices come in the chosen language too, so a change of language changes them.
-            if (previous != null && previous != v && OnVoiceLanguageChanged != null)
+            if (previous != null && previous != language && OnVoiceLanguageChanged != null)
                 OnVoiceLanguageChanged(this, EventArgs.Empty);
         }
 
@@ -59,9 +59,9 @@ namespace GalsaNia.BW.Game.Core.I18n
             return texts;
         }
 
-        public string Translate(string v)
+        public string Translate(string key)
         {
-            return Translate(v, v);
+            return Translate(key, key);
         }
 
         public string Translate(string key, string standard)
@@ -81,9 +81,9 @@ namespace GalsaNia.BW.Game.Core.I18n
         }
 
         // A parameter named "playerName" fills "{playerName}" in the text.
-        public string Translate(string v, KeyValuePair<string, string>[] parameters)
+        public string Translate(string key, KeyValuePair<string, string>[] parameters)
         {
-            string text = Translate(v);
+            string text = Translate(key);
             if (parameters != null)
             {
                 foreach (var parameter in parameters)

@@ -27,10 +27,10 @@ namespace GalsaNia.BW.Game.Core.Layers
         /// Shares the node cache with another provider, so nodes created by either are visible to
         /// both.
         /// </summary>
-        public DirectedLinkProvider(NavLayer navLayer, bool p, DirectedLinkProvider provider)
+        public DirectedLinkProvider(NavLayer navLayer, bool limited, DirectedLinkProvider provider)
         {
             _navLayer = navLayer;
-            _limited = p;
+            _limited = limited;
             _directedNavNodes = provider._directedNavNodes;
         }
 

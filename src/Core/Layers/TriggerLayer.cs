@@ -31,10 +31,10 @@ namespace GalsaNia.BW.Game.Core.Layers
                 _rawData[i] = new TriggerField();
         }
 
-        public void FireFieldDiscovered(Hex field, int v)
+        public void FireFieldDiscovered(Hex field, int team)
         {
             if (FieldDiscovered != null)
-                FieldDiscovered(this, new IndexedItemEventArgs<Hex>(v, field));
+                FieldDiscovered(this, new IndexedItemEventArgs<Hex>(team, field));
         }
 
         internal void FireUnitEntered(Units.Unit unit, Hex field)

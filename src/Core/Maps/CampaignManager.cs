@@ -85,9 +85,9 @@ namespace GalsaNia.BW.Game.Core.Maps
             }
         }
 
-        public void LoadCampaigns(string streamingAssetsPath, string v1, bool v2)
+        public void LoadCampaigns(string streamingAssetsPath, string manifestPath, bool recursive)
         {
-            foreach (var file in _resources.GetFilePathsFromManifest(streamingAssetsPath, v1, ".xml"))
+            foreach (var file in _resources.GetFilePathsFromManifest(streamingAssetsPath, manifestPath, ".xml"))
             {
                 var campaign = LoadCampaign(_resources.GetFileAsSerializer(file, "campaign"));
                 if (campaign == null || GetCampaign(campaign.CampaignId) != null)
@@ -97,9 +97,9 @@ namespace GalsaNia.BW.Game.Core.Maps
                 }
                 _campaigns.Add(campaign);
             }
-            if (v2)
+            if (recursive)
             {
-                foreach (var folder in _resources.GetFolderPathsFromManifest(streamingAssetsPath, v1))
+                foreach (var folder in _resources.GetFolderPathsFromManifest(streamingAssetsPath, manifestPath))
                     LoadCampaigns(streamingAssetsPath, folder + "/manifest.xml", true);
             }
             Logger.Log("Campaigns loaded: " + _campaigns.Count, LogLevel.Log);

@@ -47,7 +47,7 @@ namespace GalsaNia.BW.Game.Core.Maps
 
         public IEnumerable<string> GetOverrideDescriptionsLanguages() { return _overrideDescriptions.Keys; }
 
-        public void SetOverrideDescription(string v1, string v2) { _overrideDescriptions[v1] = v2; }
+        public void SetOverrideDescription(string language, string text) { _overrideDescriptions[language] = text; }
         public enum MapSize { Small, Medium, Large, Huge }
     }
 }

@@ -102,19 +102,19 @@ namespace GalsaNia.BW.Game.Core.Triggers
             return result;
         }
 
-        public void Add(Trigger action)
+        public void Add(Trigger trigger)
         {
-            _triggers.AddLast(action);
+            _triggers.AddLast(trigger);
             // While the game is stopped, registration is left to Processor_GameStarted.
             if (_gameRunning)
-                action.RegisterWith(_game);
+                trigger.RegisterWith(_game);
         }
 
-        public void Remove(Trigger action)
+        public void Remove(Trigger trigger)
         {
             // Disposes the trigger even when it was not in the list.
-            _triggers.Remove(action);
-            action.Dispose();
+            _triggers.Remove(trigger);
+            trigger.Dispose();
         }
 
         public void Clear()
@@ -165,11 +165,11 @@ namespace GalsaNia.BW.Game.Core.Triggers
         /// <summary>
         /// With no subscribers the named event is dropped.
         /// </summary>
-        internal void SendEvent(string p)
+        internal void SendEvent(string eventName)
         {
             if (NamedEventOccurred != null)
             {
-                NamedEventOccurred(this, new NamedEventEventArgs(p));
+                NamedEventOccurred(this, new NamedEventEventArgs(eventName));
             }
         }
     }

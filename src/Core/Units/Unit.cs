@@ -86,9 +86,9 @@ namespace GalsaNia.BW.Game.Core.Units
             return aura;
         }
 
-        public bool HasAura(string v)
+        public bool HasAura(string auraName)
         {
-            return _auras.Any(each => each.Name == v);
+            return _auras.Any(each => each.Name == auraName);
         }
 
         /// <summary>
@@ -124,13 +124,13 @@ namespace GalsaNia.BW.Game.Core.Units
         /// Applies the auras' modifiers of the property, and those keyed by the tool type, to a
         /// value the unit does not hold itself (a tool's range or damage, a move cost).
         /// </summary>
-        public float ModifyProperty(string type, string propertyName, float v)
+        public float ModifyProperty(string type, string propertyName, float value)
         {
             foreach (var aura in _auras)
                 foreach (var mod in aura.PropertyMods)
                     if (mod.ValueName == propertyName || (type != null && mod.ValueName == type))
-                        v = Apply(mod, v);
-            return v;
+                        value = Apply(mod, value);
+            return value;
         }
 
         public void AddToMap(Map map, Hex validHex, SegmentDirection direction)
@@ -330,20 +330,20 @@ namespace GalsaNia.BW.Game.Core.Units
             Manager.QueueUnitEffect(this, effectName, otherUnit);
         }
 
-        public void TrackCombat(bool v)
+        public void TrackCombat(bool attacker)
         {
             ExperienceModule experience = Modules.FindFirst<ExperienceModule>();
-            if (experience != null) experience.AddCombat(v);
+            if (experience != null) experience.AddCombat(attacker);
             Manager.UnitFought(this);
         }
 
-        public void TurnStarted(object ownerPlayer, bool v)
+        public void TurnStarted(object ownerPlayer, bool isRestart)
         {
             GalsaNia.BW.Game.Core.Game.Player player = ownerPlayer as GalsaNia.BW.Game.Core.Game.Player;
             IsOnTurn = player != null && player.Team == Team;
-            if (IsOnTurn && !v) Resources.ApplyTurnChanges();
+            if (IsOnTurn && !isRestart) Resources.ApplyTurnChanges();
             foreach (IGameProcessorListener listener in Modules.Find<IGameProcessorListener>())
-                listener.TurnStarted(player, v);
+                listener.TurnStarted(player, isRestart);
         }
 
         public void TurnEnded(object player)

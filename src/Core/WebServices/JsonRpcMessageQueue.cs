@@ -20,9 +20,9 @@ namespace GalsaNia.BW.Game.Core.WebServices
             _messageQueue.Init();
         }
 
-        public void Call(AsyncCall call, string v)
+        public void Call(AsyncCall call, string postData)
         {
-            Send(call, null, v);
+            Send(call, null, postData);
         }
 
         public void CallJsonRpc(AsyncCall call, object[] parameters)

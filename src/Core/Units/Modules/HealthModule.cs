@@ -47,10 +47,10 @@ namespace GalsaNia.BW.Game.Core.Units.Modules
         /// <summary>
         /// Rounds the amount up and heals no further than the maximum.
         /// </summary>
-        public void ApplyHeal(object v)
+        public void ApplyHeal(object heal)
         {
             if (Hitpoints <= 0) return;
-            int amount = (int)Math.Ceiling(Convert.ToSingle(v));
+            int amount = (int)Math.Ceiling(Convert.ToSingle(heal));
             int before = Hitpoints;
             Hitpoints = Math.Min(MaxHitpoints, Hitpoints + Math.Max(0, amount));
             if (Hitpoints > before && HealTaken != null)

@@ -26,21 +26,21 @@ namespace GalsaNia.BW.Game.Core.Units.Resources
             return delta;
         }
 
-        public int GetValue(string v)
+        public int GetValue(string type)
         {
             Resource resource;
-            return _resources.TryGetValue(v, out resource) ? resource.Amount : 0;
+            return _resources.TryGetValue(type, out resource) ? resource.Amount : 0;
         }
 
-        public bool Has(string type, int v)
+        public bool Has(string type, int amount)
         {
             Resource resource;
-            return _resources.TryGetValue(type, out resource) && resource.Amount >= v;
+            return _resources.TryGetValue(type, out resource) && resource.Amount >= amount;
         }
 
-        public bool Has(string v)
+        public bool Has(string type)
         {
-            return _resources.ContainsKey(v);
+            return _resources.ContainsKey(type);
         }
 
         public void InitResource(Resource resource)
