@@ -112,7 +112,7 @@ namespace GalsaNia.BW.Game.Core.AI
             {
                 var target = ((Orders.UnitInteractOrder)order).TargetUnit;
                 if (target == null) return;
-                var unit = order.Executer as Unit;
+                var unit = order.Executer;
                 if (unit == null) return;
                 var pa = _aiManager.GetPlayerAgent(target.Team);
                 if (pa == null) return;

@@ -374,7 +374,7 @@ namespace GalsaNia.BW.Game.Core.Layers
 			Hex hex = viewer.LastPosition;
 			int visionPoints = viewer.VisionPoints;
 			// Hier braucht man jetzt das kleiste movementCost, damit man weit genug umliegend
-			int minCost = (int)Mathf.Ceil(visionPoints / (float)GroundDefinitions.minJamFactor);
+			int minCost = (int)Mathf.Ceil(visionPoints / GroundDefinitions.minJamFactor);
 
 			// Only nodes inside this square around the old position are searched for the viewer,
 			// so a wider actual reach would leave stale entries.

@@ -57,7 +57,7 @@ namespace GalsaNia.BW.Game.Core.Maps
 				List<Score> scoreList = mapScores.Value;
 
 				IGraphSerializer mapScore = highScoreNode.CreateChildNode("map");
-				mapScore.SetAttribute("guid", guidStr.ToString());
+				mapScore.SetAttribute("guid", guidStr);
 
 				foreach (Score score in scoreList)
 				{

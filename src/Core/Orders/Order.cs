@@ -49,9 +49,9 @@ namespace GalsaNia.BW.Game.Core.Orders
         public virtual void Serialize(IGraphSerializer orderNode)
         {
             if (_executer != null) orderNode.SetAttribute("executer", _executer.UniqueID);
-            orderNode.SetAttribute("id", (object)Id);
-            orderNode.SetAttribute("turn", (object)TurnId);
-            orderNode.SetAttribute("hash", (object)Hash);
+            orderNode.SetAttribute("id", Id);
+            orderNode.SetAttribute("turn", TurnId);
+            orderNode.SetAttribute("hash", Hash);
         }
 
         public virtual void Deserialize(IGraphSerializer orderNode)
@@ -107,8 +107,8 @@ namespace GalsaNia.BW.Game.Core.Orders
         {
             if (hex == null) return;
             IGraphSerializer hexNode = orderNode.CreateChildNode(name);
-            hexNode.SetAttribute("x", (object)hex.X);
-            hexNode.SetAttribute("y", (object)hex.Y);
+            hexNode.SetAttribute("x", hex.X);
+            hexNode.SetAttribute("y", hex.Y);
         }
 
         protected static Hex DeserializeHex(IGraphSerializer hexNode)

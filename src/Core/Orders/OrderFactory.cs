@@ -26,7 +26,7 @@ namespace GalsaNia.BW.Game.Core.Orders
         {
             // The stored type name must resolve through Type.GetType on load, so renaming or
             // moving an order class breaks old saves.
-            orderNode.SetAttribute("type", (object)order.GetType());
+            orderNode.SetAttribute("type", order.GetType());
             order.Serialize(orderNode);
         }
     }

@@ -55,7 +55,7 @@ namespace GalsaNia.BW.Game.Core.Orders
             IGraphSerializer targetNode = orderNode.CreateChildNode("targetunit");
             targetNode.SetAttribute("id", _targetUnitId);
             targetNode.SetAttribute("resource", _resource);
-            targetNode.SetAttribute("amount", (object)_amount);
+            targetNode.SetAttribute("amount", _amount);
         }
 
         public override void Deserialize(IGraphSerializer orderNode)

@@ -76,7 +76,7 @@ namespace GalsaNia.BW.Game.Core.Utils
         /// <returns>A 32-bit signed integer greater than or equal to 0 and less than Int32.MaxValue</returns>
         public int Next()
         {
-            return (int)((uint)InternalNext() % 2147483647);
+            return (int)(InternalNext() % 2147483647);
         }
 
         /// <summary>
@@ -97,7 +97,7 @@ namespace GalsaNia.BW.Game.Core.Utils
         /// <returns>A 32-bit signed integer greater than or equal to minValue and less than maxValue;</returns>
         public int Next(int min, int max)
         {
-            return (int)((uint)InternalNext() % (max - min)) + min;
+            return (int)(InternalNext() % (max - min)) + min;
         }
 
         /// <summary>

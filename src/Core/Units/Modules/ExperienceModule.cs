@@ -89,8 +89,8 @@ namespace GalsaNia.BW.Game.Core.Units.Modules
         public void SaveGameState(IGraphSerializer unitNode)
         {
             IGraphSerializer experience = unitNode.CreateChildNode("experience");
-            experience.SetAttribute("combats", (object)_combats);
-            experience.SetAttribute("open", (object)OpenUpgradesCounter);
+            experience.SetAttribute("combats", _combats);
+            experience.SetAttribute("open", OpenUpgradesCounter);
             foreach (UpgradeScemeEntry entry in UpgradeScheme.Upgrades)
                 if (entry.Active) experience.CreateChildNode("upgrade").SetAttribute("name", entry.Name);
         }

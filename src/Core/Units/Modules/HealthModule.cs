@@ -102,7 +102,7 @@ namespace GalsaNia.BW.Game.Core.Units.Modules
 
         public void SaveGameState(IGraphSerializer unitNode)
         {
-            if (Hitpoints != MaxHitpoints) unitNode.CreateChildNode("health").SetAttribute("hitpoints", (object)Hitpoints);
+            if (Hitpoints != MaxHitpoints) unitNode.CreateChildNode("health").SetAttribute("hitpoints", Hitpoints);
         }
     }
 }

@@ -393,7 +393,7 @@ namespace GalsaNia.BW.Game.Core.Units.Modules
                 this._hadOpportunityAttackThisOrder = false;
 
                 if (this.HasFirstStrike())
-                    success = this.OpportunityAttack(o.Executer as Unit);
+                    success = this.OpportunityAttack(o.Executer);
             }
             else if (o.Phase == UnitInteractOrder.UnitInteractPhase.Main)
             {
@@ -402,7 +402,7 @@ namespace GalsaNia.BW.Game.Core.Units.Modules
             }
             else if (o.Phase == UnitInteractOrder.UnitInteractPhase.Post)
             {
-                Unit source = (Unit)o.Executer;
+                Unit source = o.Executer;
                 Unit target = o.TargetUnit;
 
                 // sourceModule belongs to the executer. Its tool decides whether the hit just made
@@ -444,7 +444,7 @@ namespace GalsaNia.BW.Game.Core.Units.Modules
 
             if (o.TargetUnit == null)
             {
-                Unit fromU = o.Executer as Unit;
+                Unit fromU = o.Executer;
                 string orderLog = "wrong interact order " + o.Id;
 
                 orderLog += " source unit is " + fromU.UniqueID + "(" + fromU.Template.Name + ") @" + fromU.Placement.Position;
@@ -458,7 +458,7 @@ namespace GalsaNia.BW.Game.Core.Units.Modules
             CanInteractResult canResult = this.CanInteractWith(o.TargetUnit);
             if (!canResult.Possible)
             {
-                Unit fromU = o.Executer as Unit;
+                Unit fromU = o.Executer;
                 Unit toU = o.TargetUnit;
 
                 string orderLog = "wrong interact order " + o.Id;
@@ -508,7 +508,7 @@ namespace GalsaNia.BW.Game.Core.Units.Modules
                 bool success = true;
                 if (o.Phase == UnitInteractOrder.UnitInteractPhase.Pre)
                 {
-                    success = this.NextPhase(UnitInteractOrder.UnitInteractPhase.Main, o.Executer as Unit);
+                    success = this.NextPhase(UnitInteractOrder.UnitInteractPhase.Main, o.Executer);
                 }
                 else if (o.Phase == UnitInteractOrder.UnitInteractPhase.Main)
                 {
@@ -519,7 +519,7 @@ namespace GalsaNia.BW.Game.Core.Units.Modules
                 }
                 else if (o.Phase == UnitInteractOrder.UnitInteractPhase.Post)
                 {
-                    success = this.NextPhase(UnitInteractOrder.UnitInteractPhase.Close, o.Executer as Unit);
+                    success = this.NextPhase(UnitInteractOrder.UnitInteractPhase.Close, o.Executer);
 
                     // The target's part ends with Post, so it drops its hold on the order here.
                     this._currentInteractContext = null;

@@ -163,7 +163,7 @@ namespace GalsaNia.BW.Game.Core.Units.Modules
                 // Unlike the two-way search, this one-way search skips null nodes and recounts the
                 // train for every node.
                 if(navNode != null && (HasEnoughEndPoints(GetTrainEnumerator().Count(), navNode, FieldOccupationFlags.CONTAINER_UNIT | FieldOccupationFlags.HIDDEN_UNIT)))
-                    yield return navNode as DirectedNavNode;
+                    yield return navNode;
             }
         }
 
