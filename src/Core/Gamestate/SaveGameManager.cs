@@ -38,8 +38,7 @@ namespace GalsaNia.BW.Game.Core.Gamestate
 
 			if (File.Exists(filename))
 			{
-				var desc = loadSavegameDescriptor(filename);
-				return desc;
+				return loadSavegameDescriptor(filename);
 			}
 
 			return null;
@@ -286,8 +285,7 @@ namespace GalsaNia.BW.Game.Core.Gamestate
 
 			if (File.Exists(path))
 			{
-				var desc = loadSavegameDescriptor(path);
-				return desc;
+				return loadSavegameDescriptor(path);
 			}
 
 			return null;

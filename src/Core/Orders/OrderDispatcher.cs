@@ -159,8 +159,7 @@ namespace GalsaNia.BW.Game.Core.Orders
         {
             get
             {
-                bool isEmpty = (_orderQueue.Count == 0) && (_currentOrder == null || !_currentOrder.Pending);
-                return isEmpty;
+                return (_orderQueue.Count == 0) && (_currentOrder == null || !_currentOrder.Pending);
             }
         }
     }

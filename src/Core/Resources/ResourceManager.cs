@@ -130,8 +130,7 @@ namespace GalsaNia.BW.Game.Core.Resources
             encoder.Code(msIn, msOut, msIn.Length, -1, null);
             msOut.Flush();
 
-            var s = Convert.ToBase64String(msOut.ToArray());
-            return s;
+            return Convert.ToBase64String(msOut.ToArray());
         }
 
         public static IGraphSerializer UnpackBase64(string data, string rootNode = "battleworldsdata")

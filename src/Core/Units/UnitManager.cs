@@ -235,8 +235,7 @@ namespace GalsaNia.BW.Game.Core.Units
                 SegmentDirection direction = badUnit.Placement.Direction;
                 int team = badUnit.Team;
                 Remove(badUnit);
-                Unit unit = Spawn(id, unitTemplateName, team, position, direction);
-                return unit;
+                return Spawn(id, unitTemplateName, team, position, direction);
             }
             return null;
         }

@@ -66,8 +66,7 @@ namespace GalsaNia.BW.Game.Core.Utils
             // http://www.codeproject.com/KB/recipes/csrandom.aspx
             m_z = 36969 * (m_z & 65535) + (m_z >> 16);
             m_w = 18000 * (m_w & 65535) + (m_w >> 16);
-            uint num = (m_z << 16) + m_w;
-            return num;
+            return (m_z << 16) + m_w;
         }
 
         /// <summary>

@@ -117,8 +117,7 @@ namespace GalsaNia.BW.Game.Core.Units.Modules
         /// </summary>
         private Order UseSkill()
         {
-            Order order = new UnitInteractOrder(Container.Unit, Container.Unit);
-            return order;
+            return new UnitInteractOrder(Container.Unit, Container.Unit);
         }
 
         private bool UseDefaultSelfInteraction()

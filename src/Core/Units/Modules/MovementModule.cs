@@ -375,8 +375,7 @@ namespace GalsaNia.BW.Game.Core.Units.Modules
                 
                 if (result.Possible)
                 {
-                    List<Hex> retH = _map.Navigation.Backtrack(endNode);
-                    return retH;
+                    return _map.Navigation.Backtrack(endNode);
                 }
             }
             // An unreachable or invalid destination yields an empty list, never null.

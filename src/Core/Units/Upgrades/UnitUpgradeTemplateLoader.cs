@@ -37,8 +37,7 @@ namespace GalsaNia.BW.Game.Core.Units.Upgrades {
 			// An upgrade with no passive attribute counts as passive.
 			bool passive = upgradeNode.GetAttribute<bool>("passive", true);
 			ActionCollection actions = ActionFactory.FromXml(upgradeNode.GetChildNodes("action"), true);
-			UnitUpgradeTemplate template = new UnitUpgradeTemplate(name, icon, actions, passive);
-			return template;
+			return new UnitUpgradeTemplate(name, icon, actions, passive);
 		}
 
 	} //class

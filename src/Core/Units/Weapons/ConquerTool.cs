@@ -44,8 +44,7 @@ namespace GalsaNia.BW.Game.Core.Units.Weapons {
 
 		protected override InteractWithUnitEventArgs internalUse(Unit sourceUnit, Unit targetUnit, InteractContext context)
 		{
-			ConquerUnitEventArgs evt = new ConquerUnitEventArgs(sourceUnit, targetUnit, this);
-			return evt;
+			return new ConquerUnitEventArgs(sourceUnit, targetUnit, this);
 		}
 
         public int GetPower(Unit sourceUnit)

@@ -154,9 +154,7 @@ namespace GalsaNia.BW.Game.Core.Units.Weapons
 				else if (!TagsMatch(targetUnit, TargetIncludeTags, TargetExcludeTags)) return new CanInteractResult(false, CannotInteractReason.UNIT_NOT_MATCHING, this);
 				else
 				{
-					CanInteractResult res = new CanInteractResult(true, CannotInteractReason.NONE, this);
-
-					return res;
+					return new CanInteractResult(true, CannotInteractReason.NONE, this);
 				}
 			}
 		}
