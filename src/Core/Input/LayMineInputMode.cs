@@ -58,9 +58,6 @@ namespace GalsaNia.BW.Game.Core.Input
 			if (_reachableHexes.Contains(mouseOverHex))
 			{
 				_valid = true;
-
-				List<Hex> fields = new List<Hex>();
-				fields.Add(mouseOverHex);
 			}
 		}
 

@@ -40,9 +40,6 @@ namespace GalsaNia.BW.Game.Core.Input {
 
             ContainerModule cm = _containerUnit.Modules.FindFirst<ContainerModule>();
 
-            // This segment is never used below.
-            HexSegment lastPathSegment = new HexSegment(startingHex, SegmentDirection.North);
-            
             _reachableHexes = new List<Hex>();
 
             if (cm.CanUnload()) {

@@ -319,7 +319,6 @@ namespace GalsaNia.BW.Game.Core.Units
             unit.OrderReceived += unit_OrderReceived;
             unit.Died += unit_Died;
             unit.HiddenChanged += unit_HiddenChanged;
-            HighlightSet highlight = new HighlightSet(unit.Placement.Position, HighlightType.JAMMED);
 
             if (OnUnitAdded != null) OnUnitAdded(this, new UnitEventArgs.UnitEventArgs(unit));
         }
@@ -506,7 +505,7 @@ namespace GalsaNia.BW.Game.Core.Units
                 if (HexField.WATER_TYPE_IDS.Contains(type))
                     wreckType = wreckType + "_water";
 
-                MapObject wreckObject = _mapObjects.SpawnWreck(unit, unit.Placement.Position, unit.Placement.Direction, wreckType);
+                _mapObjects.SpawnWreck(unit, unit.Placement.Position, unit.Placement.Direction, wreckType);
             }
 
             if (OnUnitDied != null) OnUnitDied(this, new UnitEventArgs.DieEventArgs(unit, source));

@@ -36,7 +36,6 @@ namespace GalsaNia.BW.Game.Core.Input.Touch
 			Hex containerPosition = _containerUnit.Placement.Position;
 			MovementModule movement = _unitToUnload.Modules.FindFirst<MovementModule>();
 			ContainerModule container = _containerUnit.Modules.FindFirst<ContainerModule>();
-			HexSegment segment = new HexSegment (containerPosition, SegmentDirection.North);
 			_reachableHexes = new List<Hex>();
 			// When the container cannot unload, the list stays empty, so no hex is ever valid and
 			// each tap just selects.
