@@ -56,7 +56,7 @@ namespace GalsaNia.BW.Game.Core.Notifications
                         // Only started goals for the current player's team are shown, each as its
                         // own notification.
                         if(mt.State == MissionTarget.MissionState.Started
-                            && mt.State != 0
+                            && mt.State != MissionTarget.MissionState.Success
                             && _game.Game.Processor.CurrentPlayer.Team == mt.Team)
                         {
                             string fragment = mt.IsPrimary ? 

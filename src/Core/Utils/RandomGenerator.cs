@@ -75,7 +75,7 @@ namespace GalsaNia.BW.Game.Core.Utils
         /// <returns>A 32-bit signed integer greater than or equal to 0 and less than Int32.MaxValue</returns>
         public int Next()
         {
-            return (int)(InternalNext() % 2147483647);
+            return (int)(InternalNext() % int.MaxValue);
         }
 
         /// <summary>

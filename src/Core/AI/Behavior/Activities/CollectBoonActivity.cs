@@ -24,7 +24,7 @@ namespace GalsaNia.BW.Game.Core.AI.Behavior.Activities
         public override void Plan()
         {
             // 1. collect all reachable boons
-            _bestScore = -1000;
+            _bestScore = FieldScore.CRAZY_LOW_VALUE;
             _selectedBoon = null;
             foreach (var boon in Actor.ReachableBoons)
             {

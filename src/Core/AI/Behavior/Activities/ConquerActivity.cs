@@ -28,7 +28,7 @@ namespace GalsaNia.BW.Game.Core.AI.Behavior.Activities
 
         public override void Plan()
         {
-            float bestScore = -1000;
+            float bestScore = FieldScore.CRAZY_LOW_VALUE;
 
             _conquerTarget = null;
 
