@@ -50,7 +50,7 @@ namespace GalsaNia.BW.Game.Core.Input
 		{
 			base.update();
 
-			// Leaving the map keeps the last _valid, so mouseUp can still use the earlier result.
+			// Leaving the map keeps the last _valid; mouseUp acts only with a hex under the mouse.
 			if (mouseOverHex == null)
 				return;
 
@@ -58,9 +58,6 @@ namespace GalsaNia.BW.Game.Core.Input
 			if (_reachableHexes.Contains(mouseOverHex))
 			{
 				_valid = true;
-
-				List<Hex> fields = new List<Hex>();
-				fields.Add(mouseOverHex);
 			}
 		}
 
@@ -76,7 +73,7 @@ namespace GalsaNia.BW.Game.Core.Input
 				(mouseOverHex != null ? mouseOverHex.ToString() : "null"),
 				LogLevel.Log);
 
-			if (_valid)
+			if (_valid && mouseOverHex != null)
 				OrderDispatcher.Queue(new LayMineOrder(_mineLayer, mouseOverHex));
 		}
 

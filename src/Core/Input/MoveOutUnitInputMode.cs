@@ -40,9 +40,6 @@ namespace GalsaNia.BW.Game.Core.Input {
 
             ContainerModule cm = _containerUnit.Modules.FindFirst<ContainerModule>();
 
-            // This segment is never used below.
-            HexSegment lastPathSegment = new HexSegment(startingHex, SegmentDirection.North);
-            
             _reachableHexes = new List<Hex>();
 
             if (cm.CanUnload()) {
@@ -95,7 +92,7 @@ namespace GalsaNia.BW.Game.Core.Input {
             if ((button & InputManager.MouseFunction.INTERACT) == 0)
                 return;
 
-            if (_valid) OrderDispatcher.Queue(new UnloadUnitOrder(_containerUnit, _unitToUnload, mouseOverHex));
+            if (_valid && mouseOverHex != null) OrderDispatcher.Queue(new UnloadUnitOrder(_containerUnit, _unitToUnload, mouseOverHex));
 	    }
 
 	    public override void Stop() {

@@ -102,6 +102,8 @@ namespace GalsaNia.BW.Game.Core.Orders
                 _currentOrder = _orderQueue.Dequeue();
                 if (OnOrderDequeuedInvoker != null)
                     OnOrderDequeuedInvoker(this, new OrderEventArgs(_currentOrder, true));
+                if (_currentOrder == null)
+                    continue;
 
                 bool result = _currentOrder.Execute(_executionContext);
                 if (OnOrderDispatchedInvoker != null)
@@ -157,8 +159,7 @@ namespace GalsaNia.BW.Game.Core.Orders
         {
             get
             {
-                bool isEmpty = (_orderQueue.Count == 0) && (_currentOrder == null || !_currentOrder.Pending);
-                return isEmpty;
+                return (_orderQueue.Count == 0) && (_currentOrder == null || !_currentOrder.Pending);
             }
         }
     }

@@ -39,7 +39,7 @@ namespace GalsaNia.BW.Game.Core.Resources {
             this.xml = xml;
             // Kept so CreateChildNode can make elements in the same document; an element from
             // another document could not be appended.
-            doc = xml.OwnerDocument;
+            doc = xml != null ? xml.OwnerDocument : null;
         }
 
         public string Name {
@@ -95,7 +95,7 @@ namespace GalsaNia.BW.Game.Core.Resources {
             // Enums are written as their number, which the numeric branch of GetAttribute<T> reads
             // back. The unboxing cast only succeeds for enums whose underlying type is int.
             if (value.GetType().IsEnum) xml.SetAttribute(attribute, ((int) value).ToString());
-            else xml.SetAttribute(attribute, (value.ToString()));
+            else xml.SetAttribute(attribute, Convert.ToString(value, CultureInfo.InvariantCulture));
         }
 
         /// <summary>

@@ -235,8 +235,7 @@ namespace GalsaNia.BW.Game.Core.Units
                 SegmentDirection direction = badUnit.Placement.Direction;
                 int team = badUnit.Team;
                 Remove(badUnit);
-                Unit unit = Spawn(id, unitTemplateName, team, position, direction);
-                return unit;
+                return Spawn(id, unitTemplateName, team, position, direction);
             }
             return null;
         }
@@ -319,8 +318,7 @@ namespace GalsaNia.BW.Game.Core.Units
             unit.OrderVisualized += unit_OrderVisualized;
             unit.OrderReceived += unit_OrderReceived;
             unit.Died += unit_Died;
-            unit.HiddenChanged += this.OnUnitHiddenChanged;
-            HighlightSet highlight = new HighlightSet(unit.Placement.Position, HighlightType.JAMMED);
+            unit.HiddenChanged += unit_HiddenChanged;
 
             if (OnUnitAdded != null) OnUnitAdded(this, new UnitEventArgs.UnitEventArgs(unit));
         }
@@ -328,6 +326,12 @@ namespace GalsaNia.BW.Game.Core.Units
         private void unit_Died(object sender, DieEventArgs e)
         {
             UnitDied(e.Unit, e.Source);
+        }
+
+        private void unit_HiddenChanged(object sender, HiddenEventArgs e)
+        {
+            EventHandler<HiddenEventArgs> handler = OnUnitHiddenChanged;
+            if (handler != null) handler(sender, e);
         }
 
         void unit_OrderVisualized(object sender, EventArgs e)
@@ -501,7 +505,7 @@ namespace GalsaNia.BW.Game.Core.Units
                 if (HexField.WATER_TYPE_IDS.Contains(type))
                     wreckType = wreckType + "_water";
 
-                MapObject wreckObject = _mapObjects.SpawnWreck(unit, unit.Placement.Position, unit.Placement.Direction, wreckType);
+                _mapObjects.SpawnWreck(unit, unit.Placement.Position, unit.Placement.Direction, wreckType);
             }
 
             if (OnUnitDied != null) OnUnitDied(this, new UnitEventArgs.DieEventArgs(unit, source));

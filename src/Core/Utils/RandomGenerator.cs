@@ -66,8 +66,7 @@ namespace GalsaNia.BW.Game.Core.Utils
             // http://www.codeproject.com/KB/recipes/csrandom.aspx
             m_z = 36969 * (m_z & 65535) + (m_z >> 16);
             m_w = 18000 * (m_w & 65535) + (m_w >> 16);
-            uint num = (m_z << 16) + m_w;
-            return num;
+            return (m_z << 16) + m_w;
         }
 
         /// <summary>
@@ -76,7 +75,7 @@ namespace GalsaNia.BW.Game.Core.Utils
         /// <returns>A 32-bit signed integer greater than or equal to 0 and less than Int32.MaxValue</returns>
         public int Next()
         {
-            return (int)((uint)InternalNext() % 2147483647);
+            return (int)(InternalNext() % int.MaxValue);
         }
 
         /// <summary>
@@ -97,7 +96,7 @@ namespace GalsaNia.BW.Game.Core.Utils
         /// <returns>A 32-bit signed integer greater than or equal to minValue and less than maxValue;</returns>
         public int Next(int min, int max)
         {
-            return (int)((uint)InternalNext() % (max - min)) + min;
+            return (int)(InternalNext() % (max - min)) + min;
         }
 
         /// <summary>

@@ -9,6 +9,7 @@ using GalsaNia.BW.Game.Unity.Components.Projectiles;
 using GalsaNia.BW.Game.Unity.ScriptableObjects;
 using GalsaNia.BW.Game.Unity.Terrain;
 using GalsaNia.BW.Game.Unity.Extensions;
+using GalsaNia.BW.Game.Unity.Rendering;
 using GalsaNia.BW.Game.Core.Highlights;
 using Logger = GalsaNia.BW.Game.Core.Utils.Logger;
 using LogLevel = GalsaNia.BW.Game.Core.Utils.LogLevel;
@@ -320,7 +321,7 @@ namespace GalsaNia.BW.Game.Unity.Components
             }
 
             Rectangle2D viewArea = _view.GetVisibleArea();
-            for (int index = this.controllers.Length, i = 0; i < index; i++)
+            for (int count = this.controllers.Length, i = 0; i < count; i++)
             {
                 UnitController controller = this.controllers[i];
                 if (controller != null)
@@ -346,7 +347,7 @@ namespace GalsaNia.BW.Game.Unity.Components
                 return;
             }
 
-            for(int index = this.controllers.Length, i = 0; i < index; i++)
+            for(int count = this.controllers.Length, i = 0; i < count; i++)
             {
                 UnitController controller = this.controllers[i];
                 if (controller != null)
@@ -365,7 +366,7 @@ namespace GalsaNia.BW.Game.Unity.Components
                 return;
             }
 
-            for (int index = this.controllers.Length, i = 0; i < index; i++)
+            for (int count = this.controllers.Length, i = 0; i < count; i++)
             {
                 UnitController controller = this.controllers[i];
                 if (controller != null)
@@ -513,7 +514,7 @@ namespace GalsaNia.BW.Game.Unity.Components
                     // Units auf visibility prüfen
                     if (this.Game.Processor.CurrentPlayer != null)
                     {
-                        var lens = this.Game.Map.Visibility.CurrentPerspectiveTeam;
+                        var perspectiveTeam = this.Game.Map.Visibility.CurrentPerspectiveTeam;
                         // Iterating this transform covers only unit objects parented here by
                         // addGameObject. Corpses under CorpseNode are not reached.
                         foreach (Transform unitTransform in base.transform)
@@ -522,7 +523,7 @@ namespace GalsaNia.BW.Game.Unity.Components
                             if (controller != null)
                             {
                                 Unit unit = controller.GetUnit();
-                                if (unit != null && unit.Team == lens) controller.SetHighlighted(true);
+                                if (unit != null && unit.Team == perspectiveTeam) controller.SetHighlighted(true);
                             }
                         }
                     }
@@ -564,11 +565,11 @@ namespace GalsaNia.BW.Game.Unity.Components
                             
 							GameObject wreck = FX.Spawn(subchild.gameObject);
 
-                            foreach (Transform subchil in wreck.transform)
+                            foreach (Transform wreckChild in wreck.transform)
                             {
-                                if (subchil.name == "explosion")
+                                if (wreckChild.name == "explosion")
                                 {
-									subchil.animation.Play();
+									wreckChild.animation.Play();
                                 }
                             }
 							ApplyEffects(wreck);
@@ -602,7 +603,7 @@ namespace GalsaNia.BW.Game.Unity.Components
                 // The name must contain an underscore after "effect", or attachment[1] does not
                 // exist.
                 string[] attachment = name.Substring(1).Split('_');
-                Object effect = null;
+                GameObject effect = null;
 
                 switch (attachment[0])
                 {
@@ -630,9 +631,9 @@ namespace GalsaNia.BW.Game.Unity.Components
                     return;
                 }
 
-                (effect as GameObject).transform.parent = gameObject.transform;
-                (effect as GameObject).transform.localRotation = Quaternion.identity;
-                (effect as GameObject).transform.localPosition = Vector3.zero;
+                effect.transform.parent = gameObject.transform;
+                effect.transform.localRotation = Quaternion.identity;
+                effect.transform.localPosition = Vector3.zero;
             }
 
             /// <summary>
@@ -766,7 +767,7 @@ namespace GalsaNia.BW.Game.Unity.Components
                 return;
             }
 
-            for (int index = this.controllers.Length, i = 0; i < index; i++)
+            for (int count = this.controllers.Length, i = 0; i < count; i++)
             {
                 controllers[i].ControllerUpdate();
             }
@@ -783,8 +784,8 @@ namespace GalsaNia.BW.Game.Unity.Components
             {
                 // The lookup takes the first AnimationSoundPlayer, including inactive ones, and it
                 // is expected that every corpse has one.
-                AnimationSoundPlayer anim = t.gameObject.GetComponentsInChildren<AnimationSoundPlayer>(true)[0];
-                if (!t.gameObject.animation.isPlaying && !anim.gameObject.audio.isPlaying)
+                AnimationSoundPlayer soundPlayer = t.gameObject.GetComponentsInChildren<AnimationSoundPlayer>(true)[0];
+                if (!t.gameObject.animation.isPlaying && !soundPlayer.gameObject.audio.isPlaying)
                 {
                     Vector3 pos = t.gameObject.transform.position;
                     if (pos.y <= -13) Destroy(t.gameObject);
@@ -922,10 +923,8 @@ namespace GalsaNia.BW.Game.Unity.Components
         {
             Logger.Log("Unit " + args.Unit.ToString() + " added!", LogLevel.Log);
 
-            Unit unit = args.Unit;
-
             // Einheit zur Erstellliste hinzufügen (damit die Szene aufgebaut ist)
-            _unitsToAdd.Enqueue(unit);
+            _unitsToAdd.Enqueue(args.Unit);
         }
 
         // Eigenschaft einer Einheit hat sich geändert
@@ -933,8 +932,6 @@ namespace GalsaNia.BW.Game.Unity.Components
         {
 
             Logger.Log("Unit " + e.Unit.ToString() + " changed!", LogLevel.Log);
-
-            Unit unit = e.Unit;
 
             GetUnitControllerByUnit(e.Unit).UpdateUnitColor();
         }
@@ -950,7 +947,7 @@ namespace GalsaNia.BW.Game.Unity.Components
                     // Every unit renderer gets render queue 2800, which lies between Unity's
                     // opaque geometry (2000) and transparent queue (3000), so unit materials are
                     // drawn after the terrain.
-                    ren.material.renderQueue = 2800;
+                    ren.material.renderQueue = (int)RenderQueue.UNITS;
                 }
 
                 // Gameobject parent setzen
@@ -965,13 +962,13 @@ namespace GalsaNia.BW.Game.Unity.Components
         private UnitController addControllers(GameObject unitGo, Unit unit)
         {
             // Visual-Template abholen für Scale
-            VisualUnit visuald = this.GetVisualUnitByTypename(unit.Template.VisualTemplate);
+            VisualUnit visualUnit = this.GetVisualUnitByTypename(unit.Template.VisualTemplate);
 
             if (unitGo != null)
             {
                 // Damit auf alle Einheiten zugegriffen werden kann (EventBus geht irgendwie nicht...)
                 UnitController controller = unitGo.AddComponent<UnitController>();
-                controller.Init(this, visuald, unit, UnitScale);
+                controller.Init(this, visualUnit, unit, UnitScale);
                 _unitControllerOfUnit[unit] = controller;
 
                 // Unterstes gameobject bekommt die HUD-Elemente
@@ -1271,24 +1268,24 @@ namespace GalsaNia.BW.Game.Unity.Components
         /// </summary>
         internal void VisualizeDead(Unit unit, GameObject gameObject)
         {
-            var prefabName = unit.Name + "2d@die";
+            var dieClipName = unit.Name + "2d@die";
             
-            AnimationSoundPlayer anim = gameObject.transform.parent.GetComponentInChildren<AnimationSoundPlayer>();
-            if (anim != null)
+            AnimationSoundPlayer soundPlayer = gameObject.transform.parent.GetComponentInChildren<AnimationSoundPlayer>();
+            if (soundPlayer != null)
             {
-                anim.transform.parent = gameObject.transform;
-                anim.PlayAnimationSound(prefabName, false);
+                soundPlayer.transform.parent = gameObject.transform;
+                soundPlayer.PlayAnimationSound(dieClipName, false);
             }
 
-            var go = gameObject.animation;
-            if (go && go[prefabName])
+            var deathAnimation = gameObject.animation;
+            if (deathAnimation && deathAnimation[dieClipName])
             {
                 gameObject.transform.parent = CorpseNode;
-                go.Play(prefabName);
+                deathAnimation.Play(dieClipName);
 
                 if (gameObject.transform.Find("explosion")) gameObject.transform.Find("explosion").gameObject.SetActive(true);
             }
-            else if (anim != null && anim.gameObject.audio.isPlaying)
+            else if (soundPlayer != null && soundPlayer.gameObject.audio.isPlaying)
             {
                 gameObject.transform.parent = CorpseNode;
                 gameObject.transform.position = new Vector3(gameObject.transform.position.x, -10, gameObject.transform.position.z);

@@ -63,7 +63,7 @@ namespace GalsaNia.BW.Game.Unity.Components
                 var info = GameApp.StateHandler.StartupInfo;
                 if (info != null)
                 {
-                    if ( !String.IsNullOrEmpty( info.StartWindowName ) &&  GetViewModel<ViewModel>(info.StartWindowName) != null)
+                    if ( !String.IsNullOrEmpty( info.StartWindowName ) &&  _registeredViewmodels.ContainsKey(info.StartWindowName))
                     { 
                         if (!String.IsNullOrEmpty(info.StartWindowParams))
                             ShowWindow(info.StartWindowName, info.StartWindowParams, false);
@@ -176,8 +176,7 @@ namespace GalsaNia.BW.Game.Unity.Components
 
         public void ShowWindow(String window, String parameters, bool isModal)
         {
-            var arr = parseParameters(parameters);
-            ShowWindow(window, arr, isModal);
+            ShowWindow(window, parseParameters(parameters), isModal);
         }
 
         private static String[,] parseParameters(String parameters)

@@ -23,10 +23,10 @@ namespace GalsaNia.BW.Game.Core.Units.Modules
             public string eventName;
             public Dictionary<string, string> transitions;
 
-            public Mode(string newMode, string aura, string animation, bool hiddenMode)
+            public Mode(string name, string aura, string animation, bool hiddenMode)
             {
                 this.hiddenMode = hiddenMode;
-                name = newMode;
+                this.name = name;
                 this.aura = aura;
                 this.animation = animation;
             }
@@ -117,8 +117,7 @@ namespace GalsaNia.BW.Game.Core.Units.Modules
         /// </summary>
         private Order UseSkill()
         {
-            Order order = new UnitInteractOrder(Container.Unit, Container.Unit);
-            return order;
+            return new UnitInteractOrder(Container.Unit, Container.Unit);
         }
 
         private bool UseDefaultSelfInteraction()
