@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using GalsaNia.BW.Game.Core.Resources;
 
 namespace GalsaNia.BW.Game.Core.Missions.Serialization
@@ -25,10 +24,10 @@ namespace GalsaNia.BW.Game.Core.Missions.Serialization
 		{
 			MightThreshold mightThreshold = new MightThreshold();
 			InitializeBase(mightThreshold, serializer);
-            // Without the attribute the threshold keeps its default. double.Parse uses the invariant
-            // culture's number format.
+            // Without the attribute the threshold keeps its default. GetAttribute reads the number in
+            // the invariant culture's format.
             if (serializer.HasAttribute(ThresholdAttributeName))
-                mightThreshold.Threshold = double.Parse(serializer.GetAttribute<string>(ThresholdAttributeName, null), CultureInfo.InvariantCulture);
+                mightThreshold.Threshold = serializer.GetAttribute<double>(ThresholdAttributeName, mightThreshold.Threshold);
 			return mightThreshold;
 		}
 
