@@ -67,7 +67,8 @@ namespace GalsaNia.BW.Game.Core.AI
     }
 
     /// <summary>
-    /// Enabled starts false. Events that arrive while it is false are dropped, not queued.
+    /// Enabled starts as the constructor's argument. Events that arrive while it is false are
+    /// dropped, not queued.
     /// </summary>
     public class GameEventFeed : EventFeed
     {
@@ -75,6 +76,7 @@ namespace GalsaNia.BW.Game.Core.AI
 
         public GameEventFeed(GameInstance context, bool enabled)
         {
+            Enabled = enabled;
             context.Units.OnUnitChangedTeam += new EventHandler<UnitChangedEventArgs>(Units_OnUnitChangedTeam);
             context.Units.OnUnitRemoved += new EventHandler<UnitEventArgs>(Units_OnUnitRemoved);
             context.Units.OnUnitLevelUp += new EventHandler<UnitEventArgs>(Units_OnUnitLevelUp);
