@@ -317,6 +317,8 @@ namespace GalsaNia.BW.Game.Tests
             Assert.Equal("model@attack", tankSound.clip.name);
             Assert.Equal(0.3f, tankSound.volume, 4);
             Assert.Null(unitViews.GetUnitControllerByUnit(infantry).GetComponentInChildren<AnimationSoundPlayer>().audio.clip);
+            // Its finished jobs hand culling back to the renderers.
+            Assert.Equal(AnimationCullingType.BasedOnRenderers, unitViews.GetUnitControllerByUnit(tank).GetComponentInChildren<Animation>().cullingType);
         }
 
         [Fact]

@@ -127,6 +127,7 @@ namespace GalsaNia.BW.Game.Unity.Units
     public override void Finish()
     {
       FixTransforms();
+      base.Finish();
       
       Done = true;
     }

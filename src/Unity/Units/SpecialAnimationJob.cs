@@ -52,6 +52,7 @@ namespace GalsaNia.BW.Game.Unity.Units
 			else
 			{
 				// With no animation or clip, the job ends at once.
+				base.Finish();
 				Done = true;
 			}
 		}	
@@ -77,6 +78,7 @@ namespace GalsaNia.BW.Game.Unity.Units
 		public override void Finish ()
 		{
 			Logger.Log("Finish " + _animationName, LogLevel.Log);
+			base.Finish();
 			Done = true;
 		}
 	}
