@@ -10,6 +10,7 @@ using GalsaNia.BW.Game.Core;
 using GalsaNia.BW.Game.Core.Achievements;
 using GalsaNia.BW.Game.Core.Maps;
 using GalsaNia.BW.Game.Core.Multiplayer;
+using GalsaNia.BW.Game.Core.Orders;
 using GalsaNia.BW.Game.Core.Profiles;
 using GalsaNia.BW.Game.Core.WebServices;
 using GalsaNia.BW.Game.Unity.Resources;
@@ -55,11 +56,11 @@ namespace GalsaNia.BW.Game.Tests
         /// client keeps one cookie set for the whole process, so a second user in the same
         /// process talks to the server under another host name.
         /// </summary>
-        public GameApplication NewApp(string host = "127.0.0.1")
+        public GameApplication NewApp(string host = "127.0.0.1", int port = 0)
         {
             lock (typeof(GameApplication))
             {
-                Environment.SetEnvironmentVariable("GAME_SERVER", "http://" + host + ":" + Port);
+                Environment.SetEnvironmentVariable("GAME_SERVER", "http://" + host + ":" + (port == 0 ? Port : port));
                 GameApplication.Version = "test-1";
                 var app = GameApplication.Initialize(new GameApplication(routine => null));
                 app.StateHandler = new UnityEngine.GameObject("Starter").AddComponent<GameStateHandler>();
@@ -227,6 +228,65 @@ namespace GalsaNia.BW.Game.Tests
             Assert.Equal("<orders><order type=\"move\" /></orders>", turns.turns.Single().turnData);
             Assert.True(turns.pollCooldown >= 3);
             Assert.Equal("ended", games.myGames.Single().state);
+
+            // Through the game itself, behind a link that fails the first request closing a turn:
+            // the game sends the turn's orders again, and the other player gets the closed turn.
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int linkPort = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            var link = new HttpListener();
+            link.Prefixes.Add("http://127.0.0.1:" + linkPort + "/");
+            link.Start();
+            var forward = new System.Net.Http.HttpClient(new System.Net.Http.HttpClientHandler { UseCookies = false });
+            bool failed = false;
+            ThreadPool.QueueUserWorkItem(_ =>
+            {
+                while (link.IsListening)
+                {
+                    HttpListenerContext context;
+                    try { context = link.GetContext(); } catch (HttpListenerException) { return; }
+                    string body = new StreamReader(context.Request.InputStream).ReadToEnd();
+                    if (!failed && body.Contains("\"closeTurn\":true"))
+                    {
+                        failed = true;
+                        context.Response.StatusCode = 500;
+                        context.Response.Close();
+                        continue;
+                    }
+                    var request = new System.Net.Http.HttpRequestMessage(System.Net.Http.HttpMethod.Post, "http://127.0.0.1:" + _server.Port + context.Request.RawUrl)
+                        { Content = new System.Net.Http.StringContent(body) };
+                    if (context.Request.Headers["Cookie"] != null)
+                        request.Headers.Add("Cookie", context.Request.Headers["Cookie"]);
+                    var response = forward.Send(request);
+                    if (response.Headers.TryGetValues("Set-Cookie", out var cookies))
+                        context.Response.AppendHeader("Set-Cookie", cookies.First());
+                    context.Response.OutputStream.Write(response.Content.ReadAsByteArrayAsync().Result);
+                    context.Response.Close();
+                }
+            });
+            var app = _server.NewApp("127.0.0.1", linkPort);
+            GameServerFixture.SignIn(app, "carl.game@example.test");
+            mapData = ResourceManager.PackBase64(ResourceManager.CreateSerializer("<battleworldsmap><grounds>5|0</grounds></battleworldsmap>", "battleworldsmap"));
+            gameId = Await(app.Web.GameService.createOpenGame, () => app.Web.GameService.CreateOpenGame("duel", Guid.NewGuid(), mapData, players, 24, false), app).id;
+            Await(bob.GameService.joinGame, () => bob.GameService.JoinGame(gameId, 2), bob);
+            bool polled = false;
+            app.Web.GameService.getOrders.onComplete += response => polled = true;
+            app.Multiplayer.EnterGame(gameId);
+            GameServerFixture.Pump(() => { app.Update(0.05f); ((GameStateHandler)app.StateHandler).Update(); return polled; }, app.Web);
+            foreach (var action in new[] { PlayerOrder.ActionType.EndTurn, PlayerOrder.ActionType.BeginTurn })
+                app.Game.OrderDispatcher.Queue(new PlayerOrder(app.Game.Processor, action));
+            Await(bob.GameService.enterGame, () => bob.GameService.EnterGame(gameId), bob);
+            int closed = 0, frames = 0;
+            bob.GameService.getTurns.onComplete += response => closed = response.turns.Count();
+            GameServerFixture.Pump(() =>
+            {
+                app.Update(0.05f);
+                if (frames++ % 20 == 0) bob.GameService.GetTurns(0);
+                return closed > 0;
+            }, bob);
+            link.Stop();
+            Assert.True(failed);
         }
 
         // Entering a game in which turns were played loads the player's own save; one on train

@@ -30,6 +30,7 @@ namespace GalsaNia.BW.Game.Core.Multiplayer {
 		private ResourceManager _resources;
 		private int _currentTurnId;
 		private List<Order> _unsentOrders;
+		private List<Order> _sentOrders = new List<Order>();
 		private int _lastKnownTurnId;
 		private int _lastKnownOrderId;
 		private bool _sending;
@@ -231,6 +232,7 @@ namespace GalsaNia.BW.Game.Core.Multiplayer {
 			if (!this._sending) {				
 				if (_unsentOrders.Count > 0) {
 					int legalTurnId = _unsentOrders[0].TurnId;
+					_sentOrders = _unsentOrders.FindAll(o => o.TurnId == legalTurnId);
 					OnlineGameOrder[] orders = packOrders(_unsentOrders, legalTurnId);
 					
 					if (_lastKnownTurnId < legalTurnId)
@@ -277,7 +279,6 @@ namespace GalsaNia.BW.Game.Core.Multiplayer {
 
 		private void SendOrders(OnlineGameOrder[] orders, int turnId, bool closeTurn) {
 			this._sending = true;
-			// On error the unsent orders are already removed and are not resent.
 			_web.GameService.LogOrders(turnId, closeTurn, _manager.GetCurrentGameValue(), orders);
 		}
 
@@ -291,6 +292,8 @@ namespace GalsaNia.BW.Game.Core.Multiplayer {
 
 		private void logOrders_onError(JsonRpcError response) {
 			_sending = false;
+			// The orders go back in front, to be sent again with the next send or poll.
+			_unsentOrders.InsertRange(0, _sentOrders);
 			onError(response);
 			Logger.Log("Logging orders failed.", LogLevel.Log);
 		}
@@ -304,6 +307,7 @@ namespace GalsaNia.BW.Game.Core.Multiplayer {
 				if (_pollCooldown > 0) {
 					_pollCooldown -= dtime;
 					if (_pollCooldown<=0) {
+						SendPendingOrders();
 						this.GetTurns();
 					}
 				}
