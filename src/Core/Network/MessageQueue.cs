@@ -89,6 +89,7 @@ namespace GalsaNia.BW.Game.Core.Network
 				}
 				catch (WebException webex)
 				{
+					if (webex.Response != null) webex.Response.Close();
 					context.ProcessIncomingError(msg, webex.Message, webex.Status);
 				}
 				catch (IOException e)

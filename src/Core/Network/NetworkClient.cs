@@ -169,6 +169,12 @@
                 }
                 catch (Exception e)
                 {
+                    // A read that fails, as on a reset by the remote end, loses the connection too.
+                    if (Connected)
+                    {
+                        Connected = false;
+                        FireConnectionChanged();
+                    }
                 }
             }
 
@@ -202,10 +208,18 @@
             {
                 TcpClient tcpClient = result.AsyncState as TcpClient;
 
-                NetworkStream stream = tcpClient.GetStream();
+                try
+                {
+                    NetworkStream stream = tcpClient.GetStream();
 
-                stream.EndWrite(result);
-                stream.Flush();
+                    stream.EndWrite(result);
+                    stream.Flush();
+                }
+                catch (Exception e)
+                {
+                    // A write on a dropped or closed connection fails here; the pending read
+                    // reports a drop.
+                }
             }
         }
 
