@@ -229,8 +229,9 @@ namespace GalsaNia.BW.Game.Tests
             Assert.True(turns.pollCooldown >= 3);
             Assert.Equal("ended", games.myGames.Single().state);
 
-            // Through the game itself, behind a link that fails the first request closing a turn:
-            // the game sends the turn's orders again, and the other player gets the closed turn.
+            // Through the game itself, behind a link that fails the first poll and the first request
+            // closing a turn: the game polls again, sends the turn's orders again, and the other
+            // player gets the closed turn.
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
             int linkPort = ((IPEndPoint)probe.LocalEndpoint).Port;
@@ -239,7 +240,7 @@ namespace GalsaNia.BW.Game.Tests
             link.Prefixes.Add("http://127.0.0.1:" + linkPort + "/");
             link.Start();
             var forward = new System.Net.Http.HttpClient(new System.Net.Http.HttpClientHandler { UseCookies = false });
-            bool failed = false;
+            bool failed = false, pollFailed = false;
             ThreadPool.QueueUserWorkItem(_ =>
             {
                 while (link.IsListening)
@@ -247,9 +248,13 @@ namespace GalsaNia.BW.Game.Tests
                     HttpListenerContext context;
                     try { context = link.GetContext(); } catch (HttpListenerException) { return; }
                     string body = new StreamReader(context.Request.InputStream).ReadToEnd();
-                    if (!failed && body.Contains("\"closeTurn\":true"))
+                    bool fail = false;
+                    if (!pollFailed && body.Contains("\"getTurns\""))
+                        fail = pollFailed = true;
+                    else if (!failed && body.Contains("\"closeTurn\":true"))
+                        fail = failed = true;
+                    if (fail)
                     {
-                        failed = true;
                         context.Response.StatusCode = 500;
                         context.Response.Close();
                         continue;
@@ -286,7 +291,7 @@ namespace GalsaNia.BW.Game.Tests
                 return closed > 0;
             }, bob);
             link.Stop();
-            Assert.True(failed);
+            Assert.True(failed && pollFailed);
         }
 
         // Entering a game in which turns were played loads the player's own save; one on train

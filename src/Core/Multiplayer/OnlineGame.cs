@@ -66,7 +66,7 @@ namespace GalsaNia.BW.Game.Core.Multiplayer {
 			_web.GameService.logOrders.onError += logOrders_onError;
 
 			_web.GameService.getTurns.onComplete += getTurns_onComplete;
-            _web.GameService.getTurns.onError += onError;
+            _web.GameService.getTurns.onError += getTurns_onError;
 
             _web.GameService.getOrders.onComplete += getOrders_onComplete;
             _web.GameService.getOrders.onError += onError;
@@ -147,7 +147,7 @@ namespace GalsaNia.BW.Game.Core.Multiplayer {
 			_web.GameService.logOrders.onError -= logOrders_onError;
 
 			_web.GameService.getTurns.onComplete -= getTurns_onComplete;
-            _web.GameService.getTurns.onError -= onError;
+            _web.GameService.getTurns.onError -= getTurns_onError;
 
             _web.GameService.getOrders.onComplete -= getOrders_onComplete;
             _web.GameService.getOrders.onError -= onError;
@@ -355,6 +355,11 @@ namespace GalsaNia.BW.Game.Core.Multiplayer {
 			// Whole turns come first, then the orders of the turn still in progress, after the
 			// last whole turn.
 			getOrders();
+		}
+		private void getTurns_onError(JsonRpcError error) {
+			// A failed poll is followed by the next one after the shortest cooldown.
+			_pollCooldown = 3;
+			onError(error);
 		}
 		private void getOrders() {
 			this._web.GameService.GetOrders(this._lastKnownTurnId + 1);
