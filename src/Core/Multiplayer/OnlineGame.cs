@@ -302,7 +302,8 @@ namespace GalsaNia.BW.Game.Core.Multiplayer {
 
 		internal void Update(float dtime) {
 			// Polling runs only while waiting for the other side; GetTurns is called again only
-			// when a cooldown set by a reply runs out, so at most one poll is pending.
+			// when a cooldown set by a reply or a failed poll runs out, so at most one poll is
+			// pending. Orders whose sending failed go out again first.
 			if (_currentMode==State.Receiving) {
 				if (_pollCooldown > 0) {
 					_pollCooldown -= dtime;
