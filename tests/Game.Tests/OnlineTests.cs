@@ -31,12 +31,18 @@ namespace GalsaNia.BW.Game.Tests
 
         public int Port { get; private set; }
 
-        public GameServerFixture()
+        public static int FreePort()
         {
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
-            Port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
+            return port;
+        }
+
+        public GameServerFixture()
+        {
+            Port = FreePort();
             var start = new ProcessStartInfo("dotnet")
             {
                 RedirectStandardOutput = true,
@@ -232,10 +238,7 @@ namespace GalsaNia.BW.Game.Tests
             // Through the game itself, behind a link that fails the first poll and the first request
             // closing a turn: the game polls again, sends the turn's orders again, and the other
             // player gets the closed turn.
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int linkPort = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
+            int linkPort = GameServerFixture.FreePort();
             var link = new HttpListener();
             link.Prefixes.Add("http://127.0.0.1:" + linkPort + "/");
             link.Start();
